@@ -173,8 +173,8 @@ public class DorriBexHotspotControls : MonoBehaviour
 
         switch (sender.identity.ToLower())
         {
-            case "gallery": uiManager.uiState = uiManager.uiState == DorriBexHotspotUIManager.UIState.Gallery ? DorriBexHotspotUIManager.UIState.Neutral : DorriBexHotspotUIManager.UIState.Gallery; break;
-            case "camera": uiManager.uiState = uiManager.uiState == DorriBexHotspotUIManager.UIState.Photo ? DorriBexHotspotUIManager.UIState.Neutral : DorriBexHotspotUIManager.UIState.Photo; break;
+            case "gallery": uiManager.uiState = uiManager.uiState == DorriBexHotspotUIManager.UIState.Gallery ? DorriBexHotspotUIManager.UIState.None : DorriBexHotspotUIManager.UIState.Gallery; break;
+            case "camera": uiManager.uiState = uiManager.uiState == DorriBexHotspotUIManager.UIState.Photo ? DorriBexHotspotUIManager.UIState.None : DorriBexHotspotUIManager.UIState.Photo; break;
             case "hotspot": uiManager.uiState = DorriBexHotspotUIManager.UIState.Spot; break;
             case "options":
                 // Saving is refused outside four to eight pins; the pop-up text gets the bounds

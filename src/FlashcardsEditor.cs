@@ -183,7 +183,7 @@ public class FlashcardsEditor : MonoBehaviour
     				card.SetAsCurrent();
     			}
 
-    			else if( card.flashcardState == FlashcardSlot.FlashcardSlotState.Off )
+    			else if( card.flashcardState == FlashcardSlot.FlashcardSlotState.Blank )
     			{
     				card.ChangeState( FlashcardSlot.FlashcardSlotState.Add );
     				break;
@@ -257,7 +257,7 @@ public class FlashcardsEditor : MonoBehaviour
     				addAlreadyPresent = true;
     			}
     			
-    			if( !addAlreadyPresent && cardSlots[i].flashcardState == FlashcardSlot.FlashcardSlotState.Off )
+    			if( !addAlreadyPresent && cardSlots[i].flashcardState == FlashcardSlot.FlashcardSlotState.Blank )
     			{
     				cardSlots[i].ChangeState( FlashcardSlot.FlashcardSlotState.Add );
     				addAlreadyPresent = true;

@@ -46,7 +46,7 @@ public class UserAvatar : MonoBehaviour
 				// everyone else an empty string; neither result is cached in _userName.
 				if ((isParent && userInfo == null) || (!isParent && childInfo == null))
 				{
-					if (LoginManager.instance.profileMode == LoginManager.ProfileMode.Guest)
+					if (LoginManager.instance.profileMode == ProfileMode.Guest)
 					{
 						return LocalizationService.GetString("guest_label-welcome");
 					}
@@ -140,7 +140,7 @@ public class UserAvatar : MonoBehaviour
 			{
 			    // The logo is shown only outside guest mode, and then only when there is no parent
 			    // info or the parent allows it.
-			    kinderino.GetComponent<UISprite>().alpha = (LoginManager.instance.profileMode != LoginManager.ProfileMode.Guest && (userInfo == null || userInfo.showKinderino) ? 1f : 0f);
+			    kinderino.GetComponent<UISprite>().alpha = (LoginManager.instance.profileMode != ProfileMode.Guest && (userInfo == null || userInfo.showKinderino) ? 1f : 0f);
 			}
 		}	
 	}
@@ -292,7 +292,7 @@ public class UserAvatar : MonoBehaviour
 			return;
 		
 		Registry.avatarButtonClicked = true;
-		if ( LoginManager.instance.profileMode == LoginManager.ProfileMode.Guest )
+		if ( LoginManager.instance.profileMode == ProfileMode.Guest )
 		{	
 			Debug.Log("[AVATAR] Choose while GUEST: level name = " + Application.loadedLevelName + ", first start = " + Registry.firstStartCompleted + ", parent tag = " + transform.parent.tag);
 			// In guest mode, the login scene or an unfinished first start always plays the choice
@@ -383,7 +383,7 @@ public class UserAvatar : MonoBehaviour
 			}
 		}
 		
-		if (LoginManager.instance.profileMode == LoginManager.ProfileMode.Guest)
+		if (LoginManager.instance.profileMode == ProfileMode.Guest)
 		{
 			// A fixed marker name stands for guest mode in Registry.avatarName.
 			Registry.avatarName = "###@@@###GUEST_MODE###@@@###";
@@ -413,7 +413,7 @@ public class UserAvatar : MonoBehaviour
 		frameClone.gameObject.tag = "CloneToKill";
 
 		ChosenAvatarFrame frameComp = frameClone.GetComponentInChildren<ChosenAvatarFrame>();
-		frameComp.framePanel.alpha = (LoginManager.instance.profileMode == LoginManager.ProfileMode.Guest) ? 0 : 1;
+		frameComp.framePanel.alpha = (LoginManager.instance.profileMode == ProfileMode.Guest) ? 0 : 1;
 		frameComp.tweenAlpha.PlayReverse();	
 		frameClone.GetComponent<UIPanel>().alpha = 1f;
 		UIMKInteraction.instance.avatarFrame.alpha = 0f;
@@ -495,7 +495,7 @@ public class UserAvatar : MonoBehaviour
 		GameObject lblName = GameObject.FindWithTag("Balloon");
 		lblName.transform.localScale = Vector3.one;
 		GetComponent<UIButton>().isEnabled = true;
-		if (LoginManager.instance.profileMode == LoginManager.ProfileMode.Guest)
+		if (LoginManager.instance.profileMode == ProfileMode.Guest)
 		{
 			return;
 		}

@@ -124,7 +124,7 @@ public static class Utils
 		return result;
 	}
 
-	public static float RangeMapper(float value, float minIn, float maxIn, float minOut, float maxOut)
+	public static float RangeMapper(this float value, float minIn, float maxIn, float minOut, float maxOut)
 	{
 		// Linear map, e.g. 5 in [0,10] to [100,200] gives 150. When minIn equals maxIn it divides
 		// by zero.
