@@ -343,8 +343,6 @@ public class LoginManager : MonoBehaviour
 			{
 				LoadProfile(ProfileMode.Guest);
 				UsersMgr.instance.LoadUsers();
-				UserAvatar guest = UIMKInteraction.instance.avatarPanel.avatarsGrid.transform.GetChild(0).GetComponent<UserAvatar>();
-				guest.StartAnimation(false);
 			}
 			else
 			{
@@ -417,8 +415,6 @@ public class LoginManager : MonoBehaviour
 				{
 					LoadProfile(ProfileMode.Guest);
 					UsersMgr.instance.LoadUsers();
-					UserAvatar guest = UIMKInteraction.instance.avatarPanel.avatarsGrid.transform.GetChild(0).GetComponent<UserAvatar>();
-					guest.StartAnimation(false);
 				}
 				else
 				{

@@ -1,0 +1,28 @@
+// The scenes that src/ loads, each built in code by one builder, and the prefabs that it loads from Resources.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public static class Scenes
+{
+	static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>
+	{
+		{ "Login", LoginScene.Build },
+	};
+
+	static readonly Dictionary<string, Func<GameObject>> prefabs = new Dictionary<string, Func<GameObject>>
+	{
+		{ "ui/UI Root - UI_MGR", UIRootPrefab.Build },
+	};
+
+	public static bool Has(string scene) { return builders.ContainsKey(scene); }
+
+	public static bool Build(string scene)
+	{
+		if (!builders.TryGetValue(scene, out Action build)) return false;
+		build();
+		return true;
+	}
+
+	public static GameObject Prefab(string path) { return prefabs.TryGetValue(path, out Func<GameObject> build) ? build() : null; }
+}

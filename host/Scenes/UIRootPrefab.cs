@@ -1,0 +1,111 @@
+// The prefab "ui/UI Root - UI_MGR": the shared UI root that UIMKInteraction keeps across scenes, with the loading
+// spinner, the white fade, the avatar panel and its avatar prefabs, the chosen-avatar frame, the confirm popup and
+// the install/login popup.
+using UnityEngine;
+
+public static class UIRootPrefab
+{
+	/// <summary>The layer UserAvatar moves the chosen avatar's clone to.</summary>
+	const int CloneLayer = 16;
+
+	public static GameObject Build()
+	{
+		GameObject root = Make.UIRoot("UI Root - UI_MGR", Make.UI, (1 << Make.UI) | (1 << CloneLayer), 10f);
+		UIMKInteraction ui = Make.Add<UIMKInteraction>(root);
+		ui.uiCamera = root.GetComponentInChildren<Camera>();
+
+		UISprite white = Make.Widget<UISprite>("White-Background", root.transform, 0f, 0f, 1024, 768, 0);
+		white.alpha = 0f;
+		Make.Fade(white.gameObject, 0f, 1f, 0.5f);
+
+		GameObject loading = Make.Go("Loading", root.transform, 0f, 0f, typeof(UIPanel));
+		loading.GetComponent<UIPanel>().depth = 200;
+		ui.loadingTA = Make.Fade(loading, 0f, 1f);
+		ui.loadingTA.value = 0f;
+		ui.loadingIcon = Make.Widget<UISprite>("LoadingIcon", loading.transform, 0f, 0f, 120, 120);
+
+		ui.avatarPanel = AvatarPanel(root.transform);
+		ui.avatarFrame = AvatarFrame(root.transform);
+		ui.confirmPopup = ConfirmPopup();
+		ui.pokePopup = PokePopup(root.transform);
+		return root;
+	}
+
+	static AvatarPanel AvatarPanel(Transform root)
+	{
+		GameObject go = Make.Go("AvatarPanel", root, 0f, 0f, typeof(UIPanel));
+		go.GetComponent<UIPanel>().depth = 100;
+		AvatarPanel panel = Make.Add<AvatarPanel>(go);
+		panel.ta = Make.Fade(go, 0f, 1f);
+		GameObject scroll = Make.Go("ScrollView", go.transform, 0f, 0f, typeof(UIScrollView), typeof(UICenterOnChild));
+		panel.avatarsGrid = Make.Add<UIGrid>(Make.Go("Grid", scroll.transform), g => g.cellWidth = 350f);
+		panel.avatarNameLabel = Make.Label("AvatarName", go.transform, "", 0f, -250f, 3);
+		panel.avatarNameLabel.gameObject.tag = "AvatarName";
+		panel.avNameLabelTA = Make.Fade(panel.avatarNameLabel.gameObject, 0f, 1f);
+		panel.closeButton = Make.Button("CloseButton", go.transform, panel, "Hide", 450f, 320f, 80, 80);
+		panel.guestPrefab = Avatar("Guest");
+		panel.avatarPrefab = Avatar("Avatar");
+		return panel;
+	}
+
+	/// <summary>An avatar as the panel's grid holds it: its picture is the button that chooses it.</summary>
+	static GameObject Avatar(string name)
+	{
+		UITexture image = Make.Widget<UITexture>(name, null, 0f, 0f, 300, 300, 5);
+		GameObject go = image.gameObject;
+		go.layer = Make.UI;
+		Make.Add<BoxCollider>(go, b => b.size = new Vector3(300f, 300f, 1f));
+		UserAvatar avatar = Make.Add<UserAvatar>(go);
+		Make.Add<UIButton>(go).onClick.Add(new EventDelegate(avatar, "ChooseAvatar"));
+		Make.Add<UIDragScrollView>(go);
+		avatar.imageUIT = image;
+		avatar.imageOneEyeUIT = Make.Widget<UITexture>("ImageOneEye", go.transform, 0f, 0f, 300, 300, 6);
+		avatar.imageOneEyeUIT.alpha = 0f;
+		Make.Fade(avatar.imageOneEyeUIT.gameObject, 0f, 1f, 0.15f);
+		avatar.imageClosedEyeUIT = Make.Widget<UITexture>("ImageClosedEye", go.transform, 0f, 0f, 300, 300, 7);
+		avatar.imageClosedEyeUIT.alpha = 0f;
+		return Engine.MakePrefab(go);
+	}
+
+	static UIPanel AvatarFrame(Transform root)
+	{
+		GameObject go = Make.Go("AvatarFrame", root, 0f, 0f, typeof(UIPanel));
+		UIPanel frame = go.GetComponent<UIPanel>();
+		frame.depth = 110;
+		frame.alpha = 0f;
+		ChosenAvatarFrame chosen = Make.Add<ChosenAvatarFrame>(go);
+		chosen.tweenAlpha = Make.Fade(go, 0f, 1f);
+		GameObject namePanel = Make.Go("NamePanel", go.transform, 0f, -200f, typeof(UIPanel));
+		chosen.framePanel = namePanel.GetComponent<UIPanel>();
+		chosen.framePanel.depth = 120;
+		Make.Fade(namePanel, 0f, 1f);
+		Make.Add<TweenPosition>(namePanel, t => { t.from = new Vector3(0f, 3700f, 0f); t.to = new Vector3(0f, -200f, 0f); t.enabled = false; });
+		chosen.frameLabel = Make.Label("Balloon", namePanel.transform, "");
+		chosen.frameLabel.gameObject.tag = "Balloon";
+		return frame;
+	}
+
+	static ConfirmPopup ConfirmPopup()
+	{
+		GameObject go = Make.Go("ConfirmPopup", null, 0f, 0f, typeof(UIPanel));
+		go.layer = Make.UI;
+		ConfirmPopup popup = Make.Add<ConfirmPopup>(go);
+		popup.warning_Lbl = Make.Label("Warning", go.transform, "", 0f, 80f, 20);
+		Make.Button("ConfirmButton", go.transform, popup, "ConfirmCallback", -120f, -80f);
+		Make.Button("CancelButton", go.transform, popup, "CancelCallback", 120f, -80f);
+		Engine.MakePrefab(go);
+		return popup;
+	}
+
+	static InstallLoginPopup PokePopup(Transform root)
+	{
+		GameObject go = Make.Go("PokePopup", root, 0f, 0f, typeof(UIPanel));
+		go.GetComponent<UIPanel>().depth = 150;
+		InstallLoginPopup popup = Make.Add<InstallLoginPopup>(go);
+		popup.messageLabel = Make.Label("Message", go.transform, "", 0f, 80f, 20);
+		popup.okButton = Make.Button("OkButton", go.transform, popup, "OkCallback", -120f, -80f).gameObject;
+		popup.cancelButton = Make.Button("CancelButton", go.transform, popup, "CancelCallback", 120f, -80f).gameObject;
+		go.SetActive(false);
+		return popup;
+	}
+}
