@@ -54,6 +54,16 @@ public static class Make
 		return button;
 	}
 
+	/// <summary>A text field: a sprite with a collider and a UIInput showing its text (or the placeholder) on a label.</summary>
+	public static UIInput Input(string name, Transform parent, string placeholder, float x = 0f, float y = 0f, int width = 300, int height = 80)
+	{
+		UISprite sprite = Widget<UISprite>(name, parent, x, y, width, height);
+		Add<BoxCollider>(sprite.gameObject, b => b.size = new Vector3(width, height, 1f));
+		UIInput input = Add<UIInput>(sprite.gameObject);
+		input.label = Label("Text", sprite.transform, placeholder, 0f, 0f, sprite.depth + 1);
+		return input;
+	}
+
 	public static TweenAlpha Fade(GameObject go, float from, float to, float duration = 0.3f)
 	{
 		return Add<TweenAlpha>(go, t => { t.from = from; t.to = to; t.duration = duration; t.enabled = false; });

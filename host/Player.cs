@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Reflection.Emit;
+using System.Threading;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -17,6 +18,8 @@ public class Player
 	readonly TextWriter output;
 	string shownScene = "";
 	int asked, opened;
+	/// <summary>The sign-in stand-in started on the users file, kept until the next player starts.</summary>
+	static SignInServer signIn;
 
 	public Player(Settings settings, TextWriter output)
 	{
@@ -31,6 +34,11 @@ public class Player
 		Application.systemLanguage = settings.language;
 		MasterApp.Setup(Constant(typeof(MKBridge), "MK_JAVA_PATH"), Constant(typeof(MKBridge), "MK_APP_JAVA_PATH"),
 			settings.master != "none", settings.master == "logged" ? settings.token : "", settings.avatar, settings.miniGame);
+		signIn?.Stop();
+		signIn = settings.users == "" ? null : new SignInServer(settings.users);
+		string server = settings.server != "" ? settings.server.TrimEnd('/') + "/" : signIn?.url ?? "";
+		PlayerPrefs.SetString(Constant(typeof(APIManager), "KEY_SERVER_URL"), server);
+		if (signIn != null) output.WriteLine("sign-in server " + signIn.url);
 		Debug.output = (m, t) => { if (settings.log || t == LogType.Exception || t == LogType.Error) output.WriteLine((t == LogType.Log ? "log: " : "error: ") + m); };
 		Engine.LoadScene("Login");
 		Run(0.5f);
@@ -67,6 +75,9 @@ public class Player
 	void Frame()
 	{
 		Engine.Frame();
+		// While the app waits for the sign-in server, frames keep a device's pace, so its answers come within the
+		// frames a device would give them.
+		if (APIManager.requesting) Thread.Sleep((int)(Engine.step * 1000f));
 		while (asked < Engine.scenesAsked.Count) output.WriteLine("asked for scene " + Engine.scenesAsked[asked++]);
 		if (Scene != shownScene)
 		{
@@ -183,7 +194,8 @@ public class Player
 	void List(Transform t, int depth)
 	{
 		string text = Text(t.gameObject);
-		output.WriteLine(new string(' ', depth * 2) + t.name + (text == null ? "" : ": \"" + text + "\""));
+		UIButton button = t.GetComponent<UIButton>();
+		output.WriteLine(new string(' ', depth * 2) + t.name + (text == null ? "" : ": \"" + text + "\"") + (button != null && !button.isEnabled ? " (off)" : ""));
 		foreach (Transform child in t) if (child.gameObject.activeSelf) List(child, depth + 1);
 	}
 

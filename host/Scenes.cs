@@ -8,6 +8,8 @@ public static class Scenes
 	static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>
 	{
 		{ "Login", LoginScene.Build },
+		{ "ContainerDashboard", DashboardScene.Build },
+		{ "StoryEditor", StoryEditorScene.Build },
 	};
 
 	static readonly Dictionary<string, Func<GameObject>> prefabs = new Dictionary<string, Func<GameObject>>

@@ -6,7 +6,7 @@ using UnityEngine;
 public class Settings
 {
 	public const string Usage = "usage: player --app story|brain|garage [--data DIR] [--network wifi|carrier|none] [--lang English]\n"
-		+ "  [--master none|installed|logged] [--token T] [--avatar ID] [--minigame NAME] [--server URL] [--hires URL] [--log]";
+		+ "  [--master none|installed|logged] [--token T] [--avatar ID] [--minigame NAME] [--server URL] [--users FILE] [--hires URL] [--log]";
 
 	public string app = "story";
 	public string data = "data";
@@ -15,6 +15,8 @@ public class Settings
 	public string master = "none";
 	public string token = "", avatar = "", miniGame = "";
 	public string server = "", hires = "";
+	/// <summary>A users file: the sign-in stand-in is started on it, and the server defaults to it.</summary>
+	public string users = "";
 	public bool log;
 
 	/// <summary>The data folder as a device would name it: its path holds the app's word.</summary>
@@ -23,7 +25,7 @@ public class Settings
 	public static Settings Parse(string[] args)
 	{
 		Settings s = new Settings();
-		foreach (string name in new[] { "app", "data", "network", "lang", "master", "token", "avatar", "minigame", "server", "hires" })
+		foreach (string name in new[] { "app", "data", "network", "lang", "master", "token", "avatar", "minigame", "server", "users", "hires" })
 		{
 			string env = Environment.GetEnvironmentVariable("PLAYER_" + name.ToUpperInvariant());
 			if (!string.IsNullOrEmpty(env) && !s.Set(name, env)) return null;
@@ -55,6 +57,7 @@ public class Settings
 			case "avatar": avatar = value; break;
 			case "minigame": miniGame = value; break;
 			case "server": server = value; break;
+			case "users": users = value; break;
 			case "hires": hires = value; break;
 			default: return false;
 		}

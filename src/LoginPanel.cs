@@ -43,4 +43,12 @@ public class LoginPanel : MonoBehaviour {
 		
 		loginButton.isEnabled = enableLogin;
 	}
+
+	/// <summary>
+	/// The login button's handler: signs in with the typed email and password.
+	/// </summary>
+	public void Login()
+	{
+		LoginManager.instance.StartCoroutine(LoginManager.instance.CheckLogin(emailInput.value, passwordInput.value));
+	}
 }

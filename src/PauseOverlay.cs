@@ -17,7 +17,7 @@ public class PauseOverlay : MonoBehaviour {
 			// "pick"; the match ignores case.
 			if (Application.loadedLevelName.ToLower().Contains("player") || (Application.loadedLevelName.ToLower().Contains("traininggarage") && !Application.loadedLevelName.ToLower().Contains("pick"))) {
 				// A won round is never paused, so the end screen is not covered by the overlay.
-				if (!BucketPlayerCtrl.instance.victory && !FlashcardsPlayerCtrl.victory && !SequencePlayerMgr.victory && UnityEngine.Object.FindObjectOfType<DorriBexHotspotEndScreenPlayer>() == null) {
+				if ((BucketPlayerCtrl.instance == null || !BucketPlayerCtrl.instance.victory) && !FlashcardsPlayerCtrl.victory && !SequencePlayerMgr.victory && UnityEngine.Object.FindObjectOfType<DorriBexHotspotEndScreenPlayer>() == null) {
 					Time.timeScale = 0f;
 					transform.localScale = Vector3.one;
 					TrainingGarageRegistry.gameIsPaused = true;

@@ -1,6 +1,7 @@
 // The prefab "ui/UI Root - UI_MGR": the shared UI root that UIMKInteraction keeps across scenes, with the loading
 // spinner, the white fade, the avatar panel and its avatar prefabs, the chosen-avatar frame, the confirm popup and
-// the install/login popup.
+// the install/login popup; and the PIN popup prefabs: the parent's PIN that UserAvatar opens and the parental gate
+// that MasterAppLinkButton opens.
 using UnityEngine;
 
 public static class UIRootPrefab
@@ -37,8 +38,8 @@ public static class UIRootPrefab
 		go.GetComponent<UIPanel>().depth = 100;
 		AvatarPanel panel = Make.Add<AvatarPanel>(go);
 		panel.ta = Make.Fade(go, 0f, 1f);
-		GameObject scroll = Make.Go("ScrollView", go.transform, 0f, 0f, typeof(UIScrollView), typeof(UICenterOnChild));
-		panel.avatarsGrid = Make.Add<UIGrid>(Make.Go("Grid", scroll.transform), g => g.cellWidth = 350f);
+		GameObject scroll = Make.Go("ScrollView", go.transform, 0f, 0f, typeof(UIScrollView));
+		panel.avatarsGrid = Make.Add<UIGrid>(Make.Go("Grid", scroll.transform, 0f, 0f, typeof(UICenterOnChild)), g => g.cellWidth = 350f);
 		panel.avatarNameLabel = Make.Label("AvatarName", go.transform, "", 0f, -250f, 3);
 		panel.avatarNameLabel.gameObject.tag = "AvatarName";
 		panel.avNameLabelTA = Make.Fade(panel.avatarNameLabel.gameObject, 0f, 1f);
@@ -64,6 +65,7 @@ public static class UIRootPrefab
 		Make.Fade(avatar.imageOneEyeUIT.gameObject, 0f, 1f, 0.15f);
 		avatar.imageClosedEyeUIT = Make.Widget<UITexture>("ImageClosedEye", go.transform, 0f, 0f, 300, 300, 7);
 		avatar.imageClosedEyeUIT.alpha = 0f;
+		if (name == "Avatar") avatar.pincodePrefab = Engine.MakePrefab(PinPopup(null, PinCodeType.FourDigits));
 		return Engine.MakePrefab(go);
 	}
 
@@ -89,6 +91,7 @@ public static class UIRootPrefab
 	{
 		GameObject go = Make.Go("ConfirmPopup", null, 0f, 0f, typeof(UIPanel));
 		go.layer = Make.UI;
+		go.GetComponent<UIPanel>().depth = 140;
 		ConfirmPopup popup = Make.Add<ConfirmPopup>(go);
 		popup.warning_Lbl = Make.Label("Warning", go.transform, "", 0f, 80f, 20);
 		Make.Button("ConfirmButton", go.transform, popup, "ConfirmCallback", -120f, -80f);
@@ -107,5 +110,36 @@ public static class UIRootPrefab
 		popup.cancelButton = Make.Button("CancelButton", go.transform, popup, "CancelCallback", 120f, -80f).gameObject;
 		go.SetActive(false);
 		return popup;
+	}
+
+	/// <summary>The parental gate: a UI root of its own holding a three-number PIN popup, as PinCode removes the whole root.</summary>
+	public static GameObject ParentalGate()
+	{
+		GameObject root = Make.UIRoot("ParentalGate", Make.UI, 1 << Make.UI, 20f);
+		PinPopup(root.transform, PinCodeType.ThreeDigits);
+		return Engine.MakePrefab(root);
+	}
+
+	/// <summary>A PIN popup over a background that takes the touches: title, subtitle, one input that checks the PIN as it changes, confirm (off until the PIN is right) and close.</summary>
+	static GameObject PinPopup(Transform parent, PinCodeType type)
+	{
+		GameObject go = Make.Go("PinCode", parent, 0f, 0f, typeof(UIPanel));
+		go.layer = Make.UI;
+		go.GetComponent<UIPanel>().depth = 130;
+		PinCode pin = Make.Add<PinCode>(go);
+		pin.pinType = type;
+		pin.ta = Make.Fade(go, 0f, 1f);
+		UISprite background = Make.Widget<UISprite>("Background", go.transform, 0f, 0f, 1024, 768, 0);
+		Make.Add<BoxCollider>(background.gameObject, b => b.size = new Vector3(1024f, 768f, 1f));
+		pin.popupTitle = Make.Label("Title", go.transform, "PIN_CODE_HEADER", 0f, 160f, 20);
+		Make.Add<LocalizedLabel>(pin.popupTitle.gameObject);
+		pin.popupSubtitle = Make.Label("Subtitle", go.transform, "", 0f, 90f, 20);
+		UIInput input = Make.Input("PinInput", go.transform, "", 0f, 0f);
+		input.onChange.Add(new EventDelegate(pin, "CheckPin"));
+		pin.pinUIInputs = new[] { input };
+		pin.confirmBtn = Make.Button("ConfirmButton", go.transform, pin, "ConfirmPin", -120f, -120f);
+		pin.confirmBtn.isEnabled = false;
+		Make.Button("CloseButton", go.transform, pin, "Close", 120f, -120f);
+		return go;
 	}
 }

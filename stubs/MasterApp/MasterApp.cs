@@ -9,10 +9,12 @@ public static class MasterApp
 	{
 		public string miniGame = "", AVATAR_ID = "", authToken = "";
 
-		/// <summary>Renews the token (a signed-in family keeps it) and calls back the named object's method, as UnitySendMessage does.</summary>
+		/// <summary>Renews the token (a signed-in family keeps it) and calls back the named object's method, as UnitySendMessage
+		/// does; with no family signed in there is nothing to renew and no call back.</summary>
 		public void RenewToken(string callbackObject, string callbackMethod)
 		{
 			renewals++;
+			if (authToken == "") return;
 			GameObject target = GameObject.Find(callbackObject);
 			if (target != null) target.SendMessage(callbackMethod, "", SendMessageOptions.DontRequireReceiver);
 		}

@@ -266,7 +266,7 @@ public class UIInput : MonoBehaviour
 	}
 }
 
-/// <summary>A drop-down list; nothing is shown, the value is set directly.</summary>
+/// <summary>A drop-down list: a click opens one label per item below it, named after the item; a click on one sets the value and closes the list.</summary>
 public class UIPopupList : MonoBehaviour
 {
 	public static UIPopupList current;
@@ -274,6 +274,47 @@ public class UIPopupList : MonoBehaviour
 	public List<string> items = new List<string>();
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 	string mValue;
+	GameObject mChild;
+
+	void OnClick()
+	{
+		if (mChild != null) { Close(); return; }
+		UIWidget own = GetComponent<UIWidget>();
+		int w = own != null ? own.width : 200, h = own != null ? own.height : 50;
+		mChild = new GameObject("Drop-down List");
+		mChild.layer = gameObject.layer;
+		mChild.transform.SetParent(transform, false);
+		for (int i = 0; i < items.Count; i++)
+		{
+			GameObject go = new GameObject(items[i]);
+			go.layer = gameObject.layer;
+			go.transform.SetParent(mChild.transform, false);
+			go.transform.localPosition = new Vector3(0f, -h * (i + 1), 0f);
+			UILabel label = go.AddComponent<UILabel>();
+			label.text = items[i];
+			label.SetDimensions(w, h);
+			label.depth = (own != null ? own.depth : 0) + 1;
+			go.AddComponent<BoxCollider>().size = new Vector3(w, h, 1f);
+			go.AddComponent<Item>().list = this;
+		}
+	}
+
+	void Close()
+	{
+		Destroy(mChild);
+		mChild = null;
+	}
+
+	class Item : MonoBehaviour
+	{
+		public UIPopupList list;
+
+		void OnClick()
+		{
+			list.value = name;
+			list.Close();
+		}
+	}
 
 	/// <summary>A change runs onChange with this list as current.</summary>
 	public string value

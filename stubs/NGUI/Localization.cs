@@ -30,13 +30,14 @@ public static class Localization
 		}
 	}
 
-	/// <summary>The key's string in the current language, else the key itself.</summary>
+	/// <summary>The key's string in the current language, else in the file's first language, else the key itself.</summary>
 	public static string Get(string key)
 	{
 		Load();
 		string[] row;
-		if (key != null && sDict.TryGetValue(key, out row) && sIndex < row.Length && !string.IsNullOrEmpty(row[sIndex])) return row[sIndex];
-		return key;
+		if (key == null || !sDict.TryGetValue(key, out row)) return key;
+		if (sIndex < row.Length && !string.IsNullOrEmpty(row[sIndex])) return row[sIndex];
+		return row.Length > 0 && !string.IsNullOrEmpty(row[0]) ? row[0] : key;
 	}
 
 	static void Load()

@@ -20,6 +20,9 @@ namespace UnityEngine
 		internal override bool Cast(Ray ray, float maxDistance, out RaycastHit hit)
 		{
 			hit = default(RaycastHit);
+			// A box scaled to nothing across the screen has no face to hit.
+			Vector3 scale = transform.lossyScale;
+			if (scale.x == 0f || scale.y == 0f) return false;
 			Vector3 o = transform.InverseTransformPoint(ray.origin), d = transform.InverseTransformPoint(ray.origin + ray.direction) - o;
 			float t;
 			if (!PhysicsShapes.Slab(o, d, center - size * 0.5f, center + size * 0.5f, 3, maxDistance, out t)) return false;
