@@ -224,7 +224,7 @@ public static class StoryEditorScene
 	static Popup Popups(StoryEditor editor, Transform root)
 	{
 		GameObject go = Make.Go("Popups", root, 0f, 0f, typeof(UIPanel), typeof(AudioSource));
-		go.GetComponent<UIPanel>().depth = 50;
+		go.GetComponent<UIPanel>().depth = 70;
 		Popup popup = Make.Add<Popup>(go, p => p.editor = editor);
 		GameObject tools = PopupPanel("PageToolsPopup", go.transform);
 		UIToggle[] toggles = new UIToggle[4];
