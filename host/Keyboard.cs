@@ -15,6 +15,8 @@ public static class Keyboard
 		TouchScreenKeyboard keyboard = TouchScreenKeyboard.current;
 		if (keyboard == null || !keyboard.active || keyboard.done) return false;
 		keyboard.text = text;
+		// The typed text shows for a frame before Done is tapped, as a person's typing takes frames.
+		Engine.Frame();
 		keyboard.done = true;
 		return true;
 	}

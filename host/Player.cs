@@ -34,10 +34,15 @@ public class Player
 		Application.systemLanguage = settings.language;
 		MasterApp.Setup(Constant(typeof(MKBridge), "MK_JAVA_PATH"), Constant(typeof(MKBridge), "MK_APP_JAVA_PATH"),
 			settings.master != "none", settings.master == "logged" ? settings.token : "", settings.avatar, settings.miniGame);
+		PhotoAlbum.Setup(Constant(typeof(PromptGalleryPicture), "ALBUM_JAVA_PATH"), settings.album);
+		RepairScenes2.tiltEngine = settings.engine == "tilt";
 		signIn?.Stop();
 		signIn = settings.users == "" ? null : new SignInServer(settings.users);
 		string server = settings.server != "" ? settings.server.TrimEnd('/') + "/" : signIn?.url ?? "";
 		PlayerPrefs.SetString(Constant(typeof(APIManager), "KEY_SERVER_URL"), server);
+		// The high-resolution textures' server: a URL, or a local folder read as file:// URLs.
+		string hires = settings.hires == "" || settings.hires.Contains("://") ? settings.hires : new Uri(Path.GetFullPath(settings.hires)).AbsoluteUri;
+		PlayerPrefs.SetString(Constant(typeof(AdaptiveTexture), "KEY_IMAGE_REPOSITORY"), hires == "" ? "" : hires.TrimEnd('/') + "/");
 		if (signIn != null) output.WriteLine("sign-in server " + signIn.url);
 		Debug.output = (m, t) => { if (settings.log || t == LogType.Exception || t == LogType.Error) output.WriteLine((t == LogType.Log ? "log: " : "error: ") + m); };
 		Engine.LoadScene("Login");
@@ -75,9 +80,9 @@ public class Player
 	void Frame()
 	{
 		Engine.Frame();
-		// While the app waits for the sign-in server, frames keep a device's pace, so its answers come within the
-		// frames a device would give them.
-		if (APIManager.requesting) Thread.Sleep((int)(Engine.step * 1000f));
+		// While the app waits for the sign-in server or a WWW request, frames keep a device's pace, so answers come
+		// within the frames a device would give them.
+		if (APIManager.requesting || Engine.requests > 0) Thread.Sleep((int)(Engine.step * 1000f));
 		while (asked < Engine.scenesAsked.Count) output.WriteLine("asked for scene " + Engine.scenesAsked[asked++]);
 		if (Scene != shownScene)
 		{
@@ -105,7 +110,14 @@ public class Player
 					return Touch(held[0], held[0], held.Length > 1 ? Number(held[1]) : 1.5f);
 				case "drag":
 					string[] ends = arg.Split(" to ");
-					return ends.Length == 2 && Touch(ends[0].Trim(), ends[1].Trim(), 0f);
+					if (ends.Length != 2) return false;
+					// "drag A to B SECONDS" holds the finger at B before lifting it.
+					string to = ends[1].Trim();
+					int last = to.LastIndexOf(' ');
+					float holdAtEnd = 0f;
+					if (last > 0 && Find(to) == null && float.TryParse(to.Substring(last + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out holdAtEnd))
+						to = to.Substring(0, last).Trim();
+					return Touch(ends[0].Trim(), to, 0f, holdAtEnd);
 				case "type": if (!Keyboard.Type(arg)) return Fail("nothing takes text now"); Run(0.2f); return true;
 				case "key":
 					if (!Enum.TryParse(arg, true, out KeyCode key)) return Fail("no key " + arg);
@@ -129,7 +141,7 @@ public class Player
 	static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
 	/// <summary>A finger down on one place, held, moved to another and lifted; a place is an object's name or path, or "x,y" on the screen.</summary>
-	bool Touch(string from, string to, float hold)
+	bool Touch(string from, string to, float hold, float holdAtEnd = 0f)
 	{
 		Vector2? a = Place(from), b = Place(to);
 		if (a == null || b == null) return Fail("nothing shown is called " + (a == null ? from : to));
@@ -141,6 +153,7 @@ public class Player
 			const int steps = 10;
 			for (int i = 1; i <= steps; i++) Set(TouchPhase.Moved, start + (end - start) * (i / (float)steps), (end - start) / steps);
 		}
+		for (float t = 0f; t < holdAtEnd; t += Engine.step) Set(TouchPhase.Stationary, end, Vector2.zero);
 		Set(TouchPhase.Ended, end, Vector2.zero);
 		Input.Set(new Touch[0]);
 		Run(0.3f);

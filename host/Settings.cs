@@ -6,7 +6,7 @@ using UnityEngine;
 public class Settings
 {
 	public const string Usage = "usage: player --app story|brain|garage [--data DIR] [--network wifi|carrier|none] [--lang English]\n"
-		+ "  [--master none|installed|logged] [--token T] [--avatar ID] [--minigame NAME] [--server URL] [--users FILE] [--hires URL] [--log]";
+		+ "  [--master none|installed|logged] [--token T] [--avatar ID] [--minigame NAME] [--server URL] [--users FILE] [--hires URL] [--album DIR] [--engine tilt|drag] [--log]";
 
 	public string app = "story";
 	public string data = "data";
@@ -17,6 +17,10 @@ public class Settings
 	public string server = "", hires = "";
 	/// <summary>A users file: the sign-in stand-in is started on it, and the server defaults to it.</summary>
 	public string users = "";
+	/// <summary>The device's photo album: a folder of pictures.</summary>
+	public string album = "";
+	/// <summary>Which engine repair the garage has: the tilt one or the drag one.</summary>
+	public string engine = "tilt";
 	public bool log;
 
 	/// <summary>The data folder as a device would name it: its path holds the app's word.</summary>
@@ -25,7 +29,7 @@ public class Settings
 	public static Settings Parse(string[] args)
 	{
 		Settings s = new Settings();
-		foreach (string name in new[] { "app", "data", "network", "lang", "master", "token", "avatar", "minigame", "server", "users", "hires" })
+		foreach (string name in new[] { "app", "data", "network", "lang", "master", "token", "avatar", "minigame", "server", "users", "hires", "album", "engine" })
 		{
 			string env = Environment.GetEnvironmentVariable("PLAYER_" + name.ToUpperInvariant());
 			if (!string.IsNullOrEmpty(env) && !s.Set(name, env)) return null;
@@ -59,6 +63,8 @@ public class Settings
 			case "server": server = value; break;
 			case "users": users = value; break;
 			case "hires": hires = value; break;
+			case "album": album = value; break;
+			case "engine": engine = value; return value == "tilt" || value == "drag";
 			default: return false;
 		}
 		return true;

@@ -140,6 +140,18 @@ public static class APIManager
 		});
 	}
 
+	/// <summary>
+	/// Posts a text to the family diary for the avatar, with the login token; the callback tells whether it was taken.
+	/// </summary>
+	public static void DiaryShare(string avatarID, string text, Action<bool> callback)
+	{
+		string data = "token=" + Uri.EscapeDataString(_loginToken ?? string.Empty) + "&avatar_id=" + Uri.EscapeDataString(avatarID) + "&text=" + Uri.EscapeDataString(text);
+		Post("diary/share", data, delegate(string reply, WebHeaderCollection headers, string error)
+		{
+			callback(error == null);
+		});
+	}
+
 	private static void Post(string path, string data, Action<string, WebHeaderCollection, string> answer)
 	{
 		string url = PlayerPrefs.GetString(KEY_SERVER_URL) + path;

@@ -16,7 +16,10 @@ public class AdaptiveTexture : MonoBehaviour
 		Atlas
 	}
 
-	private const string IMAGE_REPOSITORY = "http://aaa.bbb.ccc/ddd/";
+	/// <summary>
+	/// The image repository's address is a setting, kept under this PlayerPrefs key.
+	/// </summary>
+	private const string KEY_IMAGE_REPOSITORY = "image_repository";
 	private const string DATA_SUBPATH     = "/tex_h/";
 		
 	private TextureType textureType;
@@ -146,7 +149,7 @@ public class AdaptiveTexture : MonoBehaviour
 
 			// The same WWW request reads either the local file or the remote one, depending on
 			// whether a saved copy exists.
-			string path = (alreadyDownloaded ? dataPath : IMAGE_REPOSITORY) + textureName + "_h.png";
+			string path = (alreadyDownloaded ? "file://" + dataPath : PlayerPrefs.GetString(KEY_IMAGE_REPOSITORY)) + textureName + "_h.png";
 			
 			// If not downloaded, download and save
 			WWW request = new WWW(path);
@@ -162,6 +165,7 @@ public class AdaptiveTexture : MonoBehaviour
 
 			// Only a fresh remote download is written to disk, so later runs load it locally.
 			if(!alreadyDownloaded) {
+				Directory.CreateDirectory(dataPath);
 				File.WriteAllBytes(dataPath + textureName + "_h.png", newTexture.EncodeToPNG());
 			}
 

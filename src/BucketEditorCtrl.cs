@@ -29,8 +29,7 @@ public class BucketEditorCtrl : MonoBehaviour
     {
         instance = this;
         DorriBexCameraModule.prefix = "PIC_MB_B_";
-        // picHeight is assigned twice and the second value, 234, is the one that stays.
-        DorriBexCameraModule.picHeight = 312;
+        DorriBexCameraModule.picWidth = 312;
         DorriBexCameraModule.picHeight = 234;
         Init();
     }

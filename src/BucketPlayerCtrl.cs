@@ -298,7 +298,7 @@ public class BucketPlayerCtrl : MonoBehaviour
 			{
 				bp.dunkParticles.Play();
 				// Each card's exult starts 0.25 s after the previous one in its bucket.
-				bp.bucketAddedCards[i].StartCoroutine("ExultAnimation", i*0.25);
+				bp.bucketAddedCards[i].StartCoroutine("ExultAnimation", i*0.25f);
 			}
 		}
 		

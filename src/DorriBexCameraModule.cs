@@ -1,9 +1,11 @@
 using UnityEngine;
 using System;
+using System.IO;
 
 /// <summary>
-/// Takes a photo with the device camera and saves it as prefix + timestamp, picWidth x picHeight.
-/// Declared only for now: no instance is ever open and no picture is taken.
+/// The in-app camera: its preview shows the device camera; the snap button saves the picture in the camera roll as
+/// prefix + timestamp + ".jpg", picWidth x picHeight, raises OnPicTaken with it and closes; the cancel button raises
+/// OnCancel and closes. instance is set while one is open.
 /// </summary>
 public class DorriBexCameraModule : MonoBehaviour
 {
@@ -14,4 +16,49 @@ public class DorriBexCameraModule : MonoBehaviour
 
 	public event Action<Texture2D, string> OnPicTaken = delegate {};
 	public event Action OnCancel = delegate {};
+
+	public UITexture preview;
+
+	private WebCamTexture webcam;
+
+	void Awake()
+	{
+		instance = this;
+	}
+
+	void Start()
+	{
+		webcam = new WebCamTexture(picWidth, picHeight);
+		if (preview != null)
+			preview.mainTexture = webcam;
+		webcam.Play();
+	}
+
+	void OnDestroy()
+	{
+		if (webcam != null)
+			webcam.Stop();
+		instance = null;
+	}
+
+	public void TakePicture()
+	{
+		Texture2D picture = new Texture2D(webcam.width, webcam.height);
+		picture.SetPixels(webcam.GetPixels());
+		picture.Apply();
+		// The device may give another size than the one asked for.
+		if (picture.width != picWidth || picture.height != picHeight)
+			TextureScale.Bilinear(picture, picWidth, picHeight);
+
+		string path = Registry.cameraRollPath + prefix + Registry.GetTimestamp() + ".jpg";
+		File.WriteAllBytes(path, picture.EncodeToJPG());
+		OnPicTaken(picture, path);
+		Destroy(gameObject);
+	}
+
+	public void Cancel()
+	{
+		OnCancel();
+		Destroy(gameObject);
+	}
 }

@@ -119,7 +119,7 @@ public class FlashcardsEditor : MonoBehaviour
 		{
 			instance = this;
 			DorriBexCameraModule.prefix = "PIC_MB_F_";
-			DorriBexCameraModule.picHeight = 312;
+			DorriBexCameraModule.picWidth = 312;
 			DorriBexCameraModule.picHeight = 234;
 	
 			gridRowOne.repositionNow = true;

@@ -51,7 +51,7 @@ public class MBBPopupMgr : MonoBehaviour {
 		
 		b2cLabel = popups[0].GetComponentInChildren<UILabel>();
 		// The text is first set to a localization key, then replaced by its localized string.
-		if(Application.loadedLevelName == "BucketsEditor") b2cLabel.text = "popupBack2ContainerApp";
+		if(Application.loadedLevelName == "BucketEditor") b2cLabel.text = "popupBack2ContainerApp";
 		else b2cLabel.text = "popupBack2ContainerAppPlayer";
 		
 		b2cLabel.text = LocalizationService.GetString(b2cLabel.text, false);

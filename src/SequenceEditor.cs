@@ -65,7 +65,7 @@ public class SequenceEditor : MonoBehaviour
 	void Awake()
 	{
 		DorriBexCameraModule.prefix = "PIC_MB_S_";
-		DorriBexCameraModule.picHeight = 312;
+		DorriBexCameraModule.picWidth = 312;
 		DorriBexCameraModule.picHeight = 234;
 
 

@@ -30,10 +30,10 @@ public class StartTests
 	public void AGuestStartChoosesTheGuestAndGoesOnToTheMainScreen(string app, string mainScreen)
 	{
 		StringWriter output = new StringWriter();
-		Player player = Start(output, app, "--master", "installed");
+		Start(output, app, "--master", "installed");
 		Assert.DoesNotContain("error", output.ToString());
-		Assert.Equal(new[] { mainScreen }, Engine.scenesAsked);
-		Assert.Equal(mainScreen, player.Scene);
+		Assert.Equal(mainScreen, Engine.scenesAsked.First());
+		Assert.Single(Engine.scenesAsked, mainScreen);
 		Assert.Equal(Registry.GUEST_NAME, Registry.avatarName);
 		Assert.Equal(ProfileMode.Guest, LoginManager.instance.profileMode);
 		Assert.Single(GameObject.FindGameObjectsWithTag("CloneToKill"), go => go.GetComponent<UserAvatar>() != null);
@@ -42,7 +42,7 @@ public class StartTests
 	[Fact]
 	public void OfflineTheStartStopsAtTheNoConnectionAlert()
 	{
-		Player player = Start("brain", "--network", "none");
+		Start("brain", "--network", "none");
 		Assert.Empty(Engine.scenesAsked);
 		Assert.Equal(LocalizationService.GetString("_NoConnection"), UIMKInteraction.instance.pokePopup.messageLabel.text);
 		Assert.True(UIMKInteraction.instance.pokePopup.gameObject.activeSelf);

@@ -11,6 +11,7 @@ public static class LoginScene
 	{
 		Make.MainCamera();
 		Make.Go("LoginController", null, 0f, 0f, typeof(LoginController));
+		Make.Go("QualitySettings", null, 0f, 0f, typeof(QualitySettingsController));
 		GameObject root = Make.UIRoot("UI Root", Layer, 1 << Layer, 5f);
 
 		UIButton linkButton = Make.Button("MasterAppLinkButton", root.transform, null, null, -430f, 310f, 120, 80);

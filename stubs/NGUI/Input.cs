@@ -1,4 +1,4 @@
-// Stand-in for NGUI's interaction parts (EventDelegate, NGUITools, UIButton, UIToggle, UIInput, UIPopupList, UIDragDropItem, UIDragResize): they react to UICamera's OnPress/OnClick/OnDrag/OnSelect messages.
+// Stand-in for NGUI's interaction parts (EventDelegate, NGUITools, UIButton, UIToggle, UIInput, UIPopupList, UIDragDropItem, UIDragDropContainer, UIDragResize): they react to UICamera's OnPress/OnClick/OnDrag/OnSelect messages.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -346,6 +346,7 @@ public class UIDragDropItem : MonoBehaviour
 	bool mPressed;
 	GameObject mDragged;
 	Transform mParent;
+	Vector3 mStart;
 
 	void OnPress(bool pressed)
 	{
@@ -377,6 +378,11 @@ public class UIDragDropItem : MonoBehaviour
 	void StartDrag()
 	{
 		mParent = transform.parent;
+		mStart = transform.position;
+		// This project's local edit: an item taken out of a container frees it, and the item's owner brings it forward.
+		if (mParent != null && mParent.GetComponent<UIDragDropContainer>() != null && mParent.GetComponent<Collider>() != null)
+			mParent.GetComponent<Collider>().enabled = true;
+		SendMessageUpwards("BringCardForward", gameObject, SendMessageOptions.DontRequireReceiver);
 		if (cloneOnDrag)
 		{
 			mDragged = Object.Instantiate(gameObject) as GameObject;
@@ -395,7 +401,10 @@ public class UIDragDropItem : MonoBehaviour
 		if (UICamera.currentTouch != null) UICamera.currentTouch.dragged = mDragged;
 	}
 
-	/// <summary>A dropped copy is removed; a dropped item goes to bottomContainer if dropped on nothing, else stays under its parent, which repositions if it is a grid.</summary>
+	/// <summary>A dropped copy is removed; a dropped item goes into the container dropped on, to bottomContainer if dropped on nothing,
+	/// else back under its parent, which repositions if it is a grid. This project's local edit: a container holds one item (its
+	/// collider is off while it does); a drop on a toggle switches it on; then the item is told of the drop (AddContentFromDrag,
+	/// ImITheRightCard with where it came from) and its owner is asked to count the placed items (CheckPlacedCardsNumber).</summary>
 	void Release(GameObject surface)
 	{
 		SetColliders(true);
@@ -407,12 +416,26 @@ public class UIDragDropItem : MonoBehaviour
 		}
 		else
 		{
-			Transform p = (surface == null && bottomContainer != null) ? bottomContainer.transform : mParent;
+			bool intoContainer = surface != null && surface.GetComponent<UIDragDropContainer>() != null;
+			Transform p = intoContainer ? surface.transform : (surface == null && bottomContainer != null) ? bottomContainer.transform : mParent;
 			if (transform.parent != p) transform.SetParent(p, true);
+			if (p != null && p.GetComponent<UIDragDropContainer>() != null)
+			{
+				transform.localPosition = Vector3.zero;
+				if (p.GetComponent<Collider>() != null) p.GetComponent<Collider>().enabled = false;
+			}
 			UIGrid grid = p != null ? p.GetComponent<UIGrid>() : null;
 			if (grid != null) grid.Reposition();
 		}
 		mDragged = null;
+		if (surface != null)
+		{
+			UIToggle toggle = surface.GetComponent<UIToggle>();
+			if (toggle != null) toggle.value = true;
+			SendMessage("AddContentFromDrag", SendMessageOptions.DontRequireReceiver);
+			SendMessage("ImITheRightCard", mStart, SendMessageOptions.DontRequireReceiver);
+		}
+		SendMessageUpwards("CheckPlacedCardsNumber", SendMessageOptions.DontRequireReceiver);
 	}
 
 	void SetColliders(bool on)
@@ -422,6 +445,9 @@ public class UIDragDropItem : MonoBehaviour
 		if (c != null) c.enabled = on;
 	}
 }
+
+/// <summary>A place items can be dropped into: a dragged item released on it goes under it.</summary>
+public class UIDragDropContainer : MonoBehaviour { }
 
 /// <summary>A handle for resizing a widget by dragging: only its type is used.</summary>
 public class UIDragResize : MonoBehaviour { }

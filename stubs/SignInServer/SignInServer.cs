@@ -21,7 +21,8 @@ using System.Web;
 /// /session/start with installation_id and signature (HMAC-SHA1 of the id keyed by the secret, as hex then Base64)
 /// → session_id; POST /user/login with session_id, email, password → X-Reply-Token header, or (403) for an unknown
 /// session, (465) for a wrong email or password; GET /user/info and /user/children with X-Auth-Token (the family's
-/// token, or a signed-in session id) → the JSON, or (401).
+/// token, or a signed-in session id) → the JSON, or (401); POST /diary/share with token, avatar_id and text → {}
+/// (kept in <see cref="diary"/>), or (401).
 /// </summary>
 public class SignInServer
 {
@@ -31,6 +32,9 @@ public class SignInServer
 	readonly HttpListener listener = new HttpListener();
 	readonly Dictionary<string, string> secrets = new Dictionary<string, string>();
 	readonly Dictionary<string, JsonNode> sessions = new Dictionary<string, JsonNode>();
+
+	/// <summary>The family diary posts taken: avatar id and text.</summary>
+	public readonly List<(string avatar, string text)> diary = new List<(string avatar, string text)>();
 
 	/// <summary>The address it answers on, ending with "/".</summary>
 	public readonly string url;
@@ -93,6 +97,11 @@ public class SignInServer
 				if (family == null) { response.StatusCode = 401; break; }
 				JsonNode result = path == "/user/info" ? family["user"].DeepClone() : new JsonObject { ["avatars_settings"] = family["children"].DeepClone() };
 				Reply(response, new JsonObject { ["result"] = result }.ToJsonString().Replace("\"/", "\"" + url));
+				break;
+			case "/diary/share":
+				if (Family(form["token"]) == null) { response.StatusCode = 401; break; }
+				lock (diary) diary.Add((form["avatar_id"], form["text"]));
+				Reply(response, "{}");
 				break;
 			default:
 				if (!path.EndsWith(".png")) { response.StatusCode = 404; break; }

@@ -181,14 +181,16 @@ namespace UnityEngine
 		public bool IsName(string name) { return state == name; }
 	}
 
-	/// <summary>Records the state last played; every state lasts one second.</summary>
+	/// <summary>Records the state last played; every state lasts one second, then the controller is back in its unnamed
+	/// default state.</summary>
 	public class Animator : Behaviour
 	{
 		string state;
+		float playedAt;
 
-		public void Play(string stateName) { state = stateName; }
+		public void Play(string stateName) { state = stateName; playedAt = Time.time; }
 		public void StopPlayback() { }
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { state = state }; }
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { state = Time.time - playedAt < 1f ? state : null }; }
 	}
 
 	public class ParticleSystem : Component

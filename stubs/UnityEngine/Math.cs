@@ -361,6 +361,7 @@ namespace UnityEngine
 	}
 
 	/// <summary>Curve through its keys (Hermite segments from the keys' tangents, as Unity), clamped to the first and last key.</summary>
+	[System.Serializable]
 	public class AnimationCurve
 	{
 		public Keyframe[] keys;
