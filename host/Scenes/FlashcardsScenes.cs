@@ -8,11 +8,12 @@
 // BucketUIManager, MBFPopupMgr (back) and ScreenMgr with the end screen.
 using System.Collections.Generic;
 using UnityEngine;
+using static BucketScenes;
 
 public static class FlashcardsScenes
 {
 	/// <summary>The layer of the scenes' own NGUI root, apart from the shared UI root's.</summary>
-	const int Layer = 8;
+	const int Layer = BucketScenes.Layer;
 	/// <summary>The toolbar's tabs, as tags: three bundled picture sets (images/gallery/&lt;tag&gt;), the camera roll and typed text.</summary>
 	static readonly string[] Tabs = { "Animals", "Shapes", "Objects", "CustomPhotos", "Numbers" };
 
@@ -126,42 +127,6 @@ public static class FlashcardsScenes
 		Localized(Make.Button("HomeButton", buttons, ctrl, "LoadMain", 110f, 0f, 200, 80), "MBFHome");
 		ui.shareButton = Make.Button("ShareButton", buttons, null, null, 330f, 0f, 200, 80);
 		screens.screens = new[] { end };
-	}
-
-	/// <summary>The scene's NGUI root; its camera is the main camera, which the scripts ask for the UICamera and the screen's edges.</summary>
-	static Transform Root()
-	{
-		GameObject root = Make.UIRoot("UI Root", Layer, 1 << Layer, 5f);
-		root.transform.Find("Camera").gameObject.tag = "MainCamera";
-		return root.transform;
-	}
-
-	/// <summary>A label under the button whose text is a key that LocalizedLabel turns into the string.</summary>
-	static void Localized(UIButton button, string key)
-	{
-		Make.Add<LocalizedLabel>(Make.Label("Label", button.transform, key, 0f, 0f, 3).gameObject);
-	}
-
-	/// <summary>A popup above the scene: a backdrop that blocks taps, then its message (the first label, with its key or empty for the script to fill).</summary>
-	static GameObject Popup(string name, Transform parent, string key)
-	{
-		GameObject go = Make.Go(name, parent, 0f, 0f, typeof(UIPanel));
-		go.GetComponent<UIPanel>().depth = 300;
-		UISprite blocker = Make.Widget<UISprite>("Blocker", go.transform, 0f, 0f, 1024, 768, 0);
-		Make.Add<BoxCollider>(blocker.gameObject, b => b.size = new Vector3(1024f, 768f, 1f));
-		UILabel message = Make.Label("Message", go.transform, key, 0f, 120f);
-		if (key != "") Make.Add<LocalizedLabel>(message.gameObject);
-		return go;
-	}
-
-	/// <summary>A full screen of ScreenMgr, above the popups.</summary>
-	static GameObject EndScreen(string name, Transform parent)
-	{
-		GameObject go = Make.Go(name, parent, 0f, 0f, typeof(UIPanel));
-		go.GetComponent<UIPanel>().depth = 400;
-		UISprite blocker = Make.Widget<UISprite>("Background", go.transform, 0f, 0f, 1024, 768, 0);
-		Make.Add<BoxCollider>(blocker.gameObject, b => b.size = new Vector3(1024f, 768f, 1f));
-		return go;
 	}
 
 	/// <summary>The games' sounds, keyed as the scripts ask for them.</summary>
