@@ -156,12 +156,13 @@ public class SignInTests
 	public void ThePauseOverlayStopsAGameAndResumesIt()
 	{
 		Player player = StartTests.Start("garage");
-		PauseOverlay overlay = new GameObject("PauseOverlay").AddComponent<PauseOverlay>();
 		player.Do("pause");
 		Assert.Equal(0f, Time.timeScale);
-		overlay.ResumeGameFromPause();
-		player.Run(0.1f);
+		Assert.True(TrainingGarageRegistry.gameIsPaused);
+		player.Do("resume");
+		player.Do("tap ResumeButton");
 		Assert.Equal(1f, Time.timeScale);
+		Assert.False(TrainingGarageRegistry.gameIsPaused);
 	}
 
 	[Fact]

@@ -29,6 +29,7 @@ public static class UIRootPrefab
 		ui.avatarFrame = AvatarFrame(root.transform);
 		ui.confirmPopup = ConfirmPopup();
 		ui.pokePopup = PokePopup(root.transform);
+		PauseOverlay(root.transform);
 		return root;
 	}
 
@@ -98,6 +99,16 @@ public static class UIRootPrefab
 		Make.Button("CancelButton", go.transform, popup, "CancelCallback", 120f, -80f);
 		Engine.MakePrefab(go);
 		return popup;
+	}
+
+	/// <summary>The pause overlay: it stays in the persistent root, shown over a game paused in the background, with its
+	/// resume button below the middle of the screen.</summary>
+	static void PauseOverlay(Transform root)
+	{
+		GameObject go = Make.Go("PauseOverlay", root, 0f, -300f, typeof(UIPanel));
+		go.GetComponent<UIPanel>().depth = 190;
+		PauseOverlay overlay = Make.Add<PauseOverlay>(go);
+		Make.Button("ResumeButton", go.transform, overlay, "ResumeGameFromPause", 0f, 0f, 300, 120);
 	}
 
 	static InstallLoginPopup PokePopup(Transform root)
