@@ -38,21 +38,7 @@ public static class BucketScenes
 		Toolbar(root);
 
 		popups.popups = new GameObject[7];
-		popups.popups[0] = Popup("BackPopup", popups.transform, "");
-		Localized(Make.Button("LeaveButton", popups.popups[0].transform, ctrl, "BackToMain", -120f, -80f, 160, 70), "dashConfirm");
-		Localized(Make.Button("StayButton", popups.popups[0].transform, popups, "HideAll", 120f, -80f, 160, 70), "dashCancel");
-		popups.popups[1] = Popup("SavePopup", popups.transform, "MBBSaveQuestion");
-		Localized(Make.Button("SaveButton", popups.popups[1].transform, popups, "ShowTitleInsertion", -120f, -80f, 160, 70), "dashConfirm");
-		Localized(Make.Button("KeepEditingButton", popups.popups[1].transform, popups, "HideAll", 120f, -80f, 160, 70), "dashCancel");
-		popups.popups[2] = Popup("TitlePopup", popups.transform, "MBBGiveTitle");
-		ui.chosenTitle = Make.Input("TitleInput", popups.popups[2].transform, "", 0f, 20f, 400, 70);
-		ui.chosenTitle.onChange.Add(new EventDelegate(ui, "CheckTitleValue"));
-		GameObject titleButtons = Make.Go("TitleButtons", popups.popups[2].transform, 0f, -100f);
-		popups.titleInsertButtonsTP = Make.Add<TweenPosition>(titleButtons, t => { t.from = new Vector3(0f, -300f, 0f); t.to = new Vector3(0f, -100f, 0f); t.duration = 0.2f; t.enabled = false; });
-		ui.titleConfirmBtn = Make.Button("SaveTitleButton", titleButtons.transform, ctrl, "SaveSequence", -120f, 0f, 160, 70);
-		ui.titleConfirmBtn.isEnabled = false;
-		Localized(ui.titleConfirmBtn, "dashConfirm");
-		Localized(Make.Button("CancelTitleButton", titleButtons.transform, popups, "HideAll", 120f, 0f, 160, 70), "dashCancel");
+		SavePopups(popups, ui, ctrl, "BackToMain", "SaveSequence", "MBB", out popups.titleInsertButtonsTP).CopyTo(popups.popups, 0);
 		popups.popups[3] = BucketEditPopup(popups, ctrl);
 		popups.popups[4] = Popup("SharePopup", popups.transform, "");
 		Localized(Make.Button("ShareCloseButton", popups.popups[4].transform, popups, "HideAll", 0f, -80f, 160, 70), "dashCancel");
@@ -134,6 +120,28 @@ public static class BucketScenes
 		UILabel message = Make.Label("Message", go.transform, key, 0f, 120f);
 		if (key != "") Make.Add<LocalizedLabel>(message.gameObject);
 		return go;
+	}
+
+	/// <summary>The DorriBex editors' first three popups: back (leave or stay), save (go on to the title or keep editing) and
+	/// the title, whose buttons slide in; their messages are the prefix's SaveQuestion and GiveTitle keys.</summary>
+	internal static GameObject[] SavePopups(MonoBehaviour popups, BucketUIManager ui, MonoBehaviour editor, string leave, string save, string keyPrefix, out TweenPosition titleButtonsTP)
+	{
+		GameObject back = Popup("BackPopup", popups.transform, "");
+		Localized(Make.Button("LeaveButton", back.transform, editor, leave, -120f, -80f, 160, 70), "dashConfirm");
+		Localized(Make.Button("StayButton", back.transform, popups, "HideAll", 120f, -80f, 160, 70), "dashCancel");
+		GameObject savePopup = Popup("SavePopup", popups.transform, keyPrefix + "SaveQuestion");
+		Localized(Make.Button("SaveButton", savePopup.transform, popups, "ShowTitleInsertion", -120f, -80f, 160, 70), "dashConfirm");
+		Localized(Make.Button("KeepEditingButton", savePopup.transform, popups, "HideAll", 120f, -80f, 160, 70), "dashCancel");
+		GameObject title = Popup("TitlePopup", popups.transform, keyPrefix + "GiveTitle");
+		ui.chosenTitle = Make.Input("TitleInput", title.transform, "", 0f, 20f, 400, 70);
+		ui.chosenTitle.onChange.Add(new EventDelegate(ui, "CheckTitleValue"));
+		GameObject titleButtons = Make.Go("TitleButtons", title.transform, 0f, -100f);
+		titleButtonsTP = Make.Add<TweenPosition>(titleButtons, t => { t.from = new Vector3(0f, -300f, 0f); t.to = new Vector3(0f, -100f, 0f); t.duration = 0.2f; t.enabled = false; });
+		ui.titleConfirmBtn = Make.Button("SaveTitleButton", titleButtons.transform, editor, save, -120f, 0f, 160, 70);
+		ui.titleConfirmBtn.isEnabled = false;
+		Localized(ui.titleConfirmBtn, "dashConfirm");
+		Localized(Make.Button("CancelTitleButton", titleButtons.transform, popups, "HideAll", 120f, 0f, 160, 70), "dashCancel");
+		return new[] { back, savePopup, title };
 	}
 
 	/// <summary>A full screen of ScreenMgr, above the popups; its buttons slide in to the middle of the screen.</summary>

@@ -38,22 +38,8 @@ public static class FlashcardsScenes
 		Toolbar(root);
 
 		popups.popups = new GameObject[5];
-		popups.popups[0] = Popup("BackPopup", popups.transform, "");
-		Localized(Make.Button("LeaveButton", popups.popups[0].transform, editor, "BackToMain", -120f, -80f, 160, 70), "dashConfirm");
-		Localized(Make.Button("StayButton", popups.popups[0].transform, popups, "HideAll", 120f, -80f, 160, 70), "dashCancel");
-		popups.popups[1] = Popup("SavePopup", popups.transform, "MBFSaveQuestion");
-		Localized(Make.Button("SaveButton", popups.popups[1].transform, popups, "ShowTitleInsertion", -120f, -80f, 160, 70), "dashConfirm");
-		Localized(Make.Button("KeepEditingButton", popups.popups[1].transform, popups, "HideAll", 120f, -80f, 160, 70), "dashCancel");
-		popups.popups[2] = Popup("TitlePopup", popups.transform, "MBFGiveTitle");
-		ui.chosenTitle = Make.Input("TitleInput", popups.popups[2].transform, "", 0f, 20f, 400, 70);
-		ui.chosenTitle.onChange.Add(new EventDelegate(ui, "CheckTitleValue"));
-		GameObject titleButtons = Make.Go("TitleButtons", popups.popups[2].transform, 0f, -100f);
-		popups.titleInsertButtonsTP = Make.Add<TweenPosition>(titleButtons, t => { t.from = new Vector3(0f, -300f, 0f); t.to = new Vector3(0f, -100f, 0f); t.duration = 0.2f; t.enabled = false; });
-		ui.titleConfirmBtn = Make.Button("SaveTitleButton", titleButtons.transform, editor, "SaveFlashcards", -120f, 0f, 160, 70);
+		SavePopups(popups, ui, editor, "BackToMain", "SaveFlashcards", "MBF", out popups.titleInsertButtonsTP).CopyTo(popups.popups, 0);
 		ui.titleConfirmBtn.onClick.Add(new EventDelegate(screens, "ShowFinalScreen"));
-		ui.titleConfirmBtn.isEnabled = false;
-		Localized(ui.titleConfirmBtn, "dashConfirm");
-		Localized(Make.Button("CancelTitleButton", titleButtons.transform, popups, "HideAll", 120f, 0f, 160, 70), "dashCancel");
 		popups.popups[3] = Popup("RulesPopup", popups.transform, "MBFRules");
 		Localized(Make.Button("RulesOkButton", popups.popups[3].transform, popups, "HideAll", 0f, -80f, 160, 70), "dashConfirm");
 		popups.popups[4] = Popup("SharePopup", popups.transform, "");
