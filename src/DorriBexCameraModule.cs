@@ -46,14 +46,22 @@ public class DorriBexCameraModule : MonoBehaviour
 		Texture2D picture = new Texture2D(webcam.width, webcam.height);
 		picture.SetPixels(webcam.GetPixels());
 		picture.Apply();
-		// The device may give another size than the one asked for.
+		OnPicTaken(picture, SaveToCameraRoll(picture));
+		Destroy(gameObject);
+	}
+
+	/// <summary>
+	/// Saves a picture in the camera roll as prefix + timestamp + ".jpg", resized to picWidth x picHeight when the
+	/// device gave another size; returns its path.
+	/// </summary>
+	public static string SaveToCameraRoll(Texture2D picture)
+	{
 		if (picture.width != picWidth || picture.height != picHeight)
 			TextureScale.Bilinear(picture, picWidth, picHeight);
 
 		string path = Registry.cameraRollPath + prefix + Registry.GetTimestamp() + ".jpg";
 		File.WriteAllBytes(path, picture.EncodeToJPG());
-		OnPicTaken(picture, path);
-		Destroy(gameObject);
+		return path;
 	}
 
 	public void Cancel()

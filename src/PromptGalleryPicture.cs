@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using System.IO;
 
 /// <summary>
 /// Asks the device's photo album for a picture. The album answers OnPicturePicked with the picked file's path; the
@@ -42,10 +41,7 @@ public class PromptGalleryPicture : MonoBehaviour
 		}
 
 		Texture2D picture = fileAccess.texture;
-		TextureScale.Bilinear(picture, DorriBexCameraModule.picWidth, DorriBexCameraModule.picHeight);
-
-		string picturePath = Registry.cameraRollPath + DorriBexCameraModule.prefix + Registry.GetTimestamp() + ".jpg";
-		File.WriteAllBytes(picturePath, picture.EncodeToJPG());
+		string picturePath = DorriBexCameraModule.SaveToCameraRoll(picture);
 
 		if (receiver != null)
 			receiver.SendMessage("AddTexture", new object[] { picture, picturePath }, SendMessageOptions.DontRequireReceiver);
