@@ -234,11 +234,9 @@ public class AvatarPanel : MonoBehaviour {
 			}
 
 			// broadcast message to all avatarar
-			if (currentAvatar != null)
+			if (currentAvatar != null && Registry.autoChoose)
 			{
-				// The method name contains "()", so only a method named exactly that would receive
-				// it.
-				currentAvatar.BroadcastMessage("ChooseAvatar()", SendMessageOptions.DontRequireReceiver);
+				currentAvatar.BroadcastMessage("ChooseAvatar", SendMessageOptions.DontRequireReceiver);
 			}	
 			
 			avNameLabelTA.PlayForward();

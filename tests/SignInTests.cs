@@ -104,6 +104,19 @@ public class SignInTests
 	}
 
 	[Fact]
+	public void TheMasterAppsAvatarIsChosenWithoutItsPinAndItsFrameStillOpensThePanel()
+	{
+		Player player = StartTests.Start("story", "--master", "logged", "--token", "family-token", "--users", users, "--avatar", "p1");
+		player.Run(2f);
+		Assert.Equal(new[] { "ContainerDashboard" }, Engine.scenesAsked);
+		Assert.Equal("p1", Registry.avatarID);
+		player.Do("tap Avatar(Clone)(Clone)");
+		player.Run(2f);
+		Tap(player, "Leo");
+		Assert.NotNull(Player.Find("ConfirmPopup(Clone)"));
+	}
+
+	[Fact]
 	public void TappingTheChosenAvatarSwitchesProfileAfterConfirming()
 	{
 		Player player = Family();
