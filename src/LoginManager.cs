@@ -428,6 +428,7 @@ public class LoginManager : MonoBehaviour
 								LoadProfile(ProfileMode.Guest);
 								UsersMgr.instance.LoadUsers();
 							}
+							Registry.checkMouse = true;
 						});
 				}
 			}

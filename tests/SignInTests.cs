@@ -149,6 +149,7 @@ public class SignInTests
 		player.Do("tap Guest(Clone)(Clone)");
 		player.Do("tap PokePopup/CancelButton");
 		Assert.Null(Alert);
+		Assert.True(Registry.checkMouse);
 		Assert.Equal(Registry.GUEST_NAME, Registry.avatarName);
 	}
 
