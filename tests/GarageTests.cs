@@ -192,7 +192,12 @@ public class GarageTests
 		Assert.DoesNotContain(Game.TyreRepair, TrainingGarageRegistry.troubles);
 		Assert.Contains(Game.EngineRepair, TrainingGarageRegistry.troubles);
 
+		// The exit asks first: cancel stays, confirm quits.
 		player.Do("tap ExitButton");
-		Assert.True(player.ended || Engine.quit);
+		Assert.True(player.Do("tap ExitPopUp(Clone)/CancelButton"));
+		Assert.False(Engine.quit);
+		player.Do("key escape");
+		Assert.True(player.Do("tap Main Camera/ExitPopUp(Clone)/ConfirmButton"));
+		Assert.True(Engine.quit);
 	}
 }

@@ -16,12 +16,15 @@ public static class GarageScenes
 		Make.Add<TouchEventsRaiser>(Make.Go("TouchEventsRaiser"), r => r.touchElements = (1 << 0) | (1 << GarageCar.InputControls));
 	}
 
-	/// <summary>The exit button in the top left corner (ExitGame, anchored to the screen's edge).</summary>
+	/// <summary>The exit button in the top left corner (ExitGame, anchored to the screen's edge) with the hotspot scenes'
+	/// confirmation pop-up, asking "dashExitQuestion" unless ExitGame puts its own question.</summary>
 	static ScreenAnchor ExitButton()
 	{
 		SpriteRenderer button = GarageCar.SpriteGo("ExitButton", null, -4f, 3f, 0.8f, 0.8f, 20);
 		Make.Add<BoxCollider2D>(button.gameObject, c => c.size = new Vector2(0.8f, 0.8f));
-		Make.Add<ExitGame>(button.gameObject);
+		GameObject popup = HotspotScenes.PopUp("ExitPopUp", false);
+		Make.Add<LocalizedLabel>(Make.Child(popup, "Message").gameObject).GetComponent<TextMesh>().text = "dashExitQuestion";
+		Make.Add<ExitGame>(button.gameObject, e => e.confirmBox = popup.GetComponent<PopUp>());
 		return Make.Add<ScreenAnchor>(button.gameObject, a => { a.anchorY = true; a.distanceFromBorder = new Vector2(0.6f, 0.6f); });
 	}
 

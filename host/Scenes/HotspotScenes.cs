@@ -213,7 +213,7 @@ public static class HotspotScenes
 
 	/// <summary>A pop-up over the scene: a backdrop that stops touches, its message (WrapTextMesh), for a title its
 	/// name field (TextInputBox), and the confirm and cancel buttons.</summary>
-	static GameObject PopUp(string name, bool input)
+	internal static GameObject PopUp(string name, bool input)
 	{
 		GameObject go = Make.Go(name);
 		GameObject blocker = Make.Go("Blocker", go.transform);
