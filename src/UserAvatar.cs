@@ -448,6 +448,7 @@ public class UserAvatar : MonoBehaviour
 		// Wink Animation
 		yield return avClone.StartCoroutine(avClone.Wink());
 		
+		string gameScreen = Registry.gameMainScreenName;
 		if (Registry.game == Registry.GameName.DorriBex)
 		{
 			string miniGameEditor = string.Empty;
@@ -461,12 +462,11 @@ public class UserAvatar : MonoBehaviour
 
 			if (!string.IsNullOrEmpty(miniGameEditor))
 			{
-				// A recognised DorriBex mini-game loads its editor scene first; the main game
-				// screen is loaded afterwards.
-				yield return StartCoroutine(avClone.LoadGameScreen(miniGameEditor));
+				// A recognised DorriBex mini-game loads its editor scene instead of the main game screen.
+				gameScreen = miniGameEditor;
 			}
 		}
-		yield return StartCoroutine(avClone.LoadGameScreen(Registry.gameMainScreenName));
+		yield return StartCoroutine(avClone.LoadGameScreen(gameScreen));
 
 		UIMKInteraction.instance.avatarPanel.ClearAvatarGrid();
 		avClone.transform.localScale = Vector3.one * 1.05f;

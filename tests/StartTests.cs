@@ -40,6 +40,15 @@ public class StartTests
 	}
 
 	[Fact]
+	public void TheMasterAppsMiniGameStartsOnItsEditorAndStaysThere()
+	{
+		Player player = Start("brain", "--minigame", "buckets");
+		player.Run(3f);
+		Assert.Equal(new[] { "BucketEditor" }, Engine.scenesAsked);
+		Assert.Equal("BucketEditor", player.Scene);
+	}
+
+	[Fact]
 	public void OfflineTheStartStopsAtTheNoConnectionAlert()
 	{
 		Start("brain", "--network", "none");
