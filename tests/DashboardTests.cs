@@ -93,7 +93,7 @@ public class DashboardTests
 	}
 
 	[Fact]
-	public void TheLanguageListSwitchesTheStringsShownFromThenOn()
+	public void TheLanguageListSwitchesTheStringsShownFromThenOnAndAfterARestart()
 	{
 		Player player = Start("story", 1700000000);
 		player.Do("tap LanguageSelection");
@@ -101,6 +101,8 @@ public class DashboardTests
 		Assert.Equal("Italian", Localization.language);
 		player.Do("hold " + Tiles()[0].name);
 		Assert.Equal("1 gioco da eliminare", Dashboard.instance.tileSelectedLabel.text);
+		StartTests.Start("story", "--data", player.settings.data);
+		Assert.Equal("Nuova storia", Tiles()[1].tileLabel.text);
 	}
 
 	[Fact]

@@ -1,4 +1,5 @@
-// Stand-in for NGUI's Localization: strings from the CSV TextAsset "Localization" in Resources (first row "KEY,<languages...>", then one row per key).
+// Stand-in for NGUI's Localization: strings from the CSV TextAsset "Localization" in Resources (first row "KEY,<languages...>", then one row per key);
+// the chosen language is kept in PlayerPrefs "Language".
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
@@ -13,7 +14,7 @@ public static class Localization
 	/// <summary>The languages of the strings file, or null if there is none.</summary>
 	public static string[] knownLanguages { get { Load(); return sLanguages; } }
 
-	/// <summary>The current language (the file's first one at first); an unknown name is ignored.</summary>
+	/// <summary>The current language (the one kept, else the file's first one at first); an unknown name is ignored.</summary>
 	public static string language
 	{
 		get
@@ -26,7 +27,9 @@ public static class Localization
 			Load();
 			if (sLanguages == null) return;
 			int i = System.Array.IndexOf(sLanguages, value);
-			if (i >= 0) sIndex = i;
+			if (i < 0) return;
+			sIndex = i;
+			PlayerPrefs.SetString("Language", value);
 		}
 	}
 
@@ -55,6 +58,7 @@ public static class Localization
 			if (row.Count == 0 || string.IsNullOrEmpty(row[0])) continue;
 			sDict[row[0]] = row.GetRange(1, row.Count - 1).ToArray();
 		}
+		sIndex = System.Math.Max(0, System.Array.IndexOf(sLanguages, PlayerPrefs.GetString("Language")));
 	}
 
 	/// <summary>Rows of fields; quoted fields may hold commas, line breaks and doubled quotes.</summary>
