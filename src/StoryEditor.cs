@@ -1219,12 +1219,12 @@ public class StoryEditor : MonoBehaviour
 
             XmlNode storyItem = xDoc.SelectSingleNode("/tile/game_data/story");
             this.storyTitle = storyItem.Attributes["title"].Value;
-            // Some known titles are replaced by localized strings.
+            // The bundled default stories' titles are replaced by localized strings.
             if (this.storyTitle.ToLower() == "scherzo nella foresta") {
                 this.storyTitle = LocalizationService.GetString("FRG_GAM_STC__7_0", false);
             } else if (this.storyTitle.ToLower() == "un nuovo amico") {
                 this.storyTitle = LocalizationService.GetString("FRG_GAM_STC__8_0", false);
-            } else if (this.storyTitle.ToLower().Contains("quest")) {
+            } else if (this.storyTitle.ToLower().Contains("quest") && xDoc.SelectSingleNode("/tile/tile_data/event").InnerText.ToLower().Contains("_default")) {
                 this.storyTitle = LocalizationService.GetString("FRG_GAM_STC__9_0", false);
             }
             this.storyTitleLabel.text = this.storyTitle;

@@ -102,17 +102,17 @@ public class StoryTests
 	}
 
 	[Fact]
-	public void AnEditedStoryIsSavedOverItsFile()
+	public void AnEditedStoryIsSavedOverItsFileWithItsOwnTitle()
 	{
 		Player player = NewStory();
 		Do(player, "tap fox", "tap PagesButton", "tap 4-EndStory", "tap PageToolsConfirm", "wait 1",
-			"tap TitleInput", "type Mine", "tap TitleConfirm", "wait 1", "tap EndHome", "wait 2");
+			"tap TitleInput", "type Questions for Tom", "tap TitleConfirm", "wait 1", "tap EndHome", "wait 2");
 		string file = Assert.Single(Stories());
-		Do(player, "tap " + Tile("Mine"), "wait 1", "tap NextPage", "wait 1", "tap EndEdit", "wait 0.5", "tap owl",
+		Do(player, "tap " + Tile("Questions for Tom"), "wait 1", "tap NextPage", "wait 1", "tap EndEdit", "wait 0.5", "tap owl",
 			"tap PagesButton", "tap 4-EndStory", "tap PageToolsConfirm", "wait 1", "tap TitleConfirm", "wait 1");
 		Assert.Equal(file, Assert.Single(Stories()));
 		Assert.Contains("imagename='owl'", File.ReadAllText(file));
-		Assert.Contains("<label>Mine</label>", File.ReadAllText(file));
+		Assert.Contains("<label>Questions for Tom</label>", File.ReadAllText(file));
 	}
 
 	[Fact]
