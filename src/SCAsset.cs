@@ -216,6 +216,10 @@ public class SCAsset : MonoBehaviour {
 	}
 	
 	public void ShowRemoveButton() {
+		// Only a sticker placed on the page is selected in the editor; a picker item adds and the player talks.
+		if (editor.playerMode || ddi.cloneOnDrag) {
+			return;
+		}
 		if (removeButton != null) {
 			removeButton.SetActive(true);
 		}

@@ -80,7 +80,7 @@ public class StoryTests
 		Assert.Equal(new[] { true, false, false, false }, editor.tutorialBtns.Select(b => b.GetComponent<UIButton>().isEnabled));
 		Do(player, "tap BackgroundsToggle", "tap forest", "wait 0.5");
 		Assert.Equal(LocalizationService.GetString("SCTutorialTip1"), Player.Find("##TIP_BALLOON##").GetComponentInChildren<UILabel>().text);
-		Do(player, "tap ElementsToggle", "tap fox", "wait 0.5", "tap BalloonsToggle", "tap balloon", "wait 0.5", "tap PagesButton", "wait 0.5");
+		Do(player, "tap ElementsToggle", "tap fox", "wait 0.5", "tap BalloonsToggle", "tap balloon_think", "wait 0.5", "tap PagesButton", "wait 0.5");
 		Assert.False(editor.guidedWizard);
 		Assert.Null(Player.Find("##TIP_BALLOON##"));
 		Do(player, "tap 4-EndStory", "tap PageToolsConfirm", "wait 1", "tap TitleInput", "type Guided", "tap TitleConfirm", "wait 1");
@@ -94,6 +94,7 @@ public class StoryTests
 		string title = LocalizationService.GetString("FRG_GAM_STC__7_0");
 		Do(player, "tap " + Tile(title), "wait 1", "tap Element(Clone)");
 		Assert.True(StoryEditor.instance.GetComponent<AudioSource>().isPlaying);
+		Assert.Null(Player.Find("Element(Clone)/Remove"));
 		Do(player, "tap NextPage", "wait 1", "tap NextPage", "wait 1");
 		SCScreenMngr screens = StoryEditor.instance.screenMngr;
 		Assert.True(screens.screens[2].activeSelf);
@@ -105,7 +106,10 @@ public class StoryTests
 	public void AnEditedStoryIsSavedOverItsFileWithItsOwnTitle()
 	{
 		Player player = NewStory();
-		Do(player, "tap fox", "tap PagesButton", "tap 4-EndStory", "tap PageToolsConfirm", "wait 1",
+		// A tap on the page just above the used thumbnail reaches the page, not the thumbnail.
+		Do(player, "tap fox", "tap 262,250");
+		Assert.Single(StoryEditor.instance.stickerContainer.GetComponentsInChildren<SCAsset>());
+		Do(player, "tap PagesButton", "tap 4-EndStory", "tap PageToolsConfirm", "wait 1",
 			"tap TitleInput", "type Questions for Tom", "tap TitleConfirm", "wait 1", "tap EndHome", "wait 2");
 		string file = Assert.Single(Stories());
 		Do(player, "tap " + Tile("Questions for Tom"), "wait 1", "tap NextPage", "wait 1", "tap EndEdit", "wait 0.5", "tap owl",

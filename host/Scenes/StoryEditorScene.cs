@@ -83,8 +83,8 @@ public static class StoryEditorScene
 		a.ta = Make.Fade(go, 0f, 1f, 0.25f);
 		a.ddi = Make.Add<UIDragDropItem>(go, d => d.restriction = UIDragDropItem.Restriction.Vertical);
 		a.dscroll = Make.Add<UIDragScrollView>(go);
-		// A tap adds a thumbnail's sticker to the page, selects a placed sticker (shows its edit buttons), moves the
-		// tutorial on, and in the player makes the sticker talk.
+		// A tap adds a thumbnail's sticker to the page, selects a placed sticker in the editor (shows its edit buttons),
+		// moves the tutorial on, and in the player makes the sticker talk; each of these acts only in its own case.
 		UIButton button = Make.Add<UIButton>(go);
 		foreach (string method in new[] { "AddIntoScene", "ShowRemoveButton", "EndTutorial", "Talk" })
 			button.onClick.Add(new EventDelegate(a, method));
@@ -154,6 +154,8 @@ public static class StoryEditorScene
 		GameObject bar = Make.Go("T&A", tools.transform, 0f, -230f, typeof(UIPanel), typeof(AudioSource));
 		editor.toolbarTp = Make.Add<TweenPosition>(bar, t => { t.from = new Vector3(0f, -500f, 0f); t.to = new Vector3(0f, -230f, 0f); t.duration = 0.3f; t.enabled = false; });
 		editor.toolbarTp.onFinished.Add(new EventDelegate(editor, "ToggleOverlayToggles"));
+		// The pickers show (and take taps) only within the bar's strip.
+		bar.GetComponent<UIPanel>().baseClipRegion = new Vector4(0f, 0f, 1024f, 100f);
 		GameObject assets = Make.Go("Asset_Container-Panel", bar.transform);
 		editor.backgroundsGrid = Grid("Backgrounds", "Background", assets.transform, 0f);
 		editor.elementsGrid = Grid("Elements", "Character", assets.transform, 1f);
@@ -163,7 +165,7 @@ public static class StoryEditorScene
 		editor.defaultBackgroundButton = limbo.GetComponent<UIToggle>();
 		editor.defaultBackgroundButton.startsActive = true;
 
-		// The toggles' panel is above the thumbnails', whose colliders grow when a tap selects them.
+		// The toggles' panel is above the thumbnails'.
 		GameObject toggleBar = Make.Go("ToggleBar", tools.transform, 0f, -340f, typeof(UIPanel));
 		toggleBar.GetComponent<UIPanel>().depth = 10;
 		GameObject triangle = Make.Widget<UISprite>("Triangle", toggleBar.transform, -150f, 45f, 30, 20, 3).gameObject;

@@ -2,7 +2,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>Sits on a UI camera. The first enabled UICamera reads the first touch each frame and messages the collider under it (searched through every enabled UICamera, highest camera depth first).</summary>
+/// <summary>Sits on a UI camera. The first enabled UICamera reads the first touch each frame and messages the collider under it (searched through every enabled UICamera, highest camera depth first; a clipping panel's hidden part takes none).</summary>
 public class UICamera : MonoBehaviour
 {
 	/// <summary>The state of the touch being handled.</summary>
@@ -143,6 +143,7 @@ public class UICamera : MonoBehaviour
 			foreach (RaycastHit h in hits)
 			{
 				GameObject go = h.collider.gameObject;
+				if (!Visible(go, h.point)) continue;
 				long d = Depth(go);
 				if (d > bestDepth || (d == bestDepth && h.distance < bestDist))
 				{
@@ -154,6 +155,18 @@ public class UICamera : MonoBehaviour
 			if (best != null) return best;
 		}
 		return null;
+	}
+
+	/// <summary>False where a clipping panel above the object cuts the point off, as NGUI skips such hits.</summary>
+	static bool Visible(GameObject go, Vector3 point)
+	{
+		foreach (UIPanel p in go.GetComponentsInParent<UIPanel>())
+		{
+			Vector4 r = p.baseClipRegion;
+			Vector3 local = p.transform.InverseTransformPoint(point);
+			if (r.z > 0f && (Mathf.Abs(local.x - r.x) > r.z / 2f || Mathf.Abs(local.y - r.y) > r.w / 2f)) return false;
+		}
+		return true;
 	}
 
 	static long Depth(GameObject go)

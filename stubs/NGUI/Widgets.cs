@@ -202,10 +202,12 @@ public class UITexture : UIWidget
 	public Rect uvRect = new Rect(0f, 0f, 1f, 1f);
 }
 
-/// <summary>A panel: draw order (depth) and an alpha for all it holds.</summary>
+/// <summary>A panel: draw order (depth), an alpha for all it holds, and the area it clips them to.</summary>
 public class UIPanel : UIRect
 {
 	public int depth;
+	/// <summary>The clipped area: centre x, y and size z, w in the panel's units; a zero size clips nothing.</summary>
+	public Vector4 baseClipRegion;
 	float mAlpha = 1f;
 
 	public override float alpha { get { return mAlpha; } set { mAlpha = Mathf.Clamp01(value); } }
