@@ -411,7 +411,7 @@ public class DorriBexHotspotControls : MonoBehaviour
         return
             template
                 .Replace("$$TITLE$$", SecurityElement.Escape(title.ToUpperFirst()))
-                .Replace("$$TIME$$", Registry.GetTimestamp().ToString())
+                .Replace("$$TIME$$", (Registry.GetTimestamp() / 1000).ToString())
                 .Replace("$$DATA$$", "\t\t" + string.Join("\n\t\t", hotspots_image_list.ToArray()));
     }
 

@@ -54,6 +54,8 @@ public class HotspotTests
 		player.Run(3f);
 		Assert.Equal(Path.GetFileName(file), Registry.currGameXMLPath);
 		Assert.Equal("DorriBexHotspotPlayer", player.Scene);
+		StartTests.Start("brain", "--data", player.settings.data);
+		Assert.Equal("My park", Dashboard.instance.GetComponentsInChildren<GameTileInstance>().First(t => t.size != GameTileInstance.Size.empty).tileLabel.text);
 	}
 
 	[Fact]
