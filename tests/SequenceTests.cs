@@ -67,6 +67,19 @@ public class SequenceTests
 		Assert.Equal("No mistakes. Well done!", Object.FindObjectOfType<SequencePlayerMgr>().attempsLabel.text);
 	}
 
+	[Fact]
+	public void ADeletedPhotoLeavesTheGridAndTheCameraRoll()
+	{
+		Player player = StartTests.Start("brain");
+		Do(player, "tap 000000_0BIG-Tile", "tap 3-Sequence", "tap MBRadioPopup/ConfirmButton", "wait 3", "tap Picture_Slot_0/Add",
+			"tap CustomPhotosToggle", "tap CameraButton", "tap SnapButton", "wait 1");
+		Assert.Single(Directory.GetFiles(Registry.cameraRollPath));
+		Transform grid = Player.Find("Images-CustomPhotos/Grid").transform;
+		Do(player, "tap " + grid.GetChild(0).name + "/DeleteButton", "wait 1");
+		Assert.Empty(Directory.GetFiles(Registry.cameraRollPath));
+		Assert.Equal(0, grid.childCount);
+	}
+
 	static GalleryPicture Picture(string name)
 	{
 		return Object.FindObjectsOfType<GalleryPicture>().First(p => p.picture_UITexture.mainTexture != null && p.picture_UITexture.mainTexture.name == name);

@@ -60,6 +60,7 @@ public static class PicturePrefabs
 		Make.Add<UIButton>(go).onClick.Add(new EventDelegate(picture, "SelectPicture"));
 		picture.picture_UITexture = texture;
 		picture.deleteButton = Make.Button("DeleteButton", go.transform, picture, "DeletePicture", 60f, 40f, 40, 40);
+		picture.deleteButton.GetComponent<UISprite>().depth = 6;
 		Engine.MakePrefab(go);
 		return picture;
 	}
