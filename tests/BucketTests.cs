@@ -83,9 +83,14 @@ public class BucketTests
 	{
 		Player player = Launch("BucketPlayer_Default");
 		BucketCard card = Object.FindObjectsOfType<BucketCard>().First(c => Grab(c) != null);
-		Vector3 from = card.transform.position;
+		BucketCard other = Object.FindObjectsOfType<BucketCard>().First(c => c != card && Grab(c) != null);
 		BucketPlayer right = BucketPlayerCtrl.instance.buckets.Single(b => b.bucketContents.Contains(card.picTexture));
 		BucketPlayer wrong = BucketPlayerCtrl.instance.buckets.Single(b => b != right);
+		// With a bucket selected, a card dropped on another card stays where it lies, neither counted nor put into a bucket.
+		Do(player, "tap " + At(right.bucketToggle), "drag " + Grab(card) + " to " + Grab(other), "wait 2");
+		Assert.Equal(0, BucketRegistry.wrongAttemps);
+		Assert.Empty(right.bucketAddedCards);
+		Vector3 from = card.transform.position;
 		Do(player, "drag " + Grab(card) + " to " + At(wrong.bucketToggle), "wait 2");
 		Assert.Equal(1, BucketRegistry.wrongAttemps);
 		Assert.Equal(from, card.transform.position);
@@ -105,13 +110,15 @@ public class BucketTests
 		Do(player, "tap " + At(Picture("cat")), "wait 1", "tap Bucket1/AddButton", "type Pets", "tap ColorBlue", "tap BucketPopup/BucketButtons/ConfirmButton");
 		Assert.Equal(1f, MBBPopupMgr.instance.bucketNameWarning.alpha);
 		Do(player, "tap BucketNameInput", "type \b\b\b\bSea", "tap BucketPopup/BucketButtons/ConfirmButton", "wait 1");
-		Do(player, "drag " + At(Picture("fish")) + " to " + At(BucketEditorCtrl.instance.buckets[1].bucketToggle), "wait 1", "tap DoneButton");
+		Do(player, "drag " + At(Picture("dog")) + " to " + At(Picture("fish")), "wait 1",
+			"drag " + At(Picture("fish")) + " to " + At(BucketEditorCtrl.instance.buckets[1].bucketToggle), "wait 1", "tap DoneButton");
 		Assert.True(Player.Find("SavePopup").activeSelf);
 		Do(player, "tap SaveButton", "type My pets", "tap SaveTitleButton", "wait 1");
 		string xml = File.ReadAllText(Assert.Single(Directory.GetFiles(Registry.gamesXMLDir, "MBB_0000*.xml"), f => !f.Contains("default")));
 		Assert.Contains("<label>My pets</label>", xml);
 		Assert.Contains("<name>Pets</name>\n\t\t\t<color>1#0#0</color>\n\t\t\t<contents>\n\t\t\t\t<image type='animals'>cat</image>", xml);
 		Assert.Contains("<name>Sea</name>\n\t\t\t<color>0#0#1</color>\n\t\t\t<contents>\n\t\t\t\t<image type='animals'>fish</image>", xml);
+		Assert.DoesNotContain("dog", xml);
 		Do(player, "tap PlayButton", "wait 3");
 		Assert.Equal("BucketPlayer", player.Scene);
 		Assert.Equal(new[] { "Pets", "Sea" }, BucketPlayerCtrl.instance.buckets.Select(b => b.bucketName));

@@ -403,8 +403,8 @@ public class UIDragDropItem : MonoBehaviour
 
 	/// <summary>A dropped copy is removed; a dropped item goes into the container dropped on, to bottomContainer if dropped on nothing,
 	/// else back under its parent, which repositions if it is a grid. This project's local edit: a container holds one item (its
-	/// collider is off while it does); a drop on a toggle switches it on; then the item is told of the drop (AddContentFromDrag,
-	/// ImITheRightCard with where it came from) and its owner is asked to count the placed items (CheckPlacedCardsNumber).</summary>
+	/// collider is off while it does); a drop on a drop target, a toggle (a bucket), switches it on and tells the item of the drop
+	/// (AddContentFromDrag, ImITheRightCard with where it came from); its owner is asked to count the placed items (CheckPlacedCardsNumber).</summary>
 	void Release(GameObject surface)
 	{
 		SetColliders(true);
@@ -428,10 +428,10 @@ public class UIDragDropItem : MonoBehaviour
 			if (grid != null) grid.Reposition();
 		}
 		mDragged = null;
-		if (surface != null)
+		UIToggle toggle = surface != null ? surface.GetComponent<UIToggle>() : null;
+		if (toggle != null)
 		{
-			UIToggle toggle = surface.GetComponent<UIToggle>();
-			if (toggle != null) toggle.value = true;
+			toggle.value = true;
 			SendMessage("AddContentFromDrag", SendMessageOptions.DontRequireReceiver);
 			SendMessage("ImITheRightCard", mStart, SendMessageOptions.DontRequireReceiver);
 		}
