@@ -182,13 +182,15 @@ public class Player
 		return cam == null ? null : (Vector2?)(Vector2)cam.WorldToScreenPoint(point);
 	}
 
-	/// <summary>The shown object with that name, or the path's end ("Parent/Child"); the last made wins a tie, as it is drawn on top.</summary>
+	/// <summary>The shown object with that name, else the one showing that picture (as `list` prints it), or the path's end
+	/// ("Parent/Child"); the last made wins a tie, as it is drawn on top.</summary>
 	public static GameObject Find(string target)
 	{
 		string[] path = target.Split('/');
+		string name = path[path.Length - 1];
 		return Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
-			.Where(go => go.name == path[path.Length - 1] && Matches(go.transform.parent, path, path.Length - 2))
-			.OrderByDescending(go => go.GetInstanceID()).FirstOrDefault();
+			.Where(go => (go.name == name || Picture(go) == name) && Matches(go.transform.parent, path, path.Length - 2))
+			.OrderByDescending(go => go.name == name).ThenByDescending(go => go.GetInstanceID()).FirstOrDefault();
 	}
 
 	static bool Matches(Transform parent, string[] path, int i)
@@ -208,8 +210,35 @@ public class Player
 	{
 		string text = Text(t.gameObject);
 		UIButton button = t.GetComponent<UIButton>();
-		output.WriteLine(new string(' ', depth * 2) + t.name + (text == null ? "" : ": \"" + text + "\"") + (button != null && !button.isEnabled ? " (off)" : ""));
+		output.WriteLine(new string(' ', depth * 2) + t.name + (text == null ? "" : ": \"" + text + "\"") + Look(t.gameObject) + (button != null && !button.isEnabled ? " (off)" : ""));
 		foreach (Transform child in t) if (child.gameObject.activeSelf) List(child, depth + 1);
+	}
+
+	/// <summary>What a person sees of an object besides its text, in brackets: the picture it shows (unless it has the object's
+	/// name), a colour other than white, a turn other than none.</summary>
+	static string Look(GameObject go)
+	{
+		string picture = Picture(go);
+		UIWidget widget = go.GetComponent<UIWidget>();
+		SpriteRenderer sprite = go.GetComponent<SpriteRenderer>();
+		Color c = widget != null ? widget.color : sprite != null ? sprite.color : Color.white;
+		int turn = Mathf.RoundToInt(go.transform.localEulerAngles.z) % 360;
+		string look = string.Join(", ", new[] { string.IsNullOrEmpty(picture) || picture == go.name ? null : picture,
+			c.r < 1f || c.g < 1f || c.b < 1f ? "#" + Hex(c.r) + Hex(c.g) + Hex(c.b) : null, turn != 0 ? "turned " + turn : null }.Where(s => s != null));
+		return look == "" ? "" : " [" + look + "]";
+	}
+
+	static string Hex(float v) { return Mathf.RoundToInt(v * 255f).ToString("X2"); }
+
+	/// <summary>The name of the texture or sprite an object shows, or null.</summary>
+	static string Picture(GameObject go)
+	{
+		UITexture texture = go.GetComponent<UITexture>();
+		UISprite sprite = go.GetComponent<UISprite>();
+		SpriteRenderer renderer = go.GetComponent<SpriteRenderer>();
+		if (texture != null && texture.mainTexture != null) return texture.mainTexture.name;
+		if (sprite != null) return sprite.spriteName;
+		return renderer != null && renderer.sprite != null ? renderer.sprite.name : null;
 	}
 
 	/// <summary>Prints only the texts a person can read now.</summary>

@@ -61,6 +61,9 @@ public class BucketTests
 		Player player = Launch("BucketPlayer_Default", output);
 		Assert.Equal("BucketPlayer", player.Scene);
 		Assert.Equal("Colours", BucketPlayerCtrl.instance.bucketTitleLabel.text);
+		Do(player, "list");
+		Assert.Contains("Picture [apple]", output.ToString());
+		Assert.Contains("Checked [#FF0000]", output.ToString());
 		// Each time a card that shows (the one on top of a pile first) goes into its bucket: red fruit, yellow things.
 		for (int n = 0; n < 4; n++)
 		{
@@ -107,11 +110,11 @@ public class BucketTests
 		Do(player, "tap 000000_0BIG-Tile", "tap 1-Bucket", "tap MBRadioPopup/ConfirmButton", "wait 1");
 		Assert.Equal("BucketEditor", player.Scene);
 		Do(player, "tap Bucket0/AddButton", "type Pets", "tap ColorRed", "tap BucketPopup/BucketButtons/ConfirmButton", "wait 1");
-		Do(player, "tap " + At(Picture("cat")), "wait 1", "tap Bucket1/AddButton", "type Pets", "tap ColorBlue", "tap BucketPopup/BucketButtons/ConfirmButton");
+		Do(player, "tap Images-Animals/Grid/cat", "wait 1", "tap Bucket1/AddButton", "type Pets", "tap ColorBlue", "tap BucketPopup/BucketButtons/ConfirmButton");
 		Assert.Equal(1f, MBBPopupMgr.instance.bucketNameWarning.alpha);
 		Do(player, "tap BucketNameInput", "type \b\b\b\bSea", "tap BucketPopup/BucketButtons/ConfirmButton", "wait 1");
-		Do(player, "drag " + At(Picture("dog")) + " to " + At(Picture("fish")), "wait 1",
-			"drag " + At(Picture("fish")) + " to " + At(BucketEditorCtrl.instance.buckets[1].bucketToggle), "wait 1", "tap DoneButton");
+		Do(player, "drag Images-Animals/Grid/dog to Images-Animals/Grid/fish", "wait 1",
+			"drag Images-Animals/Grid/fish to Bucket1/TheBucket/Toggle", "wait 1", "tap DoneButton");
 		Assert.True(Player.Find("SavePopup").activeSelf);
 		Do(player, "tap SaveButton", "type My pets", "tap SaveTitleButton", "wait 1");
 		string xml = File.ReadAllText(Assert.Single(Directory.GetFiles(Registry.gamesXMLDir, "MBB_0000*.xml"), f => !f.Contains("default")));
@@ -123,10 +126,5 @@ public class BucketTests
 		Assert.Equal("BucketPlayer", player.Scene);
 		Assert.Equal(new[] { "Pets", "Sea" }, BucketPlayerCtrl.instance.buckets.Select(b => b.bucketName));
 		Assert.Equal("fish", BucketPlayerCtrl.instance.buckets[1].bucketContents.Single().name);
-	}
-
-	static BucketContent Picture(string name)
-	{
-		return Object.FindObjectsOfType<BucketContent>().First(c => c.uiTex.mainTexture != null && c.uiTex.mainTexture.name == name && c.transform.parent.name == "Grid");
 	}
 }
