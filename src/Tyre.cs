@@ -208,6 +208,12 @@ public class Tyre : MonoBehaviour
                 ));
         }
 
+        // Sent by the repair manager on the win: the won tyre takes no more blowing or stops.
+        void MarkToDisable ()
+        {
+                alreadyFixed = true;
+        }
+
         public void SetGlow(bool active)
         {
                 if (glow != null)

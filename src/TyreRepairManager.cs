@@ -178,7 +178,7 @@ public class TyreRepairManager : TrainingGarageGameManager
 			iTween.PunchScale(tyre.tyreSprite.gameObject, iTween.Hash("time", 0.5f, "amount", Vector3.one * 0.15f));
 			if (!fixedTyres.Contains(tyre)) fixedTyres.Add(tyre);
 
-			// Can fire again if a tyre is re-fixed after an undo, starting another win sequence.
+			// MarkToDisable also reaches the tyre, which then takes no more stops: the win runs once.
 			if(fixedTyres.Count >= 2) {
 				StartCoroutine(WinSequence());
 				tyre.BroadcastMessage("MarkToDisable", SendMessageOptions.DontRequireReceiver);

@@ -57,6 +57,9 @@ public class RepairTests1
 		while (tyre.pressure < 0.9f) player.Run(0.1f);
 		player.Do("tap BlowButton");
 		player.Run(3f);
+		// The air gun taken again after the win records nothing more.
+		Assert.True(player.Do("drag AirGun to 100,100"));
+		player.Run(2f);
 
 		Assert.Equal(new[] { Game.TyreRepair }, TrainingGarageRegistry.fixedTroubles);
 		Assert.Equal(new[] { Game.Repaint }, TrainingGarageRegistry.troubles);
