@@ -55,6 +55,8 @@ public class TrainingGarageEngineRepairShape : MonoBehaviour {
 	}
 	
 	void MouseDown() {
+		// A part in its slot stays placed, so no slot counts twice.
+		if(t.parent.GetComponent<TrainingGarageEngineRepairSlot>() != null) return;
 		downState = true;
 		// Stops any return tween so it does not fight the drag.
 		iTween.Stop(g);

@@ -74,7 +74,15 @@ public class RepairTests2
 		TrainingGarageEngineRepairShape[] docked = Object.FindObjectsOfType<TrainingGarageEngineRepairShape>().Where(s => s.transform.parent.name.StartsWith("Dock")).ToArray();
 		Assert.Equal(2, docked.Length);
 		foreach (TrainingGarageEngineRepairShape part in docked)
-			Assert.True(player.Do("drag " + part.name + " to " + part.name.Replace("Part", "Slot")));
+		{
+			// A placed part dropped on its slot again counts no more: the engine waits for the last part.
+			Assert.Equal("TrainingGarageEngineRepair", Engine.scenesAsked.Last());
+			for (int i = 0; i < 2; i++)
+			{
+				Assert.True(player.Do("drag " + part.name + " to " + part.name.Replace("Part", "Slot")));
+				player.Run(1f);
+			}
+		}
 		player.Run(6f);
 		AssertFixedAndBack(player, output, Game.EngineRepair);
 	}
