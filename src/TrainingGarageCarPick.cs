@@ -13,6 +13,8 @@ public class TrainingGarageCarPick : MonoBehaviour
 	
 	void Awake()
 	{
+		// Each visit starts here: the last exit faded the sound out.
+		AudioListener.volume = Registry.useAudio ? 1f : 0f;
 		TrainingGarageRegistry.carPrefabs = cars;
 		foreach(var button in carButtons)
 		{
@@ -23,6 +25,8 @@ public class TrainingGarageCarPick : MonoBehaviour
 	void Pick(ClickListener sender)
 	{
 		TrainingGarageRegistry.activeCar = sender.argument;
+		// The picked car comes without the last car's paint.
+		TrainingGarageCar.frontStencil = TrainingGarageCar.backStencil = null;
 		gameObject.SetActive(false);
 		entrance.SetActive(true);
 	}

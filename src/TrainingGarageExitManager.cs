@@ -219,7 +219,7 @@ public class TrainingGarageExitManager : MonoBehaviour {
 		}
 		car.TurnEngine(true);
 		iTween.MoveTo(carAnchor.gameObject, iTween.Hash("time", 1.5f, "x", 8f, "easetype", iTween.EaseType.easeInSine));
-		// The fade sets global AudioListener volume down to 0 and never raises it back here.
+		// The fade sets global AudioListener volume down to 0; the car pick sets it back.
 		iTween.ValueTo(this.gameObject, iTween.Hash("time", 1.5f, "from", 1f, "to", 0f, "onupdate", "FadeOutAudio"));
 		yield return new WaitForSeconds(1.5f);
 

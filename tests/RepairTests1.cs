@@ -110,6 +110,16 @@ public class RepairTests1
 		Assert.Empty(TrainingGarageRegistry.troubles);
 		Assert.NotNull(TrainingGarageCar.frontStencil);
 		Assert.Contains("TrainingGarageExit", Engine.scenesAsked);
+		// The next visit: the car pick sets the sound back, and the next car comes without this paint.
+		for (int i = 0; i < 20 && player.Scene != "TrainingGarageCarPick"; i++)
+		{
+			player.Do("tap 512,384");
+			player.Run(1f);
+		}
+		Assert.Equal(1f, AudioListener.volume);
+		player.Do("tap PickCar2");
+		player.Run(5f);
+		Assert.Null(Object.FindObjectOfType<TrainingGarageCar>().frontStencilRenderer.sprite);
 		Assert.DoesNotContain("error", output.ToString());
 	}
 
