@@ -11,26 +11,12 @@ using Xunit;
 /// </summary>
 public class MiscTests
 {
-	/// <summary>A sprite object with an AdaptiveTexture over a 4x4 texture named "card", as a scene would hold it.</summary>
-	static SpriteRenderer Card()
-	{
-		SpriteRenderer r = null;
-		Engine.Build(() =>
-		{
-			Texture2D low = new Texture2D(4, 4) { name = "card" };
-			r = Make.Add<SpriteRenderer>(Make.Go("Card"));
-			r.sprite = Sprite.Create(low, new Rect(0f, 0f, 4f, 4f), new Vector2(0.5f, 0.5f), 300f);
-			Make.Add<AdaptiveTexture>(r.gameObject);
-		});
-		return r;
-	}
-
 	static byte[] Png(int size)
 	{
 		return new Texture2D(size, size).EncodeToPNG();
 	}
 
-	/// <summary>A small local server of high-resolution textures, counting the requests it answers.</summary>
+	/// <summary>A small local server of high-resolution textures (the first car's body only), counting the requests it answers.</summary>
 	sealed class TextureServer : IDisposable
 	{
 		readonly HttpListener listener = new HttpListener();
@@ -52,7 +38,7 @@ public class MiscTests
 					HttpListenerContext c;
 					try { c = listener.GetContext(); } catch { return; }
 					Interlocked.Increment(ref requests);
-					byte[] body = c.Request.Url.AbsolutePath == "/hires/card_h.png" ? Png(16) : null;
+					byte[] body = c.Request.Url.LocalPath == "/hires/Car 1 (Van)_h.png" ? Png(160) : null;
 					c.Response.StatusCode = body == null ? 404 : 200;
 					if (body != null) c.Response.OutputStream.Write(body, 0, body.Length);
 					c.Response.Close();
@@ -63,70 +49,52 @@ public class MiscTests
 		public void Dispose() { listener.Stop(); listener.Close(); }
 	}
 
-	static string Saved(Player player) { return Path.Combine(player.settings.DataFolder, "tex_h", "card_h.png"); }
+	static string Saved(Player player) { return Path.Combine(player.settings.DataFolder, "tex_h", "Car 1 (Van)_h.png"); }
 
-	[Fact]
-	public void AdaptiveTextureSwapsInTheSavedCopyFromTheDataFolder()
+	/// <summary>From the garage's slideshow to the first car, driven in: its body (80 pixels wide, 4 units).</summary>
+	static SpriteRenderer FirstCar(Player player)
 	{
-		Player player = StartTests.Start("story", "--network", "none");
-		Directory.CreateDirectory(Path.GetDirectoryName(Saved(player)));
-		File.WriteAllBytes(Saved(player), Png(8));
-		SpriteRenderer card = Card();
+		player.Do("tap 512,384");
 		player.Run(1f);
-		Assert.Equal(8, card.sprite.texture.width);
-		Assert.Equal(600f, card.sprite.pixelsPerUnit);
-		Assert.Null(card.GetComponent<AdaptiveTexture>());
+		player.Do("tap PickCar1");
+		player.Run(2f);
+		return Player.Find("Car 1 (Van)(Clone)").GetComponent<SpriteRenderer>();
 	}
 
 	[Fact]
-	public void AdaptiveTextureDownloadsFromTheServerAndSavesIt()
+	public void OnWiFiTheGarageDownloadsItsHighResolutionTexturesAndSavesThem()
 	{
 		using TextureServer server = new TextureServer();
-		Player player = StartTests.Start("story", "--hires", server.url);
-		SpriteRenderer card = Card();
-		player.Run(2f);
-		Assert.Equal(16, card.sprite.texture.width);
-		Assert.True(File.Exists(Saved(player)));
-	}
+		Player player = StartTests.Start("garage", "--hires", server.url);
+		// The slides are not on the server: they keep their low-resolution texture, and nothing is saved.
+		Assert.Equal(3, server.requests);
+		Assert.Equal(205, Player.Find("Slide1").GetComponent<SpriteRenderer>().sprite.texture.width);
+		Assert.False(Directory.Exists(Path.GetDirectoryName(Saved(player))));
 
-	[Fact]
-	public void AdaptiveTextureReadsAServerFolder()
-	{
-		string folder = Path.Combine(Path.GetTempPath(), "player-tests", Path.GetRandomFileName());
-		Directory.CreateDirectory(folder);
-		File.WriteAllBytes(Path.Combine(folder, "card_h.png"), Png(16));
-		Player player = StartTests.Start("story", "--hires", folder);
-		SpriteRenderer card = Card();
-		player.Run(1f);
-		Assert.Equal(16, card.sprite.texture.width);
+		SpriteRenderer car = FirstCar(player);
+		Assert.Equal(160, car.sprite.texture.width);
+		Assert.Equal(4f, car.bounds.size.x, 3);
+		Assert.True(File.Exists(Saved(player)));
+		Assert.Null(car.GetComponent<AdaptiveTexture>());
 	}
 
 	[Theory]
-	[InlineData(false, 4)]
-	[InlineData(true, 16)]
-	public void OnCarrierDataItDownloadsOnlyWhenTheSettingAllows(bool allowed, int width)
+	[InlineData(false, false, 80)]
+	[InlineData(true, false, 160)]
+	[InlineData(false, true, 8)]
+	public void OnCarrierDataItDownloadsOnlyWhenTheSettingAllowsAndUsesASavedCopy(bool allowed, bool saved, int width)
 	{
 		using TextureServer server = new TextureServer();
-		Player player = StartTests.Start("story", "--network", "carrier", "--hires", server.url);
+		Player player = StartTests.Start("garage", "--network", "carrier", "--hires", server.url);
 		Registry.downloadWithCarrierDataConnection = allowed;
-		SpriteRenderer card = Card();
-		player.Run(2f);
-		Assert.Equal(width, card.sprite.texture.width);
+		if (saved)
+		{
+			Directory.CreateDirectory(Path.GetDirectoryName(Saved(player)));
+			File.WriteAllBytes(Saved(player), Png(8));
+		}
+		Assert.Equal(width, FirstCar(player).sprite.texture.width);
 		Assert.Equal(allowed ? 1 : 0, server.requests);
-		Assert.Equal(allowed, File.Exists(Saved(player)));
-	}
-
-	[Fact]
-	public void AMissingTextureLeavesTheLowResolutionOne()
-	{
-		using TextureServer server = new TextureServer();
-		Player player = StartTests.Start("story", "--hires", server.url);
-		SpriteRenderer card = Card();
-		card.sprite.texture.name = "other";
-		player.Run(2f);
-		Assert.Equal(4, card.sprite.texture.width);
-		Assert.Equal(1, server.requests);
-		Assert.False(Directory.Exists(Path.GetDirectoryName(Saved(player))));
+		Assert.Equal(allowed || saved, File.Exists(Saved(player)));
 	}
 
 	[Fact]

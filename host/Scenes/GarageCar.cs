@@ -27,7 +27,7 @@ public static class GarageCar
 	public static Sprite Sprite(string name, float width, float height)
 	{
 		int w = Mathf.Max(1, Mathf.RoundToInt(width * 20f)), h = Mathf.Max(1, Mathf.RoundToInt(height * 20f));
-		Sprite s = UnityEngine.Sprite.Create(new Texture2D(w, h), new Rect(0f, 0f, w, h), new Vector2(0.5f, 0.5f), 20f);
+		Sprite s = UnityEngine.Sprite.Create(new Texture2D(w, h) { name = name }, new Rect(0f, 0f, w, h), new Vector2(0.5f, 0.5f), 20f);
 		s.name = name;
 		return s;
 	}
@@ -37,6 +37,14 @@ public static class GarageCar
 	{
 		GameObject go = Make.Go(name, parent, x, y);
 		return Make.Add<SpriteRenderer>(go, r => { r.sprite = Sprite(name, width, height); r.sortingLayerName = "Scene"; r.sortingOrder = order; });
+	}
+
+	/// <summary>Gives a large sprite (a background, the car body) its AdaptiveTexture, which swaps in "NAME_h.png" from the
+	/// high-resolution server; the placeholders have 20 pixels a unit where the garage art has the default 300.</summary>
+	public static SpriteRenderer HiRes(SpriteRenderer r)
+	{
+		Make.Add<AdaptiveTexture>(r.gameObject, a => a.originalPixelToUnits = 20f);
+		return r;
 	}
 
 	/// <summary>A clip of that length, standing in for a sound asset.</summary>
@@ -59,7 +67,7 @@ public static class GarageCar
 
 	static TrainingGarageCar Car(string name, int id, Color color, int symerexColor)
 	{
-		SpriteRenderer body = SpriteGo(name, null, 0f, 0f, 4f, 2f, 2);
+		SpriteRenderer body = HiRes(SpriteGo(name, null, 0f, 0f, 4f, 2f, 2));
 		body.color = color;
 		GameObject go = body.gameObject;
 		Make.Add<AudioSource>(go, a => { a.clip = Clip("engine", 2f); a.loop = true; });

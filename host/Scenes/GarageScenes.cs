@@ -40,7 +40,7 @@ public static class GarageScenes
 	{
 		Stage();
 		GameObject show = Make.Go("SlideShow", null, 0f, 0f, typeof(Animator));
-		for (int i = 1; i <= 3; i++) GarageCar.SpriteGo("Slide" + i, show.transform, 0f, 0f, 10.24f, 7.68f, i);
+		for (int i = 1; i <= 3; i++) GarageCar.HiRes(GarageCar.SpriteGo("Slide" + i, show.transform, 0f, 0f, 10.24f, 7.68f, i));
 		Make.Add<AudioSource>(show, a => { a.clip = GarageCar.Clip("traffic", 10f); a.loop = true; a.volume = 0f; });
 		Make.Add<TrainingGarageSlideShowAudioEvents>(show, e =>
 		{

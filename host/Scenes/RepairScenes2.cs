@@ -47,7 +47,7 @@ public static class RepairScenes2
 	{
 		TouchEventsRaiser raiser;
 		SpotLightSimulator spot = Common(out raiser);
-		Sprite("Engine Bay", null, 0f, 0.5f, 9f, 5f, 0);
+		GarageCar.HiRes(Sprite("Engine Bay", null, 0f, 0.5f, 9f, 5f, 0));
 		GameObject manager = Make.Go("Engine Repair Manager");
 		Transform[] left = Cells("Left Engine", -2.8f), right = Cells("Right Engine", 2.8f);
 		bool tilt = tiltEngine;
@@ -172,7 +172,7 @@ public static class RepairScenes2
 		Make.Add<AudioSource>(go, a => a.clip = GarageCar.Clip("engine_running", 2f));
 		TrainingGarageVehicleMantainanceManager m = Make.Add<TrainingGarageVehicleMantainanceManager>(go);
 		m.spotLight = spot;
-		m.coffer = Sprite("Engine Coffer", null, 0f, 0f, 10f, 7f, 0);
+		m.coffer = GarageCar.HiRes(Sprite("Engine Coffer", null, 0f, 0f, 10f, 7f, 0));
 		m.pistonRowLeft = new[] { Piston("L1", -4.2f), Piston("L2", -3.4f) };
 		m.pistonRowRight = new[] { Piston("R1", 3.4f), Piston("R2", 4.2f) };
 		m.pistonRowLeftLedOk = Led("Left Pistons Led OK", -3.8f, 2.6f, false);
@@ -281,7 +281,7 @@ public static class RepairScenes2
 		TrainingGarageLightRepairManager m = Make.Add<TrainingGarageLightRepairManager>(go);
 		m.swipeHandler = Make.Add<SwipeHandler>(go);
 		m.spotLight = spot;
-		m.coffer = new[] { Sprite("Light Housing", null, 0f, 0f, 10f, 7f, 0) };
+		m.coffer = new[] { GarageCar.HiRes(Sprite("Light Housing", null, 0f, 0f, 10f, 7f, 0)) };
 		Transform board = Make.Go("Board", null, -1f, 0f).transform;
 		m.checkerboardCells = new Transform[36];
 		for (int i = 0; i < 36; i++)
