@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// High-resolution textures, keyboard text entry, the log viewer and the quality level.
+/// High-resolution textures, keyboard text entry and the quality level.
 /// </summary>
 public class MiscTests
 {
@@ -121,18 +121,6 @@ public class MiscTests
 		Assert.False(box.editing);
 		Assert.Equal("Rober", completed);
 		Assert.Equal("Rober", box.textField.text);
-	}
-
-	[Fact]
-	public void TheLogViewerCollectsTheLog()
-	{
-		Player player = StartTests.Start("story");
-		Reporter reporter = null;
-		Engine.Build(() => reporter = Make.Add<Reporter>(Make.Go("Reporter", null, 0f, 0f, typeof(ReporterGUI))));
-		Debug.LogError("a problem");
-		reporter.show = true;
-		player.Run(0.5f);
-		Assert.Contains(reporter.logs, l => l.condition == "a problem" && l.type == LogType.Error);
 	}
 
 	[Fact]

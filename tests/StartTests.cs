@@ -37,6 +37,9 @@ public class StartTests
 		Assert.Equal(Registry.GUEST_NAME, Registry.avatarName);
 		Assert.Equal(ProfileMode.Guest, LoginManager.instance.profileMode);
 		Assert.Single(GameObject.FindGameObjectsWithTag("CloneToKill"), go => go.GetComponent<UserAvatar>() != null);
+		// The first scene's log viewer is kept across the scene load.
+		Assert.Equal(mainScreen, Application.loadedLevelName);
+		Assert.NotNull(Player.Find("Reporter").GetComponent<ReporterGUI>());
 	}
 
 	[Fact]

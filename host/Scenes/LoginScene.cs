@@ -1,5 +1,5 @@
 // The scene "Login": the app's first scene, whose LoginController starts the master-app check, with the master-app
-// link button (behind the parental gate) and the email form.
+// link button (behind the parental gate), the email form, and the log viewer (Reporter) as its package places it.
 using UnityEngine;
 
 public static class LoginScene
@@ -12,6 +12,7 @@ public static class LoginScene
 		Make.MainCamera();
 		Make.Go("LoginController", null, 0f, 0f, typeof(LoginController));
 		Make.Go("QualitySettings", null, 0f, 0f, typeof(QualitySettingsController));
+		Make.Go("Reporter", null, 0f, 0f, typeof(Reporter), typeof(ReporterGUI));
 		GameObject root = Make.UIRoot("UI Root", Layer, 1 << Layer, 5f);
 
 		UIButton linkButton = Make.Button("MasterAppLinkButton", root.transform, null, null, -430f, 310f, 120, 80);

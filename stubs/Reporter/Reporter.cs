@@ -1,4 +1,4 @@
-// Stand-in for the Reporter in-game log viewer: collects the engine's log messages and lists them in its GUI pass while shown; nothing is drawn here.
+// Stand-in for the Reporter in-game log viewer: keeps its object across scene loads, collects the engine's log messages and lists them in its GUI pass while shown; nothing is drawn here.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -13,6 +13,11 @@ public class Reporter : MonoBehaviour
 
 	public List<Log> logs = new List<Log>();
 	public bool show;
+
+	void Awake()
+	{
+		DontDestroyOnLoad(gameObject);
+	}
 
 	void OnEnable()
 	{
