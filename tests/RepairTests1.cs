@@ -57,6 +57,9 @@ public class RepairTests1
 		while (tyre.pressure < 0.9f) player.Run(0.1f);
 		player.Do("tap BlowButton");
 		player.Run(3f);
+		// The air gun taken again after the win records nothing more.
+		Assert.True(player.Do("drag AirGun to 100,100"));
+		player.Run(2f);
 
 		Assert.Equal(new[] { Game.TyreRepair }, TrainingGarageRegistry.fixedTroubles);
 		Assert.Equal(new[] { Game.Repaint }, TrainingGarageRegistry.troubles);
@@ -107,6 +110,16 @@ public class RepairTests1
 		Assert.Empty(TrainingGarageRegistry.troubles);
 		Assert.NotNull(TrainingGarageCar.frontStencil);
 		Assert.Contains("TrainingGarageExit", Engine.scenesAsked);
+		// The next visit: the car pick sets the sound back, and the next car comes without this paint.
+		for (int i = 0; i < 20 && player.Scene != "TrainingGarageCarPick"; i++)
+		{
+			player.Do("tap 512,384");
+			player.Run(1f);
+		}
+		Assert.Equal(1f, AudioListener.volume);
+		player.Do("tap PickCar2");
+		player.Run(5f);
+		Assert.Null(Object.FindObjectOfType<TrainingGarageCar>().frontStencilRenderer.sprite);
 		Assert.DoesNotContain("error", output.ToString());
 	}
 
