@@ -8,7 +8,6 @@ using System;
 public class InstallLoginPopup : MonoBehaviour
 {
 	public UILabel messageLabel;
-	public GameObject okButton;
 	public GameObject cancelButton;
 
 	private Action onOk;

@@ -131,7 +131,7 @@ public static class RepairScenes2
 		if (tilt)
 		{
 			Make.Add<CircleCollider2D>(go, c => c.radius = 0.3f);
-			Make.Add<Rigidbody2D>(go, b => b.gravityScale = 0f);
+			Make.Add<Rigidbody2D>(go);
 			Make.Add<TrainingGarageEngineRepairShapeAccelerometer>(go, s =>
 			{
 				s.accelerometerMultiplierX = AnimationCurve.Linear(-1f, -1f, 1f, 1f);

@@ -117,7 +117,7 @@ public static class UIRootPrefab
 		go.GetComponent<UIPanel>().depth = 150;
 		InstallLoginPopup popup = Make.Add<InstallLoginPopup>(go);
 		popup.messageLabel = Make.Label("Message", go.transform, "", 0f, 80f, 20);
-		popup.okButton = Make.Button("OkButton", go.transform, popup, "OkCallback", -120f, -80f).gameObject;
+		Make.Button("OkButton", go.transform, popup, "OkCallback", -120f, -80f);
 		popup.cancelButton = Make.Button("CancelButton", go.transform, popup, "CancelCallback", 120f, -80f).gameObject;
 		go.SetActive(false);
 		return popup;

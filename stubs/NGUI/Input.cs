@@ -174,7 +174,6 @@ public class UIInput : MonoBehaviour
 	/// <summary>The most characters typing may add to; 0 means no limit.</summary>
 	public int characterLimit;
 	public List<EventDelegate> onChange = new List<EventDelegate>();
-	public List<EventDelegate> onSubmit = new List<EventDelegate>();
 
 	string mValue = "";
 	bool mDefaultTaken;
@@ -203,7 +202,7 @@ public class UIInput : MonoBehaviour
 		}
 	}
 
-	/// <summary>Typed text as from a keyboard: '\b' erases, '\n' submits and ends the editing. Only while selected.</summary>
+	/// <summary>Typed text as from a keyboard: '\b' erases, '\n' ends the editing. Only while selected.</summary>
 	public void Type(string s)
 	{
 		if (!enabled || !isSelected || s == null) return;
@@ -214,7 +213,6 @@ public class UIInput : MonoBehaviour
 			else if (c == '\n' || c == '\r')
 			{
 				value = v;
-				Raise(onSubmit);
 				OnDeselectEvent();
 				return;
 			}

@@ -74,7 +74,7 @@ public class UICamera : MonoBehaviour
 			mDown = false;
 			return;
 		}
-		Touch touch = Input.GetTouch(0);
+		Touch touch = Input.touches[0];
 		current = this;
 		currentCamera = GetComponent<Camera>();
 		currentTouch = mTouch;

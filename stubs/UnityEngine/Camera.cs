@@ -5,7 +5,6 @@ namespace UnityEngine
 {
 	public class Camera : Behaviour
 	{
-		public bool orthographic = true;
 		/// <summary>Half the view height in world units.</summary>
 		public float orthographicSize = 5f;
 		public float nearClipPlane = 0.3f;

@@ -37,20 +37,17 @@ namespace UnityEngine
 		public static void Destroy(Object o) { Destroy(o, 0f); }
 		public static void Destroy(Object o, float t) { if (!IsNull(o)) Engine.destroyQueue.Add(new KeyValuePair<Object, float>(o, Time.time + t)); }
 		public static void DestroyImmediate(Object o) { if (!IsNull(o)) Engine.DestroyNow(o); }
-		public static void DestroyObject(Object o) { Destroy(o); }
 		public static void DontDestroyOnLoad(Object o)
 		{
 			GameObject go = o as GameObject ?? (o as Component)?.gameObject;
 			if (go != null) go.transform.root.gameObject.persistent = true;
 		}
 
-		public static Object Instantiate(Object original) { return Engine.Clone(original, null, null); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Engine.Clone(original, position, rotation); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, null, null); }
 
 		public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
 		public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
-		public static Object FindObjectOfType(Type t) { return FindObjectsOfType(t).FirstOrDefault(); }
 		public static Object[] FindObjectsOfType(Type t)
 		{
 			List<Object> found = new List<Object>();
@@ -74,14 +71,11 @@ namespace UnityEngine
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) { this.name = name; Add(typeof(Transform)); Engine.all.Add(this); }
-		public GameObject(string name, params Type[] types) : this(name) { foreach (Type t in types) AddComponent(t); }
 
 		public Transform transform { get { return (Transform)components[0]; } }
 		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return _active; } }
-		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 		public bool activeInHierarchy { get { return _active && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
-		public bool CompareTag(string t) { return tag == t; }
 
 		public void SetActive(bool value)
 		{
@@ -112,7 +106,6 @@ namespace UnityEngine
 
 		public Component GetComponent(Type t) { return components.FirstOrDefault(c => t.IsInstanceOfType(c) && !c.destroyed); }
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-		public Component GetComponent(string type) { return components.FirstOrDefault(c => c.GetType().Name == type && !c.destroyed); }
 		public T[] GetComponents<T>() { return components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray(); }
 		public Component[] GetComponents(Type t) { return components.Where(c => t.IsInstanceOfType(c) && !c.destroyed).ToArray(); }
 
@@ -130,7 +123,6 @@ namespace UnityEngine
 			foreach (Transform child in transform.children.ToArray()) child.gameObject.Collect(t, includeInactive, found);
 		}
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
-		public Component GetComponentInChildren(Type t) { return GetComponentsInChildren(t).FirstOrDefault(); }
 		public T GetComponentInParent<T>() { return (T)(object)GetComponentInParent(typeof(T)); }
 		public Component GetComponentInParent(Type t)
 		{
@@ -158,7 +150,6 @@ namespace UnityEngine
 			for (Transform p = transform; p != null; p = p.parent) got |= Engine.Send(p.gameObject, method, value);
 			if (!got && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + method + " has no receiver!");
 		}
-		public void SendMessageUpwards(string method, SendMessageOptions options) { SendMessageUpwards(method, null, options); }
 		public void BroadcastMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
 			bool got = false;
@@ -188,8 +179,6 @@ namespace UnityEngine
 		public Collider2D collider2D { get { return GetComponent<Collider2D>(); } }
 		public Rigidbody2D rigidbody2D { get { return GetComponent<Rigidbody2D>(); } }
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 	}
 
 	public class Component : Object
@@ -201,13 +190,10 @@ namespace UnityEngine
 		public bool CompareTag(string t) { return gameObject.tag == t; }
 
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-		public Component GetComponent(Type t) { return gameObject.GetComponent(t); }
-		public Component GetComponent(string t) { return gameObject.GetComponent(t); }
 		public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
-		public T[] GetComponentsInParent<T>(bool includeInactive = false) { return gameObject.GetComponentsInParent<T>(includeInactive); }
 
 		public void SendMessage(string m, object v = null, SendMessageOptions o = SendMessageOptions.RequireReceiver) { gameObject.SendMessage(m, v, o); }
 		public void SendMessage(string m, SendMessageOptions o) { gameObject.SendMessage(m, null, o); }
@@ -221,8 +207,6 @@ namespace UnityEngine
 		public Collider2D collider2D { get { return gameObject.collider2D; } }
 		public Rigidbody2D rigidbody2D { get { return gameObject.rigidbody2D; } }
 		public AudioSource audio { get { return gameObject.audio; } }
-		public Camera camera { get { return gameObject.camera; } }
-		public ParticleSystem particleSystem { get { return gameObject.particleSystem; } }
 	}
 
 	public class Behaviour : Component
@@ -239,17 +223,14 @@ namespace UnityEngine
 				if (awake && gameObject.activeInHierarchy) Engine.Call(this, value ? "OnEnable" : "OnDisable");
 			}
 		}
-		public bool isActiveAndEnabled { get { return _enabled && gameObject != null && gameObject.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour
 	{
 		[NonSerialized] internal List<Coroutine> routines = new List<Coroutine>();
 		[NonSerialized] internal List<Engine.Invocation> invokes = new List<Engine.Invocation>();
-		public bool useGUILayout = true;
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.Run(this, routine, null); }
-		public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
 		public Coroutine StartCoroutine(string method, object value = null)
 		{
 			MethodInfo m = Engine.Method(GetType(), method, value != null);
@@ -259,17 +240,11 @@ namespace UnityEngine
 		}
 		public void StopCoroutine(string method) { foreach (Coroutine c in routines.ToArray()) if (c.method == method) c.Stop(); }
 		public void StopCoroutine(IEnumerator routine) { foreach (Coroutine c in routines.ToArray()) if (c.stack.Contains(routine)) c.Stop(); }
-		public void StopCoroutine(Coroutine routine) { routine?.Stop(); }
-		public void StopAllCoroutines() { foreach (Coroutine c in routines.ToArray()) c.Stop(); }
 
-		public void Invoke(string method, float time) { InvokeRepeating(method, time, -1f); }
-		public void InvokeRepeating(string method, float time, float rate) { invokes.Add(new Engine.Invocation { method = method, at = Time.time + time, rate = rate }); }
-		public void CancelInvoke() { invokes.Clear(); }
+		public void Invoke(string method, float time) { invokes.Add(new Engine.Invocation { method = method, at = Time.time + time }); }
 		public void CancelInvoke(string method) { invokes.RemoveAll(i => i.method == method); }
-		public bool IsInvoking() { return invokes.Count > 0; }
 		public bool IsInvoking(string method) { return invokes.Any(i => i.method == method); }
 
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public class Transform : Component, IEnumerable
@@ -306,11 +281,8 @@ namespace UnityEngine
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int i) { return children[i]; }
 		public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
-		public int GetSiblingIndex() { return _parent == null ? 0 : _parent.children.IndexOf(this); }
 		public void SetSiblingIndex(int i) { if (_parent != null) { _parent.children.Remove(this); _parent.children.Insert(Mathf.Clamp(i, 0, _parent.children.Count), this); } }
 		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
-		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t._parent) if (t == p) return true; return false; }
 
 		public Transform Find(string path)
 		{
@@ -351,8 +323,6 @@ namespace UnityEngine
 			Vector3 v = Quaternion.Inverse(localRotation) * ((_parent == null ? p : _parent.InverseTransformPoint(p)) - localPosition);
 			return new Vector3(Div(v.x, localScale.x), Div(v.y, localScale.y), Div(v.z, localScale.z));
 		}
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
 		public void Translate(Vector3 d, Space space = Space.Self) { position += space == Space.Self ? rotation * d : d; }
 		public void Translate(float x, float y, float z, Space space = Space.Self) { Translate(new Vector3(x, y, z), space); }
@@ -362,12 +332,5 @@ namespace UnityEngine
 			if (space == Space.Self) localRotation = localRotation * q; else rotation = q * rotation;
 		}
 		public void Rotate(float x, float y, float z, Space space = Space.Self) { Rotate(new Vector3(x, y, z), space); }
-		public void Rotate(Vector3 axis, float angle, Space space = Space.Self)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			if (space == Space.Self) localRotation = localRotation * q; else rotation = q * rotation;
-		}
-		public void LookAt(Vector3 target) { rotation = Quaternion.LookRotation(target - position); }
-		public void DetachChildren() { foreach (Transform c in children.ToArray()) c.parent = null; }
 	}
 }

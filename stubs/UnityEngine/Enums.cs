@@ -28,7 +28,6 @@ namespace UnityEngine
 
 	public enum TouchScreenKeyboardType { Default }
 
-	public enum RuntimePlatform { Android = 11 }
 
 	/// <summary>Values for Screen.sleepTimeout.</summary>
 	public sealed class SleepTimeout

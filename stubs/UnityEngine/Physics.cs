@@ -66,7 +66,6 @@ namespace UnityEngine
 	{
 		public bool isTrigger;
 		public Bounds bounds { get { return PhysicsShapes.Box(WorldPoints()); } }
-		public bool OverlapPoint(Vector2 point) { return Distance(point) <= 0f; }
 		/// <summary>World distance from p to the shape, 0 inside.</summary>
 		internal virtual float Distance(Vector2 p) { return float.PositiveInfinity; }
 		/// <summary>First fraction of the segment a→b inside the shape (0 when a is inside).</summary>
@@ -135,21 +134,19 @@ namespace UnityEngine
 	{
 		public Vector2 velocity;
 		public bool isKinematic;
-		public float gravityScale = 1f;
-		public float mass = 1f;
 		Vector2 force;
 
 		/// <summary>Applied to the velocity at the next physics step, as Unity does.</summary>
 		public void AddForce(Vector2 f) { force += f; }
 
-		/// <summary>One physics step for a dynamic body: gravity and the added forces change the velocity, which moves the
+		/// <summary>One physics step for a dynamic body: the added forces change the velocity, which moves the
 		/// body; a move along one axis that would push its collider deeper into a solid one is undone and stops that axis.</summary>
 		internal void Step(float dt)
 		{
 			Vector2 f = force;
 			force = Vector2.zero;
 			if (isKinematic) return;
-			velocity += (Physics2D.gravity * gravityScale + f / mass) * dt;
+			velocity += f * dt;
 			Collider2D own = GetComponent<Collider2D>();
 			if (Move(new Vector2(velocity.x * dt, 0f), own)) velocity.x = 0f;
 			if (Move(new Vector2(0f, velocity.y * dt), own)) velocity.y = 0f;
@@ -186,7 +183,6 @@ namespace UnityEngine
 		public Vector3 point { get; private set; }
 		public float distance { get; private set; }
 		public Vector2 textureCoord { get; private set; }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
 	}
 
 	public struct RaycastHit2D
@@ -197,7 +193,6 @@ namespace UnityEngine
 		public float fraction { get; private set; }
 		public float distance { get; private set; }
 		public Transform transform { get { return collider != null ? collider.transform : null; } }
-		public Rigidbody2D rigidbody { get { return collider != null ? collider.GetComponentInParent<Rigidbody2D>() : null; } }
 		public static implicit operator bool(RaycastHit2D h) { return h.collider != null; }
 	}
 
@@ -228,7 +223,6 @@ namespace UnityEngine
 	public static class Physics2D
 	{
 		const int DefaultRaycastLayers = ~(1 << 2);
-		internal static readonly Vector2 gravity = new Vector2(0f, -9.81f);
 
 		// Enabled colliders on active objects in the mask; among equals, the one nearest the camera (lowest z) first.
 		static IEnumerable<Collider2D> Candidates(int mask)
