@@ -108,15 +108,16 @@ public class ChildAvatarsInfo
 			_skin	 		= json["skin"] as string ?? string.Empty;
 			_type	 		= json["type"] as string ?? string.Empty;
 
-			if(!string.IsNullOrEmpty(json["avatar_locked"] as string)) {
-				this._avatarLocked	= (bool)json["avatar_locked"]; 
+			// The flags may arrive as booleans or as strings.
+			if(json["avatar_locked"] != null) {
+				this._avatarLocked	= System.Convert.ToBoolean(json["avatar_locked"]); 
 			}
 
-			if(!string.IsNullOrEmpty(json["use_generics_settings"] as string)) {
-				this._useGenericSettings	= (bool)json["use_generics_settings"];
+			if(json["use_generics_settings"] != null) {
+				this._useGenericSettings	= System.Convert.ToBoolean(json["use_generics_settings"]);
 			}
 
-			if(!string.IsNullOrEmpty(json["content_settings"] as string)) {
+			if(json["content_settings"] is IDictionary) {
 				this._contentSettings	= new ContentSettings(json["content_settings"] as IDictionary); 
 			}
 			

@@ -124,10 +124,10 @@ public class UserAvatar : MonoBehaviour
 		// animation there.
 		if ( gameObject.tag.ToLower().Contains("kill") )
 		{
-			StopCoroutine(MainScreenAnimation());
+			StopCoroutine("MainScreenAnimation");
 			// Stopping first keeps two copies of the animation from running after several scene
 			// loads.
-			StartCoroutine(MainScreenAnimation());
+			StartCoroutine("MainScreenAnimation");
 
 		    // Destroy Audio Listener
             AudioListener al = transform.parent.GetComponentInChildren<AudioListener>();
@@ -268,6 +268,9 @@ public class UserAvatar : MonoBehaviour
 		// Download the new avatar image
 		WWW www = new WWW(imageUrl);
 		yield return www;
+		// A failed download keeps the cached image and file.
+		if (!string.IsNullOrEmpty(www.error))
+			yield break;
 		
 		try 
 		{
@@ -278,8 +281,7 @@ public class UserAvatar : MonoBehaviour
 			if (avData == null || avData.Length != dldData.Length)
 			{
 				imageUITex.mainTexture = www.texture;
-			    // Failed downloads or encoding errors are swallowed, so the cached image stays on
-			    // screen.
+			    // Encoding errors are swallowed, so the cached image stays on screen.
 			    File.WriteAllBytes(avImagePath, dldData);
 			}
 		}

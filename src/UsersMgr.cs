@@ -58,8 +58,8 @@ public class UsersMgr : MonoBehaviour
 		
 		if(LoginManager.instance.profileMode == ProfileMode.Avatar)
 		{
-			StopCoroutine(GetUsers());
-			StartCoroutine(GetUsers());
+			StopCoroutine("GetUsers");
+			StartCoroutine("GetUsers");
 		}
 		else
 		{
@@ -159,6 +159,7 @@ public class UsersMgr : MonoBehaviour
 	{
 		//Start session request loop
 		infoRequestsTries = 0;
+		_childAvatarsInfo = null;
 		
 		do
 		{

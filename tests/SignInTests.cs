@@ -29,6 +29,14 @@ public class SignInTests
 		return player;
 	}
 
+	/// <summary>A copy of the example users file with one text replaced.</summary>
+	static string Users(string text, string by)
+	{
+		string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+		File.WriteAllText(file, File.ReadAllText(users).Replace(text, by));
+		return file;
+	}
+
 	static UserAvatar Avatar(string name)
 	{
 		return UnityEngine.Object.FindObjectsOfType<UserAvatar>().Single(a => a.userName == name && a.tag != "CloneToKill");
@@ -64,6 +72,19 @@ public class SignInTests
 		Assert.Equal(new[] { "ContainerDashboard" }, Engine.scenesAsked);
 		Assert.Equal("c1", Registry.avatarID);
 		Assert.Equal("anna-example-com_childc1", Registry.avatarName);
+	}
+
+	[Fact]
+	public void AChildsFlagsMayComeAsTextAndAFailedPictureDownloadKeepsTheSavedPicture()
+	{
+		string data = Path.Combine(Path.GetTempPath(), "player-tests", Path.GetRandomFileName());
+		byte[] saved = new Texture2D(8, 8).EncodeToPNG();
+		Directory.CreateDirectory(Path.Combine(data, "story", "Avatars"));
+		File.WriteAllBytes(Path.Combine(data, "story", "Avatars", "c1.png"), saved);
+		StartTests.Start("story", "--data", data, "--master", "logged", "--token", "family-token", "--users",
+			Users("\"image\": \"/avatars/c1.png\"", "\"image\": \"/avatars/c1.gif\", \"avatar_locked\": \"true\", \"use_generics_settings\": \"false\""));
+		Assert.Equal(8, Avatar("Leo").imageUIT.mainTexture.width);
+		Assert.Equal(saved, File.ReadAllBytes(Path.Combine(Registry.avatarPath, "c1.png")));
 	}
 
 	[Fact]
@@ -136,6 +157,29 @@ public class SignInTests
 		player.Do("tap ConfirmPopup(Clone)/ConfirmButton");
 		player.Run(3f);
 		Assert.Equal("c1", Registry.avatarID);
+	}
+
+	[Fact]
+	public void WhenTheChildrenFailToComeOnALaterLoadTheErrorShowsInsteadOfTheOldChildren()
+	{
+		Player player = Family();
+		Tap(player, "Leo");
+		player.Run(3f);
+		player.Do("tap Avatar(Clone)(Clone)");
+		player.Run(2f);
+		SignInServer server = new SignInServer(Users("\"children\"", "\"others\""));
+		try
+		{
+			PlayerPrefs.SetString("server_url", server.url);
+			player.Do("tap Avatar(Clone)(Clone)");
+			player.Run(2f);
+			Assert.Equal(LocalizationService.GetString("GenericError"), Alert);
+			Assert.DoesNotContain(UIMKInteraction.instance.avatarPanel.avatarsGrid.GetComponentsInChildren<UserAvatar>(), a => a.userName == "Leo");
+		}
+		finally
+		{
+			server.Stop();
+		}
 	}
 
 	[Fact]

@@ -21,8 +21,8 @@ using System.Web;
 /// /session/start with installation_id and signature (HMAC-SHA1 of the id keyed by the secret, as hex then Base64)
 /// → session_id; POST /user/login with session_id, email, password → X-Reply-Token header, or (403) for an unknown
 /// session, (465) for a wrong email or password; GET /user/info and /user/children with X-Auth-Token (the family's
-/// token, or a signed-in session id) → the JSON, or (401); POST /diary/share with token, avatar_id and text → {}
-/// (kept in <see cref="diary"/>), or (401).
+/// token, or a signed-in session id) → the JSON, or (401), or (500) for the children of a family without them; POST
+/// /diary/share with token, avatar_id and text → {} (kept in <see cref="diary"/>), or (401).
 /// </summary>
 public class SignInServer
 {
@@ -95,6 +95,7 @@ public class SignInServer
 			case "/user/info":
 			case "/user/children":
 				if (family == null) { response.StatusCode = 401; break; }
+				if (path == "/user/children" && family["children"] == null) { response.StatusCode = 500; break; }
 				JsonNode result = path == "/user/info" ? family["user"].DeepClone() : new JsonObject { ["avatars_settings"] = family["children"].DeepClone() };
 				Reply(response, new JsonObject { ["result"] = result }.ToJsonString().Replace("\"/", "\"" + url));
 				break;
