@@ -47,11 +47,10 @@ public class LoggedUserInfo
 	
 	public LoggedUserInfo(string json)
 	{
-		// A null json reads the copy under "userInfo"; only json passed in directly is kept for
-		// Save.
+		// A null json reads the copy under "userInfo"; either is kept for Save.
 		if(json == null) {
 			if(PlayerPrefs.HasKey("userInfo")) {
-				json = PlayerPrefs.GetString("userInfo");
+				json = this.originalJson = PlayerPrefs.GetString("userInfo");
 			}
 			else {
 				throw new System.Exception("No saved data");
@@ -101,7 +100,7 @@ public class LoggedUserInfo
 
 	
 	/// <summary>
-	/// After loading from PlayerPrefs, originalJson is null, and that null is what gets stored.
+	/// Stores the json this info was read from under "userInfo".
 	/// </summary>
 	public void Save()
 	{

@@ -52,12 +52,8 @@ public static class Utils
 	// http://stackoverflow.com/questions/273313/randomize-a-listt-in-c-sharp
 	public static void RandomSortArray<T>(ref T[] array)
 	{
-		// A random comparer breaks the ordering contract Array.Sort expects, so the result is not
-		// a uniform shuffle.
-		Array.Sort<T>(array, delegate(T a , T b)
-		{
-			return UnityEngine.Random.Range(-1, 2);
-		});
+		// Sorting by a random key for each item gives a uniform shuffle.
+		Array.Sort(array.Select(a => UnityEngine.Random.Range(0f, 1f)).ToArray(), array);
 	}
 	
 	// http://stackoverflow.com/questions/2361639/how-to-remove-duplicate-strings-without-using-java-utils-classes-like-set
@@ -162,9 +158,9 @@ public static class Utils
 
 	public static void HTTPGETAsync(string url, Action<string> callback)
 	{
-		// The callback runs on a new background thread, not Unity's main thread. Exceptions from
-		// the request are not caught there.
-		new Thread(() => callback(HTTPGET(url))).Start();
+		// The callback runs on a new background thread, not Unity's main thread. A failed request
+		// gives it null.
+		new Thread(() => { string reply = null; try { reply = HTTPGET(url); } catch (WebException) { } callback(reply); }).Start();
 	}
 
 	public static string HTTPPOST(string url, NameValueCollection nameValuePairs)
@@ -175,7 +171,7 @@ public static class Utils
 
 	public static void HTTPPOSTAsync(string url, NameValueCollection nameValuePairs, Action<string> callback)
 	{
-		new Thread(() => callback(HTTPPOST(url, nameValuePairs))).Start();
+		new Thread(() => { string reply = null; try { reply = HTTPPOST(url, nameValuePairs); } catch (WebException) { } callback(reply); }).Start();
 	}
 
 	public static string HTTPPOSTData(string url, string data, out WebHeaderCollection headers)
@@ -192,7 +188,7 @@ public static class Utils
 		servicePoint.Expect100Continue = false;
 
 		string responseString = string.Empty;
-		client.Headers.Add(HttpRequestHeader.ContentLength, "true");
+		client.Headers.Add(HttpRequestHeader.ContentLength, data.Length.ToString());
 		client.Headers.Add("Content-Type", contentType);
 		if (headersEnrichment != null && headersEnrichment.Count > 0)
 		{
