@@ -157,14 +157,23 @@ public class Dashboard : MonoBehaviour
                 GameTile tile = new GameTile();
                 string xmlText = File.ReadAllText(gPath);
                 XmlDocument xmlDoc = new XmlDocument();
-                xmlDoc.LoadXml(xmlText);
+                // A file cut short or malformed is skipped, so the other files still become tiles.
+                try
+                {
+                    xmlDoc.LoadXml(xmlText);
+                }
+                catch (XmlException ex)
+                {
+                    KeychainWrapper.Log("CATCHED EXCEPTION\n" + ex);
+                    continue;
+                }
                 tile.tileXDoc = xmlDoc;
                 tile.tileXDName = gPath;
                 XmlNodeList nodeList = xmlDoc.SelectNodes("tile/tile_data");
-                // A file with no tile/tile_data node stops the whole loop, so later files in the
-                // folder are not loaded either.
+                // A file with no tile/tile_data node is skipped; later files in the folder are still
+                // loaded.
                 if (nodeList.Count == 0)
-                    break;
+                    continue;
                 XmlNode tileNode = nodeList[0];
                 // Position of the child node; SetTileImage uses it to stagger image loads by 0.051
                 // s per step (node 4 waits about 0.2 s).
@@ -499,7 +508,9 @@ public class Dashboard : MonoBehaviour
 
     public void SortByPreference(List<GameTile> tilesList)
     {
-        tilesList = (from t in tilesList orderby t.startsCount descending select t).ToList();
+        List<GameTile> lst = (from t in tilesList orderby t.startsCount descending select t).ToList();
+        tilesList.Clear();
+        tilesList.AddRange(lst);
     }
 
     /// <summary>

@@ -40,12 +40,18 @@ public class DashboardTests
 	[Fact]
 	public void SavedGamesShowNewestFirstBeforeTheDefaultsWithTheirCovers()
 	{
-		Start("story", 1700000000, 1700000100);
+		Player player = Start("story", 1700000000, 1700000100);
 		GameTileInstance[] tiles = Tiles();
-		Assert.Equal(new[] { "Story 1700000100", "Story 1700000000", "New story", "The Joke" }, tiles.Select(t => t.tileLabel.text));
+		string[] labels = { "Story 1700000100", "Story 1700000000", "New story", "The Joke" };
+		Assert.Equal(labels, tiles.Select(t => t.tileLabel.text));
 		Assert.Equal(8, tiles[0].textureComp.mainTexture.width);
 		Assert.Equal("sceditor", tiles[1].gameTile.imageName);
 		Assert.True(File.Exists(Path.Combine(Registry.gamesXMLDir, "SC_0001_default.xml")));
+		// A file without tile data, or one cut short, hides no other tile.
+		File.WriteAllText(Path.Combine(Registry.gamesXMLDir, "SC_list.xml"), "<tile><game_data/></tile>");
+		File.WriteAllText(Path.Combine(Registry.gamesXMLDir, "SC_00001700000200.xml"), "<tile><tile_data><label>Story");
+		StartTests.Start("story", "--data", player.settings.data);
+		Assert.Equal(labels, Tiles().Select(t => t.tileLabel.text));
 	}
 
 	[Theory]
