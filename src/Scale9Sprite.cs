@@ -22,6 +22,7 @@ public class Scale9Sprite : MonoBehaviour
     }
 
     MeshFilter meshFilter;
+    Mesh mesh;
 
     Vector2 lastWidthHeight = new Vector2();
     /// <summary>
@@ -108,7 +109,10 @@ public class Scale9Sprite : MonoBehaviour
         widthHeight.x = Mathf.Max(widthHeight.x, 2f * borderSize);
         widthHeight.y = Mathf.Max(widthHeight.y, 2f * borderSize);
 
-        meshFilter.sharedMesh = new Mesh();
+        // The mesh made by the last rebuild is destroyed as its replacement is made.
+        if (mesh != null)
+            DestroyImmediate(mesh);
+        meshFilter.sharedMesh = mesh = new Mesh();
         float width2 = widthHeight.x * 0.5f, height2 = widthHeight.y * 0.5f;
         // A 4 by 4 vertex grid, rows top to bottom, columns left to right; the outer cells keep a
         // fixed border size while the middle ones stretch.
@@ -136,29 +140,29 @@ public class Scale9Sprite : MonoBehaviour
         };
         // The texture is cut into equal thirds, so its corners must fill a third of each side.
         float uvX = 1.0f / 3.0f, uvX2 = uvX * 2.0f;
-        // UV rows run from v 0 upwards while vertex rows run from the top down, so row order is
-        // reversed relative to the vertices.
+        // UV rows run from v 0 upwards while vertex rows run from the top down, so the top row of
+        // vertices takes v 1, the texture's top.
         Vector2[] uv = new Vector2[]
         {
-            new Vector2(0, 0),
-            new Vector2(uvX, 0),
-            new Vector2(uvX2, 0),
-            new Vector2(1, 0),
-
-            new Vector2(0, uvX),
-            new Vector2(uvX, uvX),
-            new Vector2(uvX2, uvX),
-            new Vector2(1, uvX),
+            new Vector2(0, 1),
+            new Vector2(uvX, 1),
+            new Vector2(uvX2, 1),
+            new Vector2(1, 1),
 
             new Vector2(0, uvX2),
             new Vector2(uvX, uvX2),
             new Vector2(uvX2, uvX2),
             new Vector2(1, uvX2),
 
-            new Vector2(0, 1),
-            new Vector2(uvX, 1),
-            new Vector2(uvX2, 1),
-            new Vector2(1, 1)
+            new Vector2(0, uvX),
+            new Vector2(uvX, uvX),
+            new Vector2(uvX2, uvX),
+            new Vector2(1, uvX),
+
+            new Vector2(0, 0),
+            new Vector2(uvX, 0),
+            new Vector2(uvX2, 0),
+            new Vector2(1, 0)
         };
         Vector3[] normals = new Vector3[vertices.Length];
         for (int i = 0; i < normals.Length; i++)
