@@ -71,15 +71,16 @@ public class AdaptiveTexture : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Runs one load at a time because the downloader waits on this before taking the next entry.
+	/// Runs one load at a time because the downloader waits on this before taking the next entry;
+	/// the load runs on the downloader, so it ends even when this object goes with its scene.
 	/// </summary>
 	public IEnumerator Download()
 	{
 		switch(textureType) {
-			case TextureType.Texture:		yield return StartCoroutine(DownloadTexture());		break;
-			case TextureType.Sprite:		yield return StartCoroutine(DownloadSprite());		break;
-			case TextureType.UITexture:		yield return StartCoroutine(DownloadUITexture());	break;
-			default:						yield return StartCoroutine(DownloadAtlas());		break;
+			case TextureType.Texture:		yield return downloader.StartCoroutine(DownloadTexture());		break;
+			case TextureType.Sprite:		yield return downloader.StartCoroutine(DownloadSprite());		break;
+			case TextureType.UITexture:		yield return downloader.StartCoroutine(DownloadUITexture());	break;
+			default:						yield return downloader.StartCoroutine(DownloadAtlas());		break;
 		}
 	}
 
@@ -90,7 +91,7 @@ public class AdaptiveTexture : MonoBehaviour
 		}
 
 		string textureName = renderer.material.mainTexture.name;
-		yield return StartCoroutine(LoadTexture(textureName, renderer.material));
+		yield return downloader.StartCoroutine(LoadTexture(textureName, renderer.material));
 	}
 
 	private IEnumerator DownloadSprite()
@@ -102,7 +103,7 @@ public class AdaptiveTexture : MonoBehaviour
 		}
 		
 		string textureName = r.sprite.texture.name;
-		yield return StartCoroutine(LoadTexture(textureName, r));
+		yield return downloader.StartCoroutine(LoadTexture(textureName, r));
 	}
 
 	private IEnumerator DownloadUITexture()
@@ -114,7 +115,7 @@ public class AdaptiveTexture : MonoBehaviour
 		}
 
 		string textureName = uiTexture.mainTexture.name;
-		yield return StartCoroutine(LoadTexture(textureName, uiTexture));
+		yield return downloader.StartCoroutine(LoadTexture(textureName, uiTexture));
 	}
 
 	private IEnumerator DownloadAtlas()
@@ -126,7 +127,7 @@ public class AdaptiveTexture : MonoBehaviour
 		}
 
 		string textureName = uiSprite.atlas.spriteMaterial.mainTexture.name;
-		yield return StartCoroutine(LoadTexture(textureName, uiSprite.atlas.spriteMaterial));
+		yield return downloader.StartCoroutine(LoadTexture(textureName, uiSprite.atlas.spriteMaterial));
 	}
 
 	/// <summary>
@@ -170,6 +171,11 @@ public class AdaptiveTexture : MonoBehaviour
 			}
 
 			loadedTextures.Add(textureName, newTexture);
+
+			// An object gone with its scene during the request keeps its copy for the next one.
+			if(this == null) {
+				yield break;
+			}
 		}
 		SetTexture(target, newTexture);
 	}

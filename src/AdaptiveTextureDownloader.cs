@@ -25,7 +25,10 @@ public class AdaptiveTextureDownloader : MonoBehaviour
 		while(AdaptiveTexture.queue.Count > 0) {
 			
 			AdaptiveTexture t = AdaptiveTexture.queue.Dequeue();
-			yield return StartCoroutine(t.Download());
+			// An entry whose object went with its scene while it waited is skipped.
+			if(t != null) {
+				yield return StartCoroutine(t.Download());
+			}
 		}
 		processingQueue = false;
 	}

@@ -16,14 +16,15 @@ public class MiscTests
 		return new Texture2D(size, size).EncodeToPNG();
 	}
 
-	/// <summary>A small local server of high-resolution textures (the first car's body only), counting the requests it answers.</summary>
+	/// <summary>A small local server of high-resolution textures (the first car's body only), counting the requests it answers;
+	/// it answers those it lacks after the delay given.</summary>
 	sealed class TextureServer : IDisposable
 	{
 		readonly HttpListener listener = new HttpListener();
 		public readonly string url;
 		public int requests;
 
-		public TextureServer()
+		public TextureServer(int delay = 0)
 		{
 			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
 			probe.Start();
@@ -39,6 +40,7 @@ public class MiscTests
 					try { c = listener.GetContext(); } catch { return; }
 					Interlocked.Increment(ref requests);
 					byte[] body = c.Request.Url.LocalPath == "/hires/Car 1 (Van)_h.png" ? Png(160) : null;
+					if (body == null) Thread.Sleep(delay);
 					c.Response.StatusCode = body == null ? 404 : 200;
 					if (body != null) c.Response.OutputStream.Write(body, 0, body.Length);
 					c.Response.Close();
@@ -76,6 +78,15 @@ public class MiscTests
 		Assert.Equal(4f, car.bounds.size.x, 3);
 		Assert.True(File.Exists(Saved(player)));
 		Assert.Null(car.GetComponent<AdaptiveTexture>());
+	}
+
+	[Fact]
+	public void ASceneLeftWhileItsTextureLoadsLeavesTheNextScenesTexturesLoading()
+	{
+		using TextureServer server = new TextureServer(2000);
+		Player player = StartTests.Start("garage", "--hires", server.url);
+		// The slides end while the last one's request is unanswered.
+		Assert.Equal(160, FirstCar(player).sprite.texture.width);
 	}
 
 	[Theory]
