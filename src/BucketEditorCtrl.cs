@@ -5,6 +5,7 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using System.Text;
+using System.Globalization;
 using System.Xml.Serialization;
 using System.Xml.XPath;
 
@@ -159,11 +160,15 @@ public class BucketEditorCtrl : MonoBehaviour
     public void CheckBucketName()
     {
         bool valid = true;
+        // Stored names are shaped for Arabic, so the typed name is shaped before the comparison.
+        string bucketName = MBBPopupMgr.instance.inputBucketName.value;
+        if (Registry.applicationLanguage == SystemLanguage.Arabic)
+            bucketName = ArabicFixer.Fix(bucketName, true, true);
         foreach (var b in buckets)
         {
             // Names must be unique among other buckets; the selected bucket may keep its own name.
             if (b.GetInstanceID() != selectedBucket.GetInstanceID() &&
-                b.bucketName == MBBPopupMgr.instance.inputBucketName.value)
+                b.bucketName == bucketName)
             {
                 valid = false;
                 break;
@@ -180,9 +185,6 @@ public class BucketEditorCtrl : MonoBehaviour
             }
             // Self-assignment runs the setter so the toggle and grid follow the selection.
             selectedBucket = selectedBucket;
-            string bucketName = MBBPopupMgr.instance.inputBucketName.value;
-            if (Registry.applicationLanguage == SystemLanguage.Arabic)
-                bucketName = ArabicFixer.Fix(bucketName, true, true);
             selectedBucket.SetName(bucketName);
             selectedBucket.SetColor(MBBPopupMgr.instance.bucketColorToggleGO);
 
@@ -338,7 +340,7 @@ public class BucketEditorCtrl : MonoBehaviour
             {
                 toWrite += "\t\t<bucket>\n"
                 + "\t\t\t<name>" + ContainerRegistry.EncodeXml(b.bucketName) + "</name>\n"
-                + "\t\t\t<color>" + b.color.r + "#" + b.color.g + "#" + b.color.b + "</color>\n"
+                + "\t\t\t<color>" + b.color.r.ToString(CultureInfo.InvariantCulture) + "#" + b.color.g.ToString(CultureInfo.InvariantCulture) + "#" + b.color.b.ToString(CultureInfo.InvariantCulture) + "</color>\n"
                 + "\t\t\t<contents>\n";
                 for (int j = 0; j < b.bucketContents.Count; j++)
                     toWrite += "\t\t\t\t<image type='" + b.bucketContentsTags[j].ToLower() + "'>" + b.bucketContents[j].name + "</image>\n";

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Xml;
 using System.IO;
+using System.Globalization;
 
 public class BucketPlayerCtrl : MonoBehaviour
 {
@@ -70,28 +71,32 @@ public class BucketPlayerCtrl : MonoBehaviour
 	/// </summary>
 	System.Collections.IEnumerator LoadCustomPhoto(string picName, BucketCard bcard, BucketPlayer bucket, List<Object> contentsToPlace)
 	{
-			// If the camera roll folder is missing, the card keeps no texture and no bucket lists
-			// it.
+			// If the camera roll folder is missing, the game leaves for the dashboard as on a
+			// failed load.
 			if(Directory.Exists(Registry.cameraRollPath))
 			{
 				string picPath = Registry.cameraRollPath + picName;
 				WWW fileAccess = new WWW("file://" + picPath);
 				yield return fileAccess;
 				
-				// Any load failure leaves the game and returns to the dashboard scene.
-				if(!string.IsNullOrEmpty(fileAccess.error) || !fileAccess.isDone || fileAccess.texture == null)
+				// Any load failure leaves the game and returns to the dashboard scene. The texture
+				// is read once: each read of WWW.texture makes a new one.
+				Texture2D cardTex = null;
+				if(!string.IsNullOrEmpty(fileAccess.error) || !fileAccess.isDone || (cardTex = fileAccess.texture) == null)
 				{
 					KeychainWrapper.Log(fileAccess.error);
+					fileAccess.Dispose();
 					LoadMain();
 					yield break;
 				}
-
-				Texture2D cardTex = fileAccess.texture;
+				fileAccess.Dispose();
 				
 				bcard.picTexture = cardTex;
 				bucket.bucketContents.Add(cardTex);
 				contentsToPlace.Add(cardTex);
 			}
+			else
+				LoadMain();
 	}
 	
 	void GetBucketDataFromXml()
@@ -145,9 +150,9 @@ public class BucketPlayerCtrl : MonoBehaviour
                             // "1#0.5#0" gives orange; alpha is always opaque.
                             string[] colorArr = detail.InnerText.Split('#');
 							Color c = new Color();
-							c.r = float.Parse(colorArr[0]);
-							c.g = float.Parse(colorArr[1]);
-							c.b = float.Parse(colorArr[2]);
+							c.r = float.Parse(colorArr[0], CultureInfo.InvariantCulture);
+							c.g = float.Parse(colorArr[1], CultureInfo.InvariantCulture);
+							c.b = float.Parse(colorArr[2], CultureInfo.InvariantCulture);
 							c.a = 1f;
 							bp.SetColor(c);
 							break;

@@ -106,11 +106,20 @@ public class BucketTests
 	[Fact]
 	public void TwoFilledBucketsAreSavedWithTheirPicturesAndPlayed()
 	{
+		// On a device whose numbers take a decimal comma, the colours are still written and read with a dot.
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try { SaveAndPlayTwoBuckets(); }
+		finally { CultureInfo.CurrentCulture = culture; }
+	}
+
+	static void SaveAndPlayTwoBuckets()
+	{
 		Player player = StartTests.Start("brain");
 		Do(player, "tap 000000_0BIG-Tile", "tap 1-Bucket", "tap MBRadioPopup/ConfirmButton", "wait 1");
 		Assert.Equal("BucketEditor", player.Scene);
 		Do(player, "tap Bucket0/AddButton", "type Pets", "tap ColorRed", "tap BucketPopup/BucketButtons/ConfirmButton", "wait 1");
-		Do(player, "tap Images-Animals/Grid/cat", "wait 1", "tap Bucket1/AddButton", "type Pets", "tap ColorBlue", "tap BucketPopup/BucketButtons/ConfirmButton");
+		Do(player, "tap Images-Animals/Grid/cat", "wait 1", "tap Bucket1/AddButton", "type Pets", "tap ColorOrange", "tap BucketPopup/BucketButtons/ConfirmButton");
 		Assert.Equal(1f, MBBPopupMgr.instance.bucketNameWarning.alpha);
 		Do(player, "tap BucketNameInput", "type \b\b\b\bSea", "tap BucketPopup/BucketButtons/ConfirmButton", "wait 1");
 		Do(player, "drag Images-Animals/Grid/dog to Images-Animals/Grid/fish", "wait 1",
@@ -120,11 +129,12 @@ public class BucketTests
 		string xml = File.ReadAllText(Assert.Single(Directory.GetFiles(Registry.gamesXMLDir, "MBB_0000*.xml"), f => !f.Contains("default")));
 		Assert.Contains("<label>My pets</label>", xml);
 		Assert.Contains("<name>Pets</name>\n\t\t\t<color>1#0#0</color>\n\t\t\t<contents>\n\t\t\t\t<image type='animals'>cat</image>", xml);
-		Assert.Contains("<name>Sea</name>\n\t\t\t<color>0#0#1</color>\n\t\t\t<contents>\n\t\t\t\t<image type='animals'>fish</image>", xml);
+		Assert.Contains("<name>Sea</name>\n\t\t\t<color>1#0.5#0</color>\n\t\t\t<contents>\n\t\t\t\t<image type='animals'>fish</image>", xml);
 		Assert.DoesNotContain("dog", xml);
 		Do(player, "tap PlayButton", "wait 3");
 		Assert.Equal("BucketPlayer", player.Scene);
 		Assert.Equal(new[] { "Pets", "Sea" }, BucketPlayerCtrl.instance.buckets.Select(b => b.bucketName));
 		Assert.Equal("fish", BucketPlayerCtrl.instance.buckets[1].bucketContents.Single().name);
+		Assert.Equal(new Color(1f, 0.5f, 0f), BucketPlayerCtrl.instance.buckets[1].bucketChecked.color);
 	}
 }
