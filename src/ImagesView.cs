@@ -161,15 +161,17 @@ public class ImagesView : MonoBehaviour
         {
             WWW fileAccess = new WWW("file://" + picturePath);
             yield return fileAccess;
-            if (!string.IsNullOrEmpty(fileAccess.error) || !fileAccess.isDone || fileAccess.texture == null)
+            // The texture is read once: each read of WWW.texture makes a new one.
+            if (!string.IsNullOrEmpty(fileAccess.error) || !fileAccess.isDone || (fileTexture = fileAccess.texture) == null)
             {
                 KeychainWrapper.Log(fileAccess.error);
+                fileAccess.Dispose();
 
                 RemoveFromAvailable(picturePath, true);
 
                 yield break;
             }
-            fileTexture = fileAccess.texture;
+            fileAccess.Dispose();
         }
 
         GalleryPicture photo = Instantiate(picPrefab, Vector3.zero, Quaternion.identity) as GalleryPicture;
@@ -194,11 +196,15 @@ public class ImagesView : MonoBehaviour
         photo.picture_UITexture.mainTexture = fileTexture;
         photo.name = photo.path.Substring(picturePath.LastIndexOf("_")+1);
         photo.name = photo.name.Replace(".jpg", string.Empty).Replace(".png", string.Empty).Replace(".jpeg", string.Empty);
-        // Adds only if no picture with this path is listed yet; the new object is still parented
-        // to the grid either way.
+        // Adds only if no picture with this path is listed yet; otherwise the new object is a
+        // duplicate from another page-load and leaves the grid.
         if( availablePictures.Where( gp => gp.path == picturePath ).ToList().Count <= 0 )
         {
             availablePictures.Add(photo);
+        }
+        else
+        {
+            DestroyImmediate(photo.gameObject);
         }
         availablePictures = availablePictures.OrderByDescending(gp => gp.path.Substring(gp.path.LastIndexOf("_") + 1)).ToList();
         picturesGrid.repositionNow = true;
@@ -233,7 +239,7 @@ public class ImagesView : MonoBehaviour
             }
             else
             {
-                MBBImagesScrollviewCtrl.instance.noContentLabel.enabled = false;
+                if (MBBImagesScrollviewCtrl.instance != null) { MBBImagesScrollviewCtrl.instance.noContentLabel.enabled = false; }
                 foreach (Texture2D textureContent in contents)
                 {
                     // Bucket items are keyed by texture name, so a name already in the grid is not
@@ -432,9 +438,14 @@ public class ImagesView : MonoBehaviour
                         }
                         
                         // Waits for each load so a failed path is removed before the next index is
-                        // used.
+                        // used: going forward, the later paths then move down one, so the next one
+                        // is at the same index and the end is one less.
+                        int pathsCount = allCustomPicsPaths.Count;
                         yield return StartCoroutine(LoadCustomPicture(allCustomPicsPaths[path], (endIndex > startIndex)));
-                        path += 1 * ((startIndex < endIndex) ? 1 : -1);
+                        if (startIndex < endIndex && allCustomPicsPaths.Count < pathsCount)
+                            endIndex--;
+                        else
+                            path += 1 * ((startIndex < endIndex) ? 1 : -1);
                         if (path == endIndex)
                         {
                             loadingLbl.gameObject.SetActive(false);

@@ -5,7 +5,7 @@ using Xunit;
 
 /// <summary>
 /// The pictures through the player, in the hotspot editor: the bundled pictures, the camera-roll photos, the in-app
-/// camera, the album and deleting a photo.
+/// camera, the album and deleting a photo; and the sequence editor's photo grid, which loads its photos a page at a time.
 /// </summary>
 public class PicturesTests
 {
@@ -69,5 +69,30 @@ public class PicturesTests
 		player.Do("tap PIC_MBH_1700000000000/DeletePhoto");
 		Assert.Empty(Photos());
 		Assert.Null(DorriBexHotspotControls.instance.chosenImageRenderer.sprite);
+	}
+
+	[Fact]
+	public void TheSequenceGridPagesInEachPhotoOnceAndSkipsOnlyAPhotoGoneFromTheDevice()
+	{
+		string data = Path.Combine(Path.GetTempPath(), "player-tests", Path.GetRandomFileName());
+		string roll = Path.Combine(data, "brain", "CameraRoll");
+		Directory.CreateDirectory(roll);
+		byte[] jpg = new Texture2D(312, 234).EncodeToJPG();
+		for (int i = 10; i < 50; i++) File.WriteAllBytes(Path.Combine(roll, "PIC_MB_S_17000000000" + i + ".jpg"), jpg);
+		Player player = StartTests.Start("brain", "--data", data);
+		foreach (string line in new[] { "tap 000000_0BIG-Tile", "tap 3-Sequence", "tap MBRadioPopup/ConfirmButton", "wait 3", "tap Picture_Slot_0/Add", "tap CustomPhotosToggle", "wait 2" })
+			Assert.True(player.Do(line), line);
+		Transform grid = Player.Find("Images-CustomPhotos/Grid").transform;
+		// A photo removed from the device meanwhile fails to load as the page after a deleted photo comes in.
+		File.Delete(Path.Combine(roll, "PIC_MB_S_1700000000038.jpg"));
+		foreach (string line in new[] { "drag 960,0 to 0,0", "tap 1700000000041/DeleteButton", "wait 2" })
+			Assert.True(player.Do(line), line);
+		Assert.Equal(new[] { "39", "37", "36", "35", "34", "33", "32", "31", "30" }, grid.Cast<Transform>().Select(t => t.name.Substring(11)));
+		// Two deletes in a row: the second page-load starts while the first still loads.
+		foreach (string line in new[] { "tap 1700000000030/DeleteButton", "tap 1700000000031/DeleteButton", "wait 2" })
+			Assert.True(player.Do(line), line);
+		string[] shown = grid.Cast<Transform>().Select(t => t.name).ToArray();
+		Assert.Equal(shown.Distinct(), shown);
+		Assert.Equal(9, shown.Length);
 	}
 }
