@@ -167,6 +167,10 @@ public class MBFImagesScrollviewCtrl : MonoBehaviour
         {
             foreach (ImagesView imageView in imagesViews)
             {
+                // Grids hidden by ShowGrid are inactive and their children would be skipped, so
+                // the grid is activated for the search and then restored.
+                bool pgActive = imageView.picturesGrid.gameObject.activeSelf;
+                imageView.picturesGrid.gameObject.SetActive(true);
                 UITexture[] textures = imageView.GetComponentsInChildren<UITexture>();
                 foreach (UITexture tex in textures)
                 {
@@ -184,6 +188,7 @@ public class MBFImagesScrollviewCtrl : MonoBehaviour
                         }
                     }
                 }
+                imageView.picturesGrid.gameObject.SetActive(pgActive);
             }
         }
     }

@@ -97,9 +97,9 @@ public class PictureSlot : MonoBehaviour
 		{
 			add.SetActive(false);
 		}
-		// Insert is hidden on every state but Add, so Add shows the add object while the insert
+		// Insert is hidden on every state but Insert, so Add shows the add object while the insert
 		// object is turned off.
-		if (state != SlotState.Add)
+		if (state != SlotState.Insert)
 		{
 			insert.SetActive(false);
 		}
@@ -247,7 +247,7 @@ public class PictureSlot : MonoBehaviour
 
 	public void ShowArrowAnim()
 	{
-		StartCoroutine("WaitAndShowArrow");
+		StartCoroutine("WaitAndShowArrow", 0f);
 	}
 
 	private IEnumerator WaitAndShowArrow(float delay)

@@ -70,6 +70,7 @@ public class PlayedPicture : MonoBehaviour
 	{
 		sequencePlayerMgr = GameObject.FindGameObjectWithTag("SequenceEditor").GetComponent<SequencePlayerMgr>();
 		aS = GetComponent<AudioSource>();
+		pictureUITex = GetComponentInChildren<UITexture>();
 		arrowBody.alpha = 0f;
 	}
 
@@ -168,7 +169,7 @@ public class PlayedPicture : MonoBehaviour
 	public void StopBounce()
 	{
 		StopCoroutine("BounceAnimation");
-		base.transform.localScale = Vector2.one;
+		base.transform.localScale = Vector3.one;
 		isReady = true;
 	}
 

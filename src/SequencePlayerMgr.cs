@@ -3,6 +3,7 @@ using System.IO;
 using System.Xml;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public class SequencePlayerMgr : MonoBehaviour {
@@ -79,30 +80,35 @@ public class SequencePlayerMgr : MonoBehaviour {
 	}
 
 	IEnumerator LoadCustomPhoto(string picName, int i){
+		// Counted whether or not the camera roll folder exists, so SetCards never places the
+		// reserved slot empty; a missing folder goes to main as a failed load does.
+		nPicInLoading++;
 		if (Directory.Exists(Registry.cameraRollPath)) {
 			string picPath = Registry.cameraRollPath + picName;
-			// Counted only when the camera roll folder exists; if it is missing the slot stays
-			// null and nothing waits for it.
-			nPicInLoading++;
 			WWW fileAccess = new WWW ("file://" + picPath);
 			yield return fileAccess;
 					
-			if (!(string.IsNullOrEmpty (fileAccess.error)) || !fileAccess.isDone || fileAccess.texture == null) {
+			// The texture is read once: each read of WWW.texture makes a new one.
+			Texture2D cardTex = null;
+			if (!(string.IsNullOrEmpty (fileAccess.error)) || !fileAccess.isDone || (cardTex = fileAccess.texture) == null) {
 				//error loading pic (most likely it's been deleted), go to main
 				KeychainWrapper.Log (fileAccess.error);
+				fileAccess.Dispose ();
 				// A failed load leaves nPicInLoading raised, so SetCards keeps waiting while the
 				// main scene loads.
 				LoadMain ();
 				yield break;
 			} else {
 				//pic found: add it to registry
-				Texture2D cardTex = fileAccess.texture;
+				fileAccess.Dispose ();
 				cardTex.name = picName;
 				// Written by index i, which was reserved before the coroutine started, so the
 				// sequence order holds however loads finish.
 				sequenceCards[i] = cardTex;
 				nPicInLoading--;
 			}
+		} else {
+			LoadMain ();
 		}
 	}
 
@@ -185,7 +191,8 @@ public class SequencePlayerMgr : MonoBehaviour {
 		}
 
 		//Shuffle cards
-		Array.Sort(cardsToPlace, delegate(object a, object b) { return UnityEngine.Random.Range(-1,2); });
+		// Each card gets one random key, so the order is consistent and unbiased.
+		cardsToPlace = cardsToPlace.OrderBy(c => UnityEngine.Random.Range(0f, 1f)).ToArray();
 	}
 
 	void PlaceCards () {
