@@ -39,8 +39,7 @@ public class ChoicePopup : MonoBehaviour {
 	void Hide()
 	{
 		ResetToggles();
-		// Only the component is disabled; the popup object stays active.
-		this.enabled = false;
+		gameObject.SetActive(false);
 	}
 	
 	void ResetToggles()

@@ -82,9 +82,7 @@ public class FlashcardCard : MonoBehaviour
 
     void Awake()
     {
-        // The Color constructor takes floats, so these components are far above 1 and do not give
-        // a mid grey. Tweening from this value starts from an over-bright color clamped to white.
-        greyOverlay = new Color(180, 180, 180, 255);
+        greyOverlay = new Color(180 / 255f, 180 / 255f, 180 / 255f, 1f);
 
         cardBtn = GetComponent<UIButton>();
         cardPanel = GetComponent<UIPanel>();
@@ -341,8 +339,7 @@ public class FlashcardCard : MonoBehaviour
         ));
 
         cardDescrTC.from = Color.white;
-        // The components are 0–255 values passed to a float Color, as with greyOverlay.
-        cardDescrTC.to = new Color(180,180,180,128);
+        cardDescrTC.to = new Color(180 / 255f, 180 / 255f, 180 / 255f, 128 / 255f);
         cardDescrTC.ResetToBeginning();
         cardDescrTC.PlayForward();
     }
@@ -366,9 +363,9 @@ public class FlashcardCard : MonoBehaviour
 
             yield return new WaitForSeconds(0.5f);
             // Reveals the other side 0.5 s after the success bounce starts.
-            FlipCard();
-
+            // The flip itself holds isAnimating until it ends.
             isAnimating = false;
+            FlipCard();
         }
     }
 
@@ -392,13 +389,13 @@ public class FlashcardCard : MonoBehaviour
             iTween.ShakeRotation(gameObject, Vector3.one * forceK, 0.5f);
 
             cardTexTC.from = Color.white;
-            cardTexTC.to = new Color(241, 68, 34, 255);
+            cardTexTC.to = new Color(241 / 255f, 68 / 255f, 34 / 255f, 1f);
             cardTexTC.ResetToBeginning();
             cardTexTC.PlayForward();
 
             yield return new WaitForSeconds(0.5f);
 
-            cardTexTC.from = new Color(241, 68, 34, 255);
+            cardTexTC.from = new Color(241 / 255f, 68 / 255f, 34 / 255f, 1f);
             cardTexTC.to = Color.white;
             cardTexTC.ResetToBeginning();
             cardTexTC.PlayForward();

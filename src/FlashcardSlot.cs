@@ -552,7 +552,7 @@ public class FlashcardSlot : MonoBehaviour
         ));
 
         cardDescrTC.from = Color.white;
-        cardDescrTC.to = new Color(180, 180, 180, 128);
+        cardDescrTC.to = new Color(180 / 255f, 180 / 255f, 180 / 255f, 128 / 255f);
         cardDescrTC.ResetToBeginning();
         cardDescrTC.PlayForward();
     }

@@ -219,9 +219,9 @@ public class FlashcardsPlayerCtrl : MonoBehaviour
 
                 i++;
 			}
-			}
 			
 			StartCoroutine( StartTipMode() );
+			}
 		}
 
 		IEnumerator StartTipMode()

@@ -57,8 +57,8 @@ public class FlashcardsSoundMgrSoundMgr : MonoBehaviour
 
 		void PlaySound( AudioClip clip )
 		{		
-			// The clip plays on a temporary source, so the volume set on aS has no effect on it.
-			AudioSource.PlayClipAtPoint( clip, Vector3.zero );
+			// The clip plays on a temporary source at the volume set on aS.
+			AudioSource.PlayClipAtPoint( clip, Vector3.zero, aS.volume );
 		}
 
 		public void PlayDrop() 

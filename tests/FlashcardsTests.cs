@@ -149,6 +149,9 @@ public class FlashcardsTests
 		Player player = Play();
 		string current = CurrentDescription();
 		Do(player, "tap " + CardPath(current, false));
+		// The wrong card's picture is tinted red for a moment.
+		Color tint = FlashcardsPlayerCtrl.instance.cardsList.First(c => c.cardDescription != current).cardUITex.color;
+		Assert.Equal(new[] { 241, 68, 34 }, new[] { tint.r, tint.g, tint.b }.Select(v => Mathf.RoundToInt(v * 255f)));
 		player.Run(1.5f);
 		Assert.Equal(1, FlashcardsRegistry.wrongAttemps);
 		Assert.Equal(current, CurrentDescription());
