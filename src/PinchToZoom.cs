@@ -53,6 +53,10 @@ public class PinchToZoom : MonoBehaviour
 			return;
 		}
 
+		// Finger ids are looked up in Input.touches, whose order does not follow them.
+		int first = TouchIndex(firstTouchId);
+		int second = TouchIndex(secondTouchId);
+
 		// process input
 		if (Input.multiTouchEnabled)
 		{
@@ -77,9 +81,9 @@ public class PinchToZoom : MonoBehaviour
 					
 				case PinchState.LookForSecondTouch:
 					// The first touch must still be there	
-					if (Input.touchCount <= firstTouchId ||
-					    Input.touches[firstTouchId].phase == TouchPhase.Ended ||
-					    Input.touches[firstTouchId].phase == TouchPhase.Canceled)
+					if (Input.touchCount <= first ||
+					    Input.touches[first].phase == TouchPhase.Ended ||
+					    Input.touches[first].phase == TouchPhase.Canceled)
 					{
 						state = PinchState.LookForFirstTouch;
 					}
@@ -109,27 +113,27 @@ public class PinchToZoom : MonoBehaviour
 				// "Character".
 				case PinchState.ValidatePinch:
 					// The first touch must still be there
-					if (Input.touchCount <= firstTouchId ||
-						Input.touches[firstTouchId].phase == TouchPhase.Ended ||
-						Input.touches[firstTouchId].phase == TouchPhase.Canceled)
+					if (Input.touchCount <= first ||
+						Input.touches[first].phase == TouchPhase.Ended ||
+						Input.touches[first].phase == TouchPhase.Canceled)
 					{
 						state = PinchState.LookForFirstTouch;
 						break;
 					}
 					
 					// The second touch must still be there
-					if (Input.touchCount <= secondTouchId ||
-						Input.touches[secondTouchId].phase == TouchPhase.Ended ||
-						Input.touches[secondTouchId].phase == TouchPhase.Canceled)
+					if (Input.touchCount <= second ||
+						Input.touches[second].phase == TouchPhase.Ended ||
+						Input.touches[second].phase == TouchPhase.Canceled)
 					{
 						state = PinchState.LookForSecondTouch;
 						break;
 					}
 
 					// Raycasting
-					RaycastHit[] hitsFirstTouch = Physics.RaycastAll(Camera.main.ScreenPointToRay((Vector3)Input.touches[firstTouchId].position), 
+					RaycastHit[] hitsFirstTouch = Physics.RaycastAll(Camera.main.ScreenPointToRay((Vector3)Input.touches[first].position), 
 					                                                 Mathf.Infinity, layerMask);
-					RaycastHit[] hitsSecondTouch = Physics.RaycastAll(Camera.main.ScreenPointToRay((Vector3)Input.touches[secondTouchId].position), 
+					RaycastHit[] hitsSecondTouch = Physics.RaycastAll(Camera.main.ScreenPointToRay((Vector3)Input.touches[second].position), 
 					                                                  Mathf.Infinity, layerMask);
 					
 					foreach (RaycastHit rhFT in hitsFirstTouch)
@@ -148,10 +152,10 @@ public class PinchToZoom : MonoBehaviour
 									hRef = lastHitSticker.height;
 									wRef = lastHitSticker.width;
 						
-									firstTouchDistance = Vector2.Distance(Input.touches[firstTouchId].position, Input.touches[secondTouchId].position);
+									firstTouchDistance = Vector2.Distance(Input.touches[first].position, Input.touches[second].position);
 									posRef = lastHitSticker.transform.position;
-									angleRef = Mathf.Atan2(Input.touches[secondTouchId].position.y - Input.touches[firstTouchId].position.y, 
-								                           Input.touches[secondTouchId].position.x - Input.touches[firstTouchId].position.x) * Mathf.Rad2Deg;
+									angleRef = Mathf.Atan2(Input.touches[second].position.y - Input.touches[first].position.y, 
+								                           Input.touches[second].position.x - Input.touches[first].position.x) * Mathf.Rad2Deg;
 									state = PinchState.PinchUpdate;
 									// Returning skips the InvalidPinch assignment below.
 									return;
@@ -166,18 +170,18 @@ public class PinchToZoom : MonoBehaviour
 				// An invalid pinch stays inert until a finger lifts, then detection restarts.
 				case PinchState.InvalidPinch:
 					// The first touch must still be there
-					if (Input.touchCount <= firstTouchId ||
-						Input.touches[firstTouchId].phase == TouchPhase.Ended ||
-						Input.touches[firstTouchId].phase == TouchPhase.Canceled)
+					if (Input.touchCount <= first ||
+						Input.touches[first].phase == TouchPhase.Ended ||
+						Input.touches[first].phase == TouchPhase.Canceled)
 					{
 						state = PinchState.LookForFirstTouch;
 						break;
 					}
 
 					// The second touch must still be there
-					if (Input.touchCount <= secondTouchId ||
-						Input.touches[secondTouchId].phase == TouchPhase.Ended ||
-						Input.touches[secondTouchId].phase == TouchPhase.Canceled)
+					if (Input.touchCount <= second ||
+						Input.touches[second].phase == TouchPhase.Ended ||
+						Input.touches[second].phase == TouchPhase.Canceled)
 					{
 						state = PinchState.LookForSecondTouch;
 						break;
@@ -186,26 +190,26 @@ public class PinchToZoom : MonoBehaviour
 				
 				case PinchState.PinchUpdate:
 					
-					if (Input.touchCount <= firstTouchId ||
-						Input.touches[firstTouchId].phase == TouchPhase.Ended ||
-						Input.touches[firstTouchId].phase == TouchPhase.Canceled)
+					if (Input.touchCount <= first ||
+						Input.touches[first].phase == TouchPhase.Ended ||
+						Input.touches[first].phase == TouchPhase.Canceled)
 					{
 						state = PinchState.LookForFirstTouch;
 						break;
 					}
 					
-					if (Input.touchCount <= secondTouchId ||
-						Input.touches[secondTouchId].phase == TouchPhase.Ended ||
-						Input.touches[secondTouchId].phase == TouchPhase.Canceled)
+					if (Input.touchCount <= second ||
+						Input.touches[second].phase == TouchPhase.Ended ||
+						Input.touches[second].phase == TouchPhase.Canceled)
 					{
 						state = PinchState.LookForSecondTouch;
 						break;
 					}
 
-					if (Input.touches[firstTouchId].phase == TouchPhase.Moved ||
-					    Input.touches[secondTouchId].phase == TouchPhase.Moved)
+					if (Input.touches[first].phase == TouchPhase.Moved ||
+					    Input.touches[second].phase == TouchPhase.Moved)
 					{
-						currentTouchDistance = Vector2.Distance(Input.touches[firstTouchId].position, Input.touches[secondTouchId].position);
+						currentTouchDistance = Vector2.Distance(Input.touches[first].position, Input.touches[second].position);
 						// The scale factor is relative to the starting finger distance. Fingers
 						// moved from 200 to 300 px give 1.5, so a 160 px sticker becomes 240 px.
 						pinchK = currentTouchDistance/firstTouchDistance;
@@ -239,14 +243,14 @@ public class PinchToZoom : MonoBehaviour
 						scAssetComponent.AdaptCollider();
 				
 						// Rotation
-						angleCurr = Mathf.Atan2(Input.touches[secondTouchId].position.y - Input.touches[firstTouchId].position.y, 
-						                        Input.touches[secondTouchId].position.x - Input.touches[firstTouchId].position.x) * Mathf.Rad2Deg;
+						angleCurr = Mathf.Atan2(Input.touches[second].position.y - Input.touches[first].position.y, 
+						                        Input.touches[second].position.x - Input.touches[first].position.x) * Mathf.Rad2Deg;
 						// Rotation is applied in steps, and angleRef is updated each frame so each
 						// step is counted only once.
 						float angleDelta = angleCurr - angleRef;
 						lastHitSticker.transform.Rotate(0f, 0f, angleDelta);
-						angleRef = Mathf.Atan2(Input.touches[secondTouchId].position.y - Input.touches[firstTouchId].position.y, 
-						                       Input.touches[secondTouchId].position.x - Input.touches[firstTouchId].position.x) * Mathf.Rad2Deg;
+						angleRef = Mathf.Atan2(Input.touches[second].position.y - Input.touches[first].position.y, 
+						                       Input.touches[second].position.x - Input.touches[first].position.x) * Mathf.Rad2Deg;
 					
 						// The sticker is pinned to its starting position while it is resized and
 						// rotated.
@@ -263,5 +267,17 @@ public class PinchToZoom : MonoBehaviour
 			state = PinchState.LookForFirstTouch;
 		}
 
+	}
+
+	// The place in Input.touches of the touch with this finger id, or touchCount when the finger is up.
+	int TouchIndex(int fingerId)
+	{
+		Touch[] touches = Input.touches;
+		for (int i = 0; i < touches.Length; i++)
+		{
+			if (touches[i].fingerId == fingerId)
+				return i;
+		}
+		return touches.Length;
 	}
 }

@@ -116,10 +116,9 @@ public class SCAsset : MonoBehaviour {
 		panel.depth = assetData.depth;
 		
 		imageName = assetData.imageName;
-		assetUITex = assetData.assetUITex;
+		assetUITex = GetComponent<UITexture>();
 		
-		if (assetUITex == null) {
-			assetUITex = GetComponent<UITexture>();
+		if (assetData.assetUITex == null) {
 			// A negative uv width mirrors the texture horizontally; amIFlipped reads the same sign
 			// back when saving.
 			float direction = assetData.isFlipped ? -1 : 1;

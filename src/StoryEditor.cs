@@ -1053,7 +1053,7 @@ public class StoryEditor : MonoBehaviour
             string popupString = LocalizationService.GetString("popupBack2ContainerApp", false);
 			if (this.popupB2C.text != popupString && !this.guidedWizard) {
                 this.popupB2C.text = "popupBack2ContainerApp";
-			} else {
+			} else if (this.guidedWizard) {
 				this.popupB2C.text = "popupBack2ContainerAppPlayer";
 			}
 		}
