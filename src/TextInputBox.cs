@@ -101,7 +101,8 @@ public class TextInputBox : MonoBehaviour {
 		this.textField.text = this._text;
 		OnTextInputCompleted(this._text);
 
-		this.editing = false;
+		// The field, not the property, so the completion above is raised once.
+		this._editing = false;
 	}
 
 	public void Select(){
@@ -110,6 +111,7 @@ public class TextInputBox : MonoBehaviour {
 			activeInputBox.editing = false;
 			activeInputBox.textField.text = activeInputBox._text;
 		}
+		activeInputBox = this;
 
 		TextInputManager.GetInput(this);
 	}

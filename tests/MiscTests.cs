@@ -114,12 +114,14 @@ public class MiscTests
 			box = Make.Add<TextInputBox>(go, b => { b.maxLenght = 5; b.stripOnRegexMatch = "[0-9]"; });
 		});
 		string completed = null;
-		box.OnTextInputCompleted += t => completed = t;
+		int completions = 0;
+		box.OnTextInputCompleted += t => { completed = t; completions++; };
 		Assert.True(player.Do("tap NameBox"));
 		Assert.True(box.editing);
 		Assert.True(player.Do("type Ro4berta"));
 		Assert.False(box.editing);
 		Assert.Equal("Rober", completed);
+		Assert.Equal(1, completions);
 		Assert.Equal("Rober", box.textField.text);
 	}
 
