@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Security;
 using System.Text;
@@ -102,7 +103,7 @@ public class DorriBexHotspotControls : MonoBehaviour
         StartCoroutine(Intro());
     }
 
-    void Destroy()
+    void OnDestroy()
     {
         instance = null;
     }
@@ -403,7 +404,7 @@ public class DorriBexHotspotControls : MonoBehaviour
             // Positions are stored relative to the image centre with three decimals, e.g. a pin at
             // (1.5, 0.25) over an image at (0.5, 0) saves "1.000,0.250".
             Vector3 relativePos = hotspot.transform.position - chosenImage.transform.position;
-            hotspots_image_list.Add("<hotspot name=\"" + SecurityElement.Escape(hotspot.textInput.text.Trim().ToUpperFirst()) + "\" position=\"" + relativePos.x.ToString("0.000") + "," + relativePos.y.ToString("0.000") + "\" />");
+            hotspots_image_list.Add("<hotspot name=\"" + SecurityElement.Escape(hotspot.textInput.text.Trim().ToUpperFirst()) + "\" position=\"" + relativePos.x.ToString("0.000", CultureInfo.InvariantCulture) + "," + relativePos.y.ToString("0.000", CultureInfo.InvariantCulture) + "\" />");
         }
 
         // The template's $$TITLE$$, $$TIME$$ and $$DATA$$ placeholders are filled; DATA joins the

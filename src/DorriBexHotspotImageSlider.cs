@@ -255,9 +255,6 @@ public class DorriBexHotspotImageSlider : MonoBehaviour {
 					
 					KeychainWrapper.Log(fileAccess.error);
 					missed++;
-					// i-- together with missed++ makes the same index load again; a file that
-					// always fails keeps this loop retrying it.
-					i--;
 					continue;
 				}
 				
@@ -308,7 +305,7 @@ public class DorriBexHotspotImageSlider : MonoBehaviour {
 			if(slidingPart.position.x < slideX) {
 				
 				Action onLoadedAction = () => {
-					iTween.MoveTo(transform.GetChild(0).gameObject, iTween.Hash("time", 0.575f, "x", slideX, "easetype", iTween.EaseType.easeOutElastic));
+					iTween.MoveTo(slidingPart.gameObject, iTween.Hash("time", 0.575f, "x", slideX, "easetype", iTween.EaseType.easeOutElastic));
 				};
 				
 				if(isCustomPhoto) {
@@ -322,7 +319,7 @@ public class DorriBexHotspotImageSlider : MonoBehaviour {
 			} else if (slidingPart.position.x > initialX){
 				
 				Action onLoadedAction = () => {
-					iTween.MoveTo(transform.GetChild(0).gameObject, 
+					iTween.MoveTo(slidingPart.gameObject, 
 					              iTween.Hash("time", 0.575f,
 					                          "x", initialX,
 					                          "onupdate", "AnchorButtons", "onupdatetarget", this.gameObject,

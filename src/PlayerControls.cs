@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System;
 using System.Xml;
+using System.Globalization;
 using System.Text;
 using UnityEngine;
 
@@ -57,7 +58,7 @@ public class DorriBexHotspotPlayerControls : MonoBehaviour
         // file is there.
         loadedGame = Registry.gamesXMLDir + gameXmlPath;
         
-        if (string.IsNullOrEmpty(loadedGame))
+        if (string.IsNullOrEmpty(gameXmlPath))
         {
             // No save was loaded, return to the dashboard
             KeychainWrapper.Log("loadedGame 1: " + loadedGame);
@@ -108,8 +109,7 @@ public class DorriBexHotspotPlayerControls : MonoBehaviour
 
         for (int i = 0; i < Mathf.Min(hotspotNames.Length, positions.Length); i++)
         {
-            // Nameless entries create no spot, but they stay in hotspotNames and so still reach
-            // the request queue.
+            // Nameless entries create no spot, and they are left out of the request queue below.
             if (string.IsNullOrEmpty(hotspotNames[i])) { continue; }
 
             ClickListener tmpCL = Instantiate(
@@ -125,7 +125,7 @@ public class DorriBexHotspotPlayerControls : MonoBehaviour
 
         // A random comparer shuffles the order roughly; it is not a uniform shuffle.
         Array.Sort(hotspotNames, (a, b) => { return UnityEngine.Random.Range(-1, 2); });
-        requestPool = new Queue<string>(hotspotNames);
+        requestPool = new Queue<string>(Array.FindAll(hotspotNames, n => !string.IsNullOrEmpty(n)));
 
         StartCoroutine(Quiz());
     }
@@ -448,8 +448,8 @@ public class DorriBexHotspotPlayerControls : MonoBehaviour
 
                 pinNames.Add(pinName);
                 tmpS = node.Attributes["position"].Value.Split(new char[] { ',' });
-                // Positions are stored as "x,y"; float.Parse uses the current culture.
-                pinPositions.Add(new Vector2(float.Parse(tmpS[0]), float.Parse(tmpS[1])));
+                // Positions are stored as "x,y" with a point for decimals, whatever the device's culture.
+                pinPositions.Add(new Vector2(float.Parse(tmpS[0], CultureInfo.InvariantCulture), float.Parse(tmpS[1], CultureInfo.InvariantCulture)));
             }
         }
 

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -40,20 +41,31 @@ public class HotspotTests
 		Assert.Equal("DorriBexHotspotEditor", player.Scene);
 		player.Do("tap park");
 		Pins(player, "Tree", "Bench", "Ball", "Dog");
-		player.Do("tap OptionsButton");
-		player.Do("tap TitleInput");
-		player.Do("type my park");
-		player.Do("tap TitlePopUp(Clone)/ConfirmButton");
-		string file = Directory.GetFiles(Registry.gamesXMLDir, "MBH_1*.xml").Single();
-		string xml = File.ReadAllText(file);
-		Assert.Contains("<label>My park</label>", xml);
-		Assert.Contains("<image name=\"park\" />", xml);
-		Assert.Contains("<hotspot name=\"Dog\" position=\"1.500,-0.855\" />", xml);
-		player.Run(2f);
-		player.Do("tap PlayButton");
-		player.Run(3f);
+		// The title is typed while Dog's name is open again, on a device whose decimal mark is a comma.
+		player.Do("tap " + At(new Vector3(1.5f, -0.5f)));
+		player.Do("tap Hotspot(Clone)/EditIcon");
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		string file;
+		try
+		{
+			player.Do("tap OptionsButton");
+			player.Do("tap TitleInput");
+			player.Do("type my park");
+			player.Do("tap TitlePopUp(Clone)/ConfirmButton");
+			file = Directory.GetFiles(Registry.gamesXMLDir, "MBH_1*.xml").Single();
+			string xml = File.ReadAllText(file);
+			Assert.Contains("<label>My park</label>", xml);
+			Assert.Contains("<image name=\"park\" />", xml);
+			Assert.Contains("<hotspot name=\"Dog\" position=\"1.500,-0.855\" />", xml);
+			player.Run(2f);
+			player.Do("tap PlayButton");
+			player.Run(3f);
+		}
+		finally { CultureInfo.CurrentCulture = culture; }
 		Assert.Equal(Path.GetFileName(file), Registry.currGameXMLPath);
 		Assert.Equal("DorriBexHotspotPlayer", player.Scene);
+		Assert.Contains(Spots(), s => s.identity == "Dog" && (Vector2)s.transform.position == new Vector2(1.5f, -0.5f));
 		StartTests.Start("brain", "--data", player.settings.data);
 		Assert.Equal("My park", Dashboard.instance.GetComponentsInChildren<GameTileInstance>().First(t => t.size != GameTileInstance.Size.empty).tileLabel.text);
 	}
@@ -87,13 +99,32 @@ public class HotspotTests
 		Assert.Null(Object.FindObjectOfType<DorriBexHotspotPin>());
 	}
 
-	/// <summary>Starts the default game "In the park" from its dashboard tile, or a saved copy of it.</summary>
+	[Fact]
+	public void ThePhotoStripSkipsAnUnreadablePhotoAndPagesOnPastItsEnd()
+	{
+		string roll = Path.Combine(Path.GetTempPath(), "player-tests", Path.GetRandomFileName(), "brain", "CameraRoll");
+		Directory.CreateDirectory(roll);
+		for (int i = 10; i < 20; i++) File.WriteAllBytes(Path.Combine(roll, "PIC_MBH_17000000000" + i + ".jpg"), new Texture2D(312, 234).EncodeToJPG());
+		// The newest photo cannot be read: a link to a file that is gone.
+		File.CreateSymbolicLink(Path.Combine(roll, "PIC_MBH_1800000000000.jpg"), Path.Combine(roll, "gone.jpg"));
+		Player player = Editor("--data", Path.GetDirectoryName(Path.GetDirectoryName(roll)));
+		player.Do("tap CameraTool");
+		Assert.NotNull(Player.Find("PhotoSlider/Sliding Part/PIC_MBH_1700000000019"));
+		// Pulled past its end, the strip loads the older photos and springs back with the oldest on the screen.
+		Vector3 at = Player.Find("PhotoSlider/Sliding Part/PIC_MBH_1700000000015").transform.position;
+		player.Do("drag " + At(at) + " to " + At(at - new Vector3(8f, 0f)));
+		player.Run(1f);
+		Assert.InRange(Player.Find("PhotoSlider/Sliding Part/PIC_MBH_1700000000010").transform.position.x, -5f, 5f);
+	}
+
+	/// <summary>Starts the default game "In the park" from its dashboard tile, or a saved copy of it that also holds a
+	/// nameless pin, as a save made before a pin's name was typed does.</summary>
 	static Player Play(bool saved = false)
 	{
 		string data = Path.Combine(Path.GetTempPath(), "player-tests", Path.GetRandomFileName());
 		Directory.CreateDirectory(Path.Combine(data, "brain", "games_data"));
 		string game = File.ReadAllText(Path.Combine(Engine.resourcesPath, "tile_xml_default", "MBH_0001_default.xml"));
-		if (saved) File.WriteAllText(Path.Combine(data, "brain", "games_data", "MBH_1700000000000.xml"), game.Replace("_Default", "").Replace("In the park", "Saved park"));
+		if (saved) File.WriteAllText(Path.Combine(data, "brain", "games_data", "MBH_1700000000000.xml"), game.Replace("_Default", "").Replace("In the park", "Saved park").Replace("</game_data>", "\t<hotspot name=\"\" position=\"0.000,0.000\" />\n\t</game_data>"));
 		Player player = StartTests.Start("brain", "--data", data);
 		player.Run(1f);
 		player.Do("tap " + Dashboard.instance.GetComponentsInChildren<GameTileInstance>().First(t => t.gameTile.eventToLaunch == (saved ? "DorriBexHotspotPlayer" : "DorriBexHotspotPlayer_Default")).name);
