@@ -317,9 +317,9 @@ public class BucketEditorCtrl : MonoBehaviour
     private void SaveSequenceXml()
 	{
         string toWrite = "<?xml version='1.0'?>\n<tile>\n";
-        // Seconds since 1970 in local time, cast to int; used as the timestamp and in the file
+        // Seconds since 1970, cast to int; used as the timestamp and in the file
         // name.
-        TimeSpan t = DateTime.Now - new DateTime(1970, 1, 1, 0, 0, 0);
+        TimeSpan t = DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0);
         int currTime = (int)t.TotalSeconds;
         toWrite += "\t<tile_data>\n"
             + "\t\t<game>DorriBex</game>\n"

@@ -307,8 +307,8 @@ public class FlashcardsEditor : MonoBehaviour
 
 			// Saving tile data
 
-			var span = DateTime.Now - new DateTime(1970, 1, 1, 0, 0, 0);
-			// Seconds since 1970 from local time, truncated to int; used for the tile timestamp
+			var span = DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0);
+			// Seconds since 1970, truncated to int; used for the tile timestamp
 			// and the default file name.
 			int timestamp = (int)span.TotalSeconds;
 	

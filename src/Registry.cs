@@ -345,9 +345,7 @@ public static class Registry
 	///returns the timestamp
 	public static long GetTimestamp()
 	{
-		// DateTime.Now is local time while the epoch has no kind, so the result is shifted by the
-		// local UTC offset.
-		TimeSpan ts = DateTime.Now - new DateTime(1970, 1, 1, 0, 0, 0, 0);
+		TimeSpan ts = DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, 0);
 		long timestamp = (long)(ts).TotalMilliseconds;
 		return timestamp;
 	}

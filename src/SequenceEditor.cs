@@ -495,9 +495,9 @@ public class SequenceEditor : MonoBehaviour
 	{
 		string sequenceXml = "<?xml version='1.0'?>\n<tile>\n";
 
-		// Seconds since 1970 by the local clock; the value is used as the timestamp and also to
+		// Seconds since 1970; the value is used as the timestamp and also to
 		// build the file name.
-		TimeSpan t = (DateTime.Now - new DateTime(1970, 1, 1, 0, 0, 0));
+		TimeSpan t = (DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0));
         int intTime = (int)t.TotalSeconds;
 
 		//HEADER

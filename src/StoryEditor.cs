@@ -1115,8 +1115,8 @@ public class StoryEditor : MonoBehaviour
         this.SetStoryTitle(this.screenMngr.titleInput.value);
         this.SaveStoryCover();
         string storyToSave = "<?xml version='1.0'?>\n<tile>\n";
-        // Seconds since 1970 by local time name new files and fill the timestamp.
-        TimeSpan t = (DateTime.Now - new DateTime(1970, 1, 1, 0, 0, 0));
+        // Seconds since 1970 name new files and fill the timestamp.
+        TimeSpan t = (DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0));
         int secondsSinceEpoch = (int)t.TotalSeconds;
 
         storyToSave += "\t<tile_data>\n\t\t<game>StoryCreator</game>\n\t\t<type>Content</type>\n\t\t<label>"+ContainerRegistry.EncodeXml(this.storyTitle)+"</label>\n\t\t<image_url>"+this.coverName+"</image_url>\n\t\t<timestamp>"+secondsSinceEpoch+"</timestamp>\n\t\t<startscounter>1</startscounter>\n\t\t<event>StoryCreatorContent</event>\n\t</tile_data>\n";
@@ -1178,7 +1178,7 @@ public class StoryEditor : MonoBehaviour
 			if(this.coverName == null) {
 				string newcoverName = SCRegistry.coverName;
 				if(newcoverName == null) {
-					TimeSpan t = (DateTime.Now - new DateTime(1970, 1, 1, 0, 0, 0));
+					TimeSpan t = (DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0));
 					int secondsSinceEpoch = (int)t.TotalSeconds;
 					this.coverName = "SC_cover_0000" + secondsSinceEpoch + ".png";
 				} else {

@@ -41,11 +41,15 @@ public class HotspotTests
 		Assert.Equal("DorriBexHotspotEditor", player.Scene);
 		player.Do("tap park");
 		Pins(player, "Tree", "Bench", "Ball", "Dog");
-		// The title is typed while Dog's name is open again, on a device whose decimal mark is a comma.
+		// The title is typed while Dog's name is open again, on a device whose decimal mark is a comma, nine hours
+		// ahead of UTC.
 		player.Do("tap " + At(new Vector3(1.5f, -0.5f)));
 		player.Do("tap Hotspot(Clone)/EditIcon");
 		CultureInfo culture = CultureInfo.CurrentCulture;
+		string zone = System.Environment.GetEnvironmentVariable("TZ");
 		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		System.Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+		System.TimeZoneInfo.ClearCachedData();
 		string file;
 		try
 		{
@@ -58,11 +62,12 @@ public class HotspotTests
 			Assert.Contains("<label>My park</label>", xml);
 			Assert.Contains("<image name=\"park\" />", xml);
 			Assert.Contains("<hotspot name=\"Dog\" position=\"1.500,-0.855\" />", xml);
+			Assert.InRange(long.Parse(xml.Split("<timestamp>")[1].Split('<')[0]) - System.DateTimeOffset.UtcNow.ToUnixTimeSeconds(), -60, 0);
 			player.Run(2f);
 			player.Do("tap PlayButton");
 			player.Run(3f);
 		}
-		finally { CultureInfo.CurrentCulture = culture; }
+		finally { CultureInfo.CurrentCulture = culture; System.Environment.SetEnvironmentVariable("TZ", zone); System.TimeZoneInfo.ClearCachedData(); }
 		Assert.Equal(Path.GetFileName(file), Registry.currGameXMLPath);
 		Assert.Equal("DorriBexHotspotPlayer", player.Scene);
 		Assert.Contains(Spots(), s => s.identity == "Dog" && (Vector2)s.transform.position == new Vector2(1.5f, -0.5f));
