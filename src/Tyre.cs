@@ -139,7 +139,8 @@ public class Tyre : MonoBehaviour
         {
                 if (alreadyFixed)
                         return;
-                ((SpriteRenderer)tyreSprite.renderer).sprite = originalTyre;
+                if (originalTyre != null)
+                        ((SpriteRenderer)tyreSprite.renderer).sprite = originalTyre;
                 // Only open leaks spray while blowing.
                 if (punctures.ContainsValue(false)) {
                     foreach (KeyValuePair<ParticleSystem, bool> kvp in punctures) {
@@ -171,7 +172,7 @@ public class Tyre : MonoBehaviour
 
         /// <summary>
         /// Starts a patch on a leak; it counts as applied only after the 0.15 s shrink tween calls
-        /// _Fix.
+        /// _Fix, or when the next patch starts.
         /// </summary>
         public void Fix(ParticleSystem puncture)
         {
@@ -180,6 +181,8 @@ public class Tyre : MonoBehaviour
                 if (!blowing)
                         return;
 
+                if (fixingPuncture != null)
+                        _Fix();
                 fixingPuncture = puncture;
                 GameObject patchGo = new GameObject("Patch for [" + puncture.name + "]");
                 currentPatch = patchGo.AddComponent<SpriteRenderer>();
@@ -242,7 +245,7 @@ public class Tyre : MonoBehaviour
 
                 List<int> _pun = new List<int>();
                 // generate punctured points
-                float[] _punInd = Utils.NRanomNumbersInRange(0, airs.Length, Random.Range(1, 4));
+                float[] _punInd = Utils.NRanomNumbersInRange(0, airs.Length, Random.Range(1, Mathf.Min(4, airs.Length + 1)));
                 for (int i = 0; i < _punInd.Length; ++ i) {
                         int num = Mathf.FloorToInt(_punInd[i]);
                         // Duplicate picks step forward, wrapping around, so every chosen leak is

@@ -39,8 +39,8 @@ public class TyreRepairPatchTool : MonoBehaviour
 			// discarded.
 			if(Input.touches.Length == 0 || Input.touches[0].phase == TouchPhase.Ended || Input.touches[0].phase == TouchPhase.Canceled) {
 				acting = true;
-				// Release
-				Vector2 touch = Camera.main.ScreenToWorldPoint(Input.touches[0].position);
+				// Release; with no touch left, where the patch is
+				Vector2 touch = Input.touches.Length == 0 ? (Vector2)dragging.position : (Vector2)Camera.main.ScreenToWorldPoint(Input.touches[0].position);
 				if (hit = Physics2D.Linecast(touch, touch, 1 << LayerMask.NameToLayer("TyrePuncture"))) {
 					dragging.parent = hit.transform;
 					iTween.MoveTo(dragging.gameObject, iTween.Hash("time", 0.15f, "position", Vector3.zero, 

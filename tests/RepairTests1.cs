@@ -85,6 +85,26 @@ public class RepairTests1
 		Assert.Empty(TrainingGarageRegistry.fixedTroubles);
 	}
 
+	[Fact]
+	public void ATyreWithOneLeakAndNoDeflatedPictureIsPiercedOnceAndKeepsItsPicture()
+	{
+		Player player = Open(new StringWriter(), "TrainingGarageTyreRepair", Game.TyreRepair);
+		// From the second tyre repair on, both tyres leak; here each has one leak and no deflated picture.
+		TrainingGarageRegistry.tFixes = 1;
+		foreach (Tyre t in TrainingGarageRegistry.carPrefabs[0].GetComponentsInChildren<Tyre>(true))
+		{
+			t.deflated = null;
+			Object.DestroyImmediate(t.transform.Find("Leak1").gameObject);
+			Object.DestroyImmediate(t.transform.Find("Leak2").gameObject);
+		}
+		UnityEngine.Random.seed = 1;
+		Application.LoadLevel("TrainingGarageTyreRepair");
+		player.Run(6f);
+		Tyre tyre = PumpAndPatch(player);
+		Assert.EndsWith("(pierced 1 times)", tyre.name);
+		Assert.NotNull(((SpriteRenderer)tyre.tyreSprite.renderer).sprite);
+	}
+
 	/// <summary>Sprays across the front stencil, which the first repaint puts on its outline, in the given colour.</summary>
 	static string Spray(Player player, TrainingGarageRepaintUIManager manager, int colour, float from = -40f, float to = 50f)
 	{
