@@ -148,6 +148,9 @@ public class SpotLightSimulator : MonoBehaviour
             triangles[mirrorTriangle + 11] = mirrorVertex;
         }
 
+        // The last mesh goes first: a mesh is not freed with its last reference.
+        if (meshFilter.sharedMesh != null)
+            DestroyImmediate(meshFilter.sharedMesh);
         meshFilter.mesh = new Mesh();
 
         meshFilter.mesh.vertices    = vertices;

@@ -71,6 +71,8 @@ public class RepairTests2
 		StringWriter output = new StringWriter();
 		Player player = Open(output, Game.EngineRepair, "TrainingGarageEngineRepair", "--engine", "drag");
 		player.Run(1f);
+		// The spotlight's mesh, rebuilt as it closes at the end, is not left behind.
+		Mesh spot = Object.FindObjectOfType<SpotLightSimulator>().GetComponent<MeshFilter>().sharedMesh;
 		TrainingGarageEngineRepairShape[] docked = Object.FindObjectsOfType<TrainingGarageEngineRepairShape>().Where(s => s.transform.parent.name.StartsWith("Dock")).ToArray();
 		Assert.Equal(2, docked.Length);
 		foreach (TrainingGarageEngineRepairShape part in docked)
@@ -84,6 +86,7 @@ public class RepairTests2
 			}
 		}
 		player.Run(6f);
+		Assert.True(spot == null);
 		AssertFixedAndBack(player, output, Game.EngineRepair);
 	}
 
