@@ -52,14 +52,13 @@ public class TrainingGarageEntranceManager : TrainingGarageGameManager {
 
 	void CloseDoor () {
 
-		if (door == null) {
-			return;
-		}
 		if (doorOpen != null) {
 			AudioSource.PlayClipAtPoint(doorOpen, Vector3.zero);
 		}
 		car.TurnEngine(false);
-		door.Play ("entrance_door_close");
+		if (door != null) {
+			door.Play ("entrance_door_close");
+		}
 		SetupTroubles ();
 		ShowTroubles ();
 	}
@@ -141,9 +140,9 @@ public class TrainingGarageEntranceManager : TrainingGarageGameManager {
 			return Random.Range(-1, 2);
 		});
 
-		// The Random.Range in the loop condition is evaluated again on every pass, so the count
-		// can change while the loop runs.
-		for (int i = 0; i < Mathf.Min(Random.Range(TrainingGarageRegistry.minIssues, TrainingGarageRegistry.maxIssues + 1), selected.Count); i++) {
+		// One random count, drawn once before the loop.
+		int count = Mathf.Min(Random.Range(TrainingGarageRegistry.minIssues, TrainingGarageRegistry.maxIssues + 1), selected.Count);
+		for (int i = 0; i < count; i++) {
 			TrainingGarageRegistry.troubles.Add(selected[i]);
 		}
 	}

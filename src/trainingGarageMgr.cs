@@ -228,7 +228,7 @@ public static class TrainingGarageRegistry{
 		}
 	}
 	public static int maxIssues {
-		get { return level >= 3 ? 3 : 2; }
+		get { return level >= 2 ? 3 : 2; }
 	}
 
 	/* The actual spots table, depending on the level */
@@ -297,6 +297,8 @@ public static class TrainingGarageRegistry{
 		_eFixes = PlayerPrefs.GetInt(Registry.avatarName + PREF_EFIXES, 0);
 		_mFixes = PlayerPrefs.GetInt(Registry.avatarName + PREF_MFIXES, 0);
 		_lFixes = PlayerPrefs.GetInt(Registry.avatarName + PREF_LFIXES, 0);
+		// The fixed vehicles list is read again for this avatar on its next use.
+		_fixedVehicles = null;
 	}
 
 	public static List<TrainingGarage.Game> GamesForLevel(int lv) {
