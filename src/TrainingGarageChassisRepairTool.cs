@@ -101,9 +101,7 @@ public class TrainingGarageChassisRepairTool : MonoBehaviour {
 		
 		if(hit) {
 			if(hit.collider.GetComponent<TrainingGarageDirtOrScratch>() != null) {
-				if (hit.collider.GetComponent<TrainingGarageDirtOrScratch>().fill > 0f) {
-					SetBubbles(true);
-				}
+				SetBubbles(hit.collider.GetComponent<TrainingGarageDirtOrScratch>().fill > 0f);
 				
 				if(toolType == TrainingGarage.ChassisRepairTool.Sprinkle) {
 					

@@ -144,9 +144,9 @@ public class TrainingGarageEngineRepairManager : MonoBehaviour {
 		bool left = false, right = false;
 		// Assignment inside the condition: the flag is stored and tested at once. Three filled
 		// slots complete a side.
-		if(left = leftShapes >= 3)
+		if((left = leftShapes >= 3) && leftLight != null)
 			leftLight.TurnOnTheLights();
-		if(right = rightShapes >= 3)
+		if((right = rightShapes >= 3) && rightLight != null)
 			rightLight.TurnOnTheLights();
 		
 		if(left && right) {

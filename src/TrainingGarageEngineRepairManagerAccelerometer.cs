@@ -181,9 +181,9 @@ public class TrainingGarageEngineRepairManagerAccelerometer : MonoBehaviour {
 	
 	void CheckOk() {
 		bool left = false, right = false;
-		if(left = leftShapes >= 3)
+		if((left = leftShapes >= 3) && leftLight != null)
 			leftLight.TurnOnTheLights();
-		if(right = rightShapes >= 3)
+		if((right = rightShapes >= 3) && rightLight != null)
 			rightLight.TurnOnTheLights();
 		
 		if(left && right) {

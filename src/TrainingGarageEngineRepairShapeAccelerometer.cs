@@ -85,7 +85,8 @@ public class TrainingGarageEngineRepairShapeAccelerometer : MonoBehaviour {
 
 	public void DisableShape() {
 		isEnabled = false;
-		tutorialHint.enabled = false;
+		if (tutorialHint)
+			tutorialHint.enabled = false;
 	}
 
 	void MouseDown (RaycastHit2D hit) {

@@ -645,6 +645,7 @@ public class TrainingGarageRepaintUIManager : TrainingGarageGameManager {
             iTween.MoveTo(stencil.gameObject,
                           iTween.Hash("position", position,
                                       "time", 0.5f,
+                                      "oncompletetarget", g,
                                       "oncomplete", "SetPosition"
                           )
             );

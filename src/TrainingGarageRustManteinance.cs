@@ -48,7 +48,8 @@ public class TrainingGarageRustManteinance : MonoBehaviour
 			// Drag
 			tap = Camera.main.ScreenToWorldPoint(Input.touches[0].position);
 			RaycastHit2D hit = Physics2D.Linecast(tap, tap, 1 << LayerMask.NameToLayer("InputControls"));
-			if(hit && hit.collider.name.ToLower().Contains("rust")) {
+			// Each patch's Update makes the same test, so only the patch hit takes the swipe.
+			if(hit && hit.collider.name.ToLower().Contains("rust") && hit.collider.gameObject == gameObject) {
 				hit.collider.SendMessage("RustSwipe", SendMessageOptions.DontRequireReceiver);
 			}
 		}
