@@ -3,7 +3,6 @@ using System.IO;
 using System.Xml;
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 
 public class SequencePlayerMgr : MonoBehaviour {
@@ -191,8 +190,7 @@ public class SequencePlayerMgr : MonoBehaviour {
 		}
 
 		//Shuffle cards
-		// Each card gets one random key, so the order is consistent and unbiased.
-		cardsToPlace = cardsToPlace.OrderBy(c => UnityEngine.Random.Range(0f, 1f)).ToArray();
+		Utils.RandomSortArray(ref cardsToPlace);
 	}
 
 	void PlaceCards () {
