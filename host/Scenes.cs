@@ -22,12 +22,12 @@ public static class Scenes
 		{ "BucketPlayer", BucketScenes.BuildPlayer },
 		{ "SequenceEditor", SequenceScenes.BuildEditor },
 		{ "SequencePlayer", SequenceScenes.BuildPlayer },
-		{ "TrainingGarageTyreRepair", RepairScenes1.TyreRepair },
-		{ "TrainingGarageRepaint", RepairScenes1.Repaint },
+		{ "TrainingGarageTyreRepair", TyreRepaintChassisScenes.TyreRepair },
+		{ "TrainingGarageRepaint", TyreRepaintChassisScenes.Repaint },
 		{ "TrainingGarageEngineRepair", RepairScenes2.EngineRepair },
 		{ "TrainingGarageVehicleManteinance", RepairScenes2.VehicleManteinance },
 		{ "TrainingGarageLightRepair", RepairScenes2.LightRepair },
-		{ "TrainingGarageChassisRepair", RepairScenes1.ChassisRepair },
+		{ "TrainingGarageChassisRepair", TyreRepaintChassisScenes.ChassisRepair },
 	};
 
 	static readonly Dictionary<string, Func<GameObject>> prefabs = new Dictionary<string, Func<GameObject>>

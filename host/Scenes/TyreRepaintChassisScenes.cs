@@ -5,7 +5,7 @@
 // scratch prefabs). Each takes its car from TrainingGarageRegistry.carPrefabs; the managers do the rest.
 using UnityEngine;
 
-public static class RepairScenes1
+public static class TyreRepaintChassisScenes
 {
 	static GameObject On(GameObject go, int layer)
 	{
