@@ -35,7 +35,7 @@ public class Player
 		MasterApp.Setup(Constant(typeof(MKBridge), "MK_JAVA_PATH"), Constant(typeof(MKBridge), "MK_APP_JAVA_PATH"),
 			settings.master != "none", settings.master == "logged" ? settings.token : "", settings.avatar, settings.miniGame);
 		PhotoAlbum.Setup(Constant(typeof(PromptGalleryPicture), "ALBUM_JAVA_PATH"), settings.album);
-		RepairScenes2.tiltEngine = settings.engine == "tilt";
+		ZoomRoomRepairScenes.tiltEngine = settings.engine == "tilt";
 		signIn?.Stop();
 		signIn = settings.users == "" ? null : new SignInServer(settings.users);
 		string server = settings.server != "" ? settings.server.TrimEnd('/') + "/" : signIn?.url ?? "";

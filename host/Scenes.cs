@@ -24,9 +24,9 @@ public static class Scenes
 		{ "SequencePlayer", SequenceScenes.BuildPlayer },
 		{ "TrainingGarageTyreRepair", TyreRepaintChassisScenes.TyreRepair },
 		{ "TrainingGarageRepaint", TyreRepaintChassisScenes.Repaint },
-		{ "TrainingGarageEngineRepair", RepairScenes2.EngineRepair },
-		{ "TrainingGarageVehicleManteinance", RepairScenes2.VehicleManteinance },
-		{ "TrainingGarageLightRepair", RepairScenes2.LightRepair },
+		{ "TrainingGarageEngineRepair", ZoomRoomRepairScenes.EngineRepair },
+		{ "TrainingGarageVehicleManteinance", ZoomRoomRepairScenes.VehicleManteinance },
+		{ "TrainingGarageLightRepair", ZoomRoomRepairScenes.LightRepair },
 		{ "TrainingGarageChassisRepair", TyreRepaintChassisScenes.ChassisRepair },
 	};
 

@@ -181,7 +181,7 @@ public class RepairTests2
 		foreach ((WireTile tile, int taps) in Solve())
 			for (int i = 0; i < taps; i++)
 			{
-				player.Do("tap " + RepairScenes2.CellName(tile.row, tile.column));
+				player.Do("tap " + ZoomRoomRepairScenes.CellName(tile.row, tile.column));
 				player.Run(0.6f);
 			}
 		player.Do("tap Battery Switch");
@@ -206,7 +206,7 @@ public class RepairTests2
 		Assert.True(next.o0.Length < 4);
 		while (next.links.Contains(-lead))
 		{
-			player.Do("tap " + RepairScenes2.CellName(next.row, next.column));
+			player.Do("tap " + ZoomRoomRepairScenes.CellName(next.row, next.column));
 			player.Run(0.6f);
 		}
 		// A swipe down from the switch throws it.

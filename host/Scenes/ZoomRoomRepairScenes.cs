@@ -5,7 +5,7 @@
 using System.Linq;
 using UnityEngine;
 
-public static class RepairScenes2
+public static class ZoomRoomRepairScenes
 {
 	/// <summary>Which engine manager the engine repair scene holds: the tilt one (the player's default) or the drag one.</summary>
 	public static bool tiltEngine = true;
