@@ -383,7 +383,7 @@ public class UIDragDropItem : MonoBehaviour
 		SendMessageUpwards("BringCardForward", gameObject, SendMessageOptions.DontRequireReceiver);
 		if (cloneOnDrag)
 		{
-			mDragged = Object.Instantiate(gameObject) as GameObject;
+			mDragged = Object.Instantiate(gameObject);
 			mDragged.transform.SetParent(mParent, false);
 			mDragged.transform.localPosition = transform.localPosition;
 			mDragged.transform.localRotation = transform.localRotation;
