@@ -12,7 +12,7 @@ using UnityEngine;
 public static class HotspotScenes
 {
 	// The project's layers (the tag manager's user layers), as the garage scenes name them.
-	const int InputControls = 17, InputControlsChild = 18;
+	const int InputControls = GarageCar.InputControls, InputControlsChild = GarageCar.InputControlsChild;
 	/// <summary>The picture's centre: the pins' drag bounds (x ±2.235, y -1.32..2.03) are its edges.</summary>
 	static readonly Vector3 PictureCentre = new Vector3(0f, 0.355f, 0f);
 
