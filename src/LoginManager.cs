@@ -65,7 +65,7 @@ public class LoginManager : MonoBehaviour
 		get{return ((Application.internetReachability == NetworkReachability.ReachableViaCarrierDataNetwork) || (Application.internetReachability == NetworkReachability.ReachableViaLocalAreaNetwork));}
 	}
 	
-	#region Monokit
+	#region MonoBehaviour
 	// Use this for initialization
 	void Awake()
 	{
