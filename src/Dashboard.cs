@@ -565,9 +565,8 @@ public class Dashboard : MonoBehaviour
     private void AddTile(GameTile tile, string tilesC, GameTileInstance.Size size)
     {
         // Left-pads the index to six digits (7 becomes 000007) so object names sort in tile order.
-        string tempString = "000000";
         // Substring throws if the index has more than six digits.
-        string updatedIndex = tempString.Substring(tilesC.Length);
+        string updatedIndex = "000000".Substring(tilesC.Length);
 
         tilesC = updatedIndex + tilesC;
         GameTileInstance gameTile = Instantiate(gameTilePrefab, Vector3.zero, Quaternion.identity) as GameTileInstance;

@@ -20,8 +20,7 @@ public class UsersMgr : MonoBehaviour
 		{
 			if(_instance == null)
 			{				
-				GameObject gameObject = new GameObject("[USERS_MGR]");
-				_instance = gameObject.AddComponent<UsersMgr>();
+				_instance = new GameObject("[USERS_MGR]").AddComponent<UsersMgr>();
 				_instance.avatarPanel = FindObjectOfType<AvatarPanel>();
 			}
 			return _instance;
