@@ -48,24 +48,24 @@ public class PinCode : MonoBehaviour {
 			for ( int i = 0; i < 3; i++ ) {
 				int r = Random.Range(0,10);
 				pincode += r.ToString();
-				string law = string.Empty;
+				string digitWord = string.Empty;
 				switch (r)
 				{
-					case  1: law = "ONE";   break;
-					case  2: law = "TWO";   break;
-					case  3: law = "THREE"; break;
-					case  4: law = "FOUR";  break;
-					case  5: law = "FIVE";  break;
-					case  6: law = "SIX";   break;
-					case  7: law = "SEVEN"; break;
-					case  8: law = "EIGHT"; break;
-					case  9: law = "NINE";  break;
-					case  0: law = "ZERO";  break;
+					case  1: digitWord = "ONE";   break;
+					case  2: digitWord = "TWO";   break;
+					case  3: digitWord = "THREE"; break;
+					case  4: digitWord = "FOUR";  break;
+					case  5: digitWord = "FIVE";  break;
+					case  6: digitWord = "SIX";   break;
+					case  7: digitWord = "SEVEN"; break;
+					case  8: digitWord = "EIGHT"; break;
+					case  9: digitWord = "NINE";  break;
+					case  0: digitWord = "ZERO";  break;
 					default: break;
 				}
 				// Each digit is shown as a localized word, so the parent has to turn the words
 				// into digits.
-				pinNumbers.Add( LocalizationService.GetString( "PARENTAL_GATE_NUMBER_" + law, false ) );
+				pinNumbers.Add( LocalizationService.GetString( "PARENTAL_GATE_NUMBER_" + digitWord, false ) );
 			}
 
 			string numbers = string.Empty;
