@@ -12,8 +12,7 @@ public class BucketRegistry : MonoBehaviour {
 	{
 		get
 		{
-			int r = _wrongAttemps;
-			return r;
+			return _wrongAttemps;
 		}
 		set
 		{

@@ -17,8 +17,7 @@ public class FlashcardsRegistry : MonoBehaviour
 		{
 			get 
 			{
-				int value = _wrongAttemps;
-				return value;
+				return _wrongAttemps;
 			}
 
 			set

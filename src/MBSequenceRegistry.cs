@@ -9,8 +9,7 @@ public class MBSequenceRegistry : MonoBehaviour {
 	/// </summary>
 	public static int wrongAttemps {
 		get { 
-			var v = _wrongAttemps; 
-			return v;
+			return _wrongAttemps;
 		}
 		set { 
 			_wrongAttemps = value;
