@@ -38,7 +38,7 @@ public class FlashcardCard : MonoBehaviour
         {
             // The front and back textures always point at the same texture, so the back face
             // mirrors the front.
-            var c = cardUITex; backUITex.mainTexture = c.mainTexture = _image = value;
+            backUITex.mainTexture = cardUITex.mainTexture = _image = value;
         }
     }
 
@@ -50,7 +50,7 @@ public class FlashcardCard : MonoBehaviour
         set
         {
             // The back label mirrors the front label in the same way.
-            var c = cardUIL; backUIL.text = c.text = _imageText = value;
+            backUIL.text = cardUIL.text = _imageText = value;
         }
     }
 
