@@ -41,8 +41,7 @@ public class ImagesScrollviewCtrl : MonoBehaviour
 
 	public void ShowGrid(string gridTag)
 	{
-		ImagesView[] array = imagesViews;
-		foreach (ImagesView imagesView in array)
+		foreach (ImagesView imagesView in imagesViews)
 		{
 			// Tags are matched case-insensitively; the matching view is scaled to one and the
 			// others to zero, so only one grid shows.
@@ -109,10 +108,9 @@ public class ImagesScrollviewCtrl : MonoBehaviour
 
 	public void EnableToggles()
 	{
-		MBToolToggle[] array = imagesBarToggles;
-		foreach (MBToolToggle mBToolToggle in array)
+		foreach (MBToolToggle toggle in imagesBarToggles)
 		{
-			mBToolToggle.GetComponent<BoxCollider>().enabled = true;
+			toggle.GetComponent<BoxCollider>().enabled = true;
 		}
 		togglesOverlayTA.gameObject.SetActive(true);
 		// Once the toggles are enabled, the first toggle is selected so a grid is showing.
@@ -148,8 +146,7 @@ public class ImagesScrollviewCtrl : MonoBehaviour
 	private void HandlePicTaken(Texture2D picture, string path)
 	{
 		Camera.main.GetComponent<UICamera>().enabled = true;
-		ImagesView[] array = imagesViews;
-		foreach (ImagesView imagesView in array)
+		foreach (ImagesView imagesView in imagesViews)
 		{
 			// This tag check is case-sensitive, unlike ShowGrid.
 			if (imagesView.tag == "CustomPhotos")
