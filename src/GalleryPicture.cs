@@ -46,16 +46,16 @@ public class GalleryPicture : MonoBehaviour
 
 	public void SelectPicture()
 	{
-		GameObject gameObject = GameObject.FindGameObjectWithTag("SequenceEditor");
+		GameObject editor = GameObject.FindGameObjectWithTag("SequenceEditor");
 		// If broadcasting the component fails, the label text is sent instead, so receivers get
 		// either a GalleryPicture or a string.
 		try
 		{
-			gameObject.BroadcastMessage("InsertPicture", this, SendMessageOptions.DontRequireReceiver);
+			editor.BroadcastMessage("InsertPicture", this, SendMessageOptions.DontRequireReceiver);
 		}
 		catch
 		{
-			gameObject.BroadcastMessage("InsertPicture", GetComponent<UILabel>().text, SendMessageOptions.DontRequireReceiver);
+			editor.BroadcastMessage("InsertPicture", GetComponent<UILabel>().text, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 
@@ -65,10 +65,10 @@ public class GalleryPicture : MonoBehaviour
 		// before the file itself is removed.
 		if (Application.loadedLevelName.ToUpper().Contains("SEQUENCE"))
 		{
-			PictureSlot[] array = Object.FindObjectsOfType<PictureSlot>();
-			for (int i = 0; i < array.Length; i++)
+			PictureSlot[] slots = Object.FindObjectsOfType<PictureSlot>();
+			for (int i = 0; i < slots.Length; i++)
 			{
-				array[i].RemoveCustomElement(this);
+				slots[i].RemoveCustomElement(this);
 			}
 		}
 		else if (Application.loadedLevelName.ToUpper().Contains("FLASHCARD"))
