@@ -418,8 +418,8 @@ public class ImagesView : MonoBehaviour
                         endIndex = startIndex - nToLoad;
                     }
 
-                    int path = startIndex;
-                    while (path != endIndex)
+                    int pathIndex = startIndex;
+                    while (pathIndex != endIndex)
                     {
                         // Before each load, the picture on the side away from the scroll direction
                         // is destroyed so the window stays under MAX_POOLABLE_PICS.
@@ -441,12 +441,12 @@ public class ImagesView : MonoBehaviour
                         // used: going forward, the later paths then move down one, so the next one
                         // is at the same index and the end is one less.
                         int pathsCount = allCustomPicsPaths.Count;
-                        yield return StartCoroutine(LoadCustomPicture(allCustomPicsPaths[path], (endIndex > startIndex)));
+                        yield return StartCoroutine(LoadCustomPicture(allCustomPicsPaths[pathIndex], (endIndex > startIndex)));
                         if (startIndex < endIndex && allCustomPicsPaths.Count < pathsCount)
                             endIndex--;
                         else
-                            path += 1 * ((startIndex < endIndex) ? 1 : -1);
-                        if (path == endIndex)
+                            pathIndex += 1 * ((startIndex < endIndex) ? 1 : -1);
+                        if (pathIndex == endIndex)
                         {
                             loadingLbl.gameObject.SetActive(false);
                         }
