@@ -217,9 +217,9 @@ public class SequencePlayerMgr : MonoBehaviour {
 
 				if(sequenceCards[i] is Texture2D){ //Card is a picture
 					card.GetComponent<PlayedPicture>().cardType = PlayedPicture.CardType.Picture;
-					UITexture text = card.GetComponentInChildren<UITexture>();
-					text.mainTexture = sequenceCards[i] as Texture2D;
-					card.name = i + "-Card_Hint-" + text.mainTexture.name;
+					UITexture tex = card.GetComponentInChildren<UITexture>();
+					tex.mainTexture = sequenceCards[i] as Texture2D;
+					card.name = i + "-Card_Hint-" + tex.mainTexture.name;
 				} else { //Card is a number
 					card.GetComponent<PlayedPicture>().cardType = PlayedPicture.CardType.Number;
 					UILabel label = card.GetComponentInChildren<UILabel>();
@@ -274,9 +274,9 @@ public class SequencePlayerMgr : MonoBehaviour {
 				// position.
 				if(cardsToPlace[i - hintN] is Texture2D){ //Card is a picture
 					card.GetComponent<PlayedPicture>().cardType = PlayedPicture.CardType.Picture;
-					UITexture text = card.GetComponentInChildren<UITexture>();
-					text.mainTexture = cardsToPlace[i - hintN] as Texture2D;
-					card.name = i + "-Card_ToPlace-" + text.mainTexture.name;
+					UITexture tex = card.GetComponentInChildren<UITexture>();
+					tex.mainTexture = cardsToPlace[i - hintN] as Texture2D;
+					card.name = i + "-Card_ToPlace-" + tex.mainTexture.name;
 				} else { //Card is a number
 					card.GetComponent<PlayedPicture>().cardType = PlayedPicture.CardType.Number;
 					UILabel label = card.GetComponentInChildren<UILabel>();
@@ -381,9 +381,9 @@ public class SequencePlayerMgr : MonoBehaviour {
 					}
 				} else{
 					//check numbers
-					string cardTex = cardContent.ToString().ToLower();
+					string cardText = cardContent.ToString().ToLower();
 					string toCompare = sequenceCards[hintN + i].ToString().ToLower();
-					if(cardTex != toCompare){
+					if(cardText != toCompare){
 						sequenceCorrect = false;
 						break;
 					}
