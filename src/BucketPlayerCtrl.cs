@@ -239,7 +239,7 @@ public class BucketPlayerCtrl : MonoBehaviour
 	public void BringCardForward(GameObject go)
 	{
 		// Stays -1 if go is not in the list, and then the Add below throws.
-		int id = -1;
+		int index = -1;
 		for(int i=0; i < contentsToPlaceGO.Count; i++)
 		{
 			if(contentsToPlaceGO[i].GetInstanceID() == go.GetInstanceID())
@@ -247,17 +247,17 @@ public class BucketPlayerCtrl : MonoBehaviour
 				// Takes the top depth, and every card after it steps down one, keeping depths
 				// unique and ordered.
 				contentsToPlaceGO[i].GetComponent<UIPanel>().depth = contentsToPlaceGO[contentsToPlaceGO.Count -1].GetComponent<UIPanel>().depth;
-				id = i;
+				index = i;
 			} 
 			else
 			{
-				if(id != -1) contentsToPlaceGO[i].GetComponent<UIPanel>().depth--;
+				if(index != -1) contentsToPlaceGO[i].GetComponent<UIPanel>().depth--;
 			}
 		}
 		
 		// Moves the card to the end so the list order stays the drawing order.
-		contentsToPlaceGO.Add(contentsToPlaceGO[id]);
-		contentsToPlaceGO.RemoveAt(id);
+		contentsToPlaceGO.Add(contentsToPlaceGO[index]);
+		contentsToPlaceGO.RemoveAt(index);
 	}
 	
 	public bool GetCardValidity(BucketCard card)
