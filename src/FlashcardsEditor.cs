@@ -88,8 +88,8 @@ public class FlashcardsEditor : MonoBehaviour
 
 				// Index 4 of the images bar is disabled while the chosen card is a description
 				// card.
-				UIButton thirdBtn = MBFImagesScrollviewCtrl.instance.imagesBarToggles[4].GetComponent<UIButton>();
-				thirdBtn.isEnabled = !_currentCard.IsDescription();
+				UIButton numbersBtn = MBFImagesScrollviewCtrl.instance.imagesBarToggles[4].GetComponent<UIButton>();
+				numbersBtn.isEnabled = !_currentCard.IsDescription();
 
 				// Making all boxcolliders disabled
 				foreach( FlashcardSlot slot in cardSlots )
