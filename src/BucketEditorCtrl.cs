@@ -311,10 +311,10 @@ public class BucketEditorCtrl : MonoBehaviour
     #region Serialize
 	public void SaveSequence()
 	{
-		SaveSequenceXml();
+		SaveBucketXml();
 	}
 	
-    private void SaveSequenceXml()
+    private void SaveBucketXml()
 	{
         string toWrite = "<?xml version='1.0'?>\n<tile>\n";
         // Seconds since 1970, cast to int; used as the timestamp and in the file
