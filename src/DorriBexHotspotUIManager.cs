@@ -17,8 +17,7 @@ public class DorriBexHotspotUIManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Bar heights for Hidden, None/Spot and Gallery/Photo; OnUIStateChange repeats these numbers
-	/// as literals, so change both places together.
+	/// Bar heights for Hidden, None/Spot and Gallery/Photo, which OnUIStateChange slides the bar to.
 	/// </summary>
 	private const float H_Y = -4.465f;
 
@@ -157,8 +156,8 @@ public class DorriBexHotspotUIManager : MonoBehaviour
 			{
 				photoSlider.SetActive(false);
 			}
-			iTween.MoveTo(g, iTween.Hash("time", 0.25f, "y", -2.55f, "easetype", iTween.EaseType.easeOutSine));
-			iTween.MoveTo(toolPointer, iTween.Hash("time", 0.2f, "x", -1f, "easetype", iTween.EaseType.easeOutSine, "islocal", true));
+			iTween.MoveTo(g, iTween.Hash("time", 0.25f, "y", GP_Y, "easetype", iTween.EaseType.easeOutSine));
+			iTween.MoveTo(toolPointer, iTween.Hash("time", 0.2f, "x", G_X, "easetype", iTween.EaseType.easeOutSine, "islocal", true));
 			break;
 		case UIState.Photo:
 			cameraOutline.enabled = true;
@@ -174,8 +173,8 @@ public class DorriBexHotspotUIManager : MonoBehaviour
 			{
 				photoSlider.SetActive(true);
 			}
-			iTween.MoveTo(g, iTween.Hash("time", 0.25f, "y", -2.55f, "easetype", iTween.EaseType.easeOutSine));
-			iTween.MoveTo(toolPointer, iTween.Hash("time", 0.2f, "x", 0f, "easetype", iTween.EaseType.easeOutSine, "islocal", true));
+			iTween.MoveTo(g, iTween.Hash("time", 0.25f, "y", GP_Y, "easetype", iTween.EaseType.easeOutSine));
+			iTween.MoveTo(toolPointer, iTween.Hash("time", 0.2f, "x", P_X, "easetype", iTween.EaseType.easeOutSine, "islocal", true));
 			break;
 		case UIState.Spot:
 			hotspotOutline.enabled = true;
@@ -192,16 +191,16 @@ public class DorriBexHotspotUIManager : MonoBehaviour
 			{
 				photoSlider.SetActive(false);
 			}
-			iTween.MoveTo(g, iTween.Hash("time", 0.25f, "y", -3.65f, "easetype", iTween.EaseType.easeOutSine));
-			iTween.MoveTo(toolPointer, iTween.Hash("time", 0.2f, "x", 1f, "easetype", iTween.EaseType.easeOutSine, "islocal", true));
+			iTween.MoveTo(g, iTween.Hash("time", 0.25f, "y", NS_Y, "easetype", iTween.EaseType.easeOutSine));
+			iTween.MoveTo(toolPointer, iTween.Hash("time", 0.2f, "x", S_X, "easetype", iTween.EaseType.easeOutSine, "islocal", true));
 			break;
 		case UIState.Hidden:
 			hotspotOutline.enabled = false;
 			cameraOutline.enabled = false;
 			galleryOutline.enabled = false;
 			hotspotIcon.color = (cameraIcon.color = (galleryIcon.color = iconActiveColor));
-			iTween.MoveTo(g, iTween.Hash("time", 0.25f, "y", -4.465f, "easetype", iTween.EaseType.easeOutSine));
-			iTween.MoveTo(toolPointer, iTween.Hash("time", 0.2f, "x", -5f, "easetype", iTween.EaseType.easeOutSine, "islocal", true));
+			iTween.MoveTo(g, iTween.Hash("time", 0.25f, "y", H_Y, "easetype", iTween.EaseType.easeOutSine));
+			iTween.MoveTo(toolPointer, iTween.Hash("time", 0.2f, "x", HN_X, "easetype", iTween.EaseType.easeOutSine, "islocal", true));
 			break;
 		case UIState.None:
 			galleryOutline.enabled = false;
@@ -213,8 +212,8 @@ public class DorriBexHotspotUIManager : MonoBehaviour
 			cameraOutline.transform.parent.collider2D.enabled = true;
 			hotspotOutline.transform.parent.collider2D.enabled = true;
 			hotspotIcon.color = (cameraIcon.color = (galleryIcon.color = iconActiveColor));
-			iTween.MoveTo(g, iTween.Hash("time", 0.25f, "y", -3.65f, "easetype", iTween.EaseType.easeOutSine));
-			iTween.MoveTo(toolPointer, iTween.Hash("time", 0.2f, "x", -5f, "easetype", iTween.EaseType.easeOutSine, "islocal", true));
+			iTween.MoveTo(g, iTween.Hash("time", 0.25f, "y", NS_Y, "easetype", iTween.EaseType.easeOutSine));
+			iTween.MoveTo(toolPointer, iTween.Hash("time", 0.2f, "x", HN_X, "easetype", iTween.EaseType.easeOutSine, "islocal", true));
 			break;
 		}
 	}
