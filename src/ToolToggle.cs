@@ -51,11 +51,11 @@ public class ToolToggle : MonoBehaviour {
         UIGrid[] grids = assetContainer.GetComponentsInChildren<UIGrid>();
         // Grids with this toggle's tag or no tag are shown; others are scaled to zero, hidden
         // while staying active.
-        foreach (UIGrid toggle in grids) {
-            if(toggle.tag == this.tag || toggle.tag == "Untagged")
-                toggle.transform.localScale = Vector3.one;
+        foreach (UIGrid grid in grids) {
+            if(grid.tag == this.tag || grid.tag == "Untagged")
+                grid.transform.localScale = Vector3.one;
             else {
-                toggle.transform.localScale = Vector3.zero;
+                grid.transform.localScale = Vector3.zero;
             }
         }
 
