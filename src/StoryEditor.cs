@@ -1023,27 +1023,27 @@ public class StoryEditor : MonoBehaviour
 		this.pagesToolBtn.gameObject.SetActive (!playerMode);
 		this.pageCounter.transform.parent.gameObject.SetActive (!playerMode);
 		
-		UIAnchor upperRightBtn = this.prevPageBtn.GetComponent<UIAnchor>();
-		upperRightBtn.enabled = true;
-		upperRightBtn.runOnlyOnce = true;
-		UIAnchor lowerRightBtn = this.nextPageBtn.GetComponent<UIAnchor>();
-		lowerRightBtn.enabled = true;
-		lowerRightBtn.runOnlyOnce = true;
+		UIAnchor prevPageAnchor = this.prevPageBtn.GetComponent<UIAnchor>();
+		prevPageAnchor.enabled = true;
+		prevPageAnchor.runOnlyOnce = true;
+		UIAnchor nextPageAnchor = this.nextPageBtn.GetComponent<UIAnchor>();
+		nextPageAnchor.enabled = true;
+		nextPageAnchor.runOnlyOnce = true;
 		if (this.playerMode) {
-			upperRightBtn.side = UIAnchor.Side.BottomLeft;
-			upperRightBtn.pixelOffset = new Vector2(64.75f, 73.2f);
-			lowerRightBtn.side = UIAnchor.Side.BottomRight;
-			lowerRightBtn.pixelOffset = new Vector2(-73.2f, 73.2f);
+			prevPageAnchor.side = UIAnchor.Side.BottomLeft;
+			prevPageAnchor.pixelOffset = new Vector2(64.75f, 73.2f);
+			nextPageAnchor.side = UIAnchor.Side.BottomRight;
+			nextPageAnchor.pixelOffset = new Vector2(-73.2f, 73.2f);
 			this.StartCoroutine("RestartUIFade");
             string popupString = LocalizationService.GetString("popupBack2ContainerAppPlayer", false);
 			if (this.popupB2C.text != popupString) {
 				this.popupB2C.text = "popupBack2ContainerAppPlayer";
 			}
 		} else {
-			upperRightBtn.side = UIAnchor.Side.Left;
-			upperRightBtn.pixelOffset = new Vector2(64.75f, 0);
-			lowerRightBtn.side = UIAnchor.Side.Right;
-			lowerRightBtn.pixelOffset = new Vector2(-73.2f, 0);
+			prevPageAnchor.side = UIAnchor.Side.Left;
+			prevPageAnchor.pixelOffset = new Vector2(64.75f, 0);
+			nextPageAnchor.side = UIAnchor.Side.Right;
+			nextPageAnchor.pixelOffset = new Vector2(-73.2f, 0);
 			this.pageCounter.transform.parent.localPosition = new Vector3(-90, 0, 0);
             this.StopCoroutine("RestartUIFade");
 			this.ToggleOverlayToggles();
