@@ -745,7 +745,7 @@ public class StoryEditor : MonoBehaviour
 		// and wDiff 480, so reading starts at x 240.
 		int w = Screen.height*4/3;
 		float wDiff = Screen.width - w;
-		storyCover = new Texture2D((int)(Screen.height*4/3), Screen.height, TextureFormat.RGB24, false);
+		storyCover = new Texture2D(Screen.height*4/3, Screen.height, TextureFormat.RGB24, false);
 		storyCover.ReadPixels(new Rect(wDiff/2, 0, w, Screen.height), 0, 0);
 		storyCover.filterMode = FilterMode.Bilinear;
 		storyCover.wrapMode = TextureWrapMode.Clamp;
