@@ -21,33 +21,33 @@ public abstract class TrainingGarageGameManager : MonoBehaviour
                 // Repaint and chassis share spotChassis, and maintenance and engine share
                 // spotEngine, so two such signs can land on the same spot.
                 case Game.Repaint:
-                    var spawnedSign3 = Object.Instantiate(repaintSign) as TraininggarageMiniGameButton;
-                    spawnedSign3.Initialize(car.spotChassis.position, Game.Repaint);
+                    var spawnedRepaintSign = Object.Instantiate(repaintSign) as TraininggarageMiniGameButton;
+                    spawnedRepaintSign.Initialize(car.spotChassis.position, Game.Repaint);
                     break;
 
                 case Game.ChassisRepair:
-                    var spawnedSign1 = Object.Instantiate(chassisSign) as TraininggarageMiniGameButton;
-                    spawnedSign1.Initialize(car.spotChassis.position, Game.ChassisRepair);
+                    var spawnedChassisSign = Object.Instantiate(chassisSign) as TraininggarageMiniGameButton;
+                    spawnedChassisSign.Initialize(car.spotChassis.position, Game.ChassisRepair);
                     break;
 
                 case Game.TyreRepair:
-                    var spawnedSign0 = Object.Instantiate(tyreSign) as TraininggarageMiniGameButton;
-                    spawnedSign0.Initialize(car.spotTyre.position, Game.TyreRepair);
+                    var spawnedTyreSign = Object.Instantiate(tyreSign) as TraininggarageMiniGameButton;
+                    spawnedTyreSign.Initialize(car.spotTyre.position, Game.TyreRepair);
                     break;
 
                 case Game.VehicleManteinance:
-                    var spawnedSign5 = Object.Instantiate(manteinanceSign) as TraininggarageMiniGameButton;
-                    spawnedSign5.Initialize(car.spotEngine.position, Game.VehicleManteinance);
+                    var spawnedManteinanceSign = Object.Instantiate(manteinanceSign) as TraininggarageMiniGameButton;
+                    spawnedManteinanceSign.Initialize(car.spotEngine.position, Game.VehicleManteinance);
                     break;
 
                 case Game.EngineRepair:
-                    var spawnedSign2 = Object.Instantiate(engineSign) as TraininggarageMiniGameButton;
-                    spawnedSign2.Initialize(car.spotEngine.position, Game.EngineRepair);
+                    var spawnedEngineSign = Object.Instantiate(engineSign) as TraininggarageMiniGameButton;
+                    spawnedEngineSign.Initialize(car.spotEngine.position, Game.EngineRepair);
                     break;
 
                 case Game.LightRepair:
-                    var spawnedSign4 = Object.Instantiate(lightSign) as TraininggarageMiniGameButton;
-                    spawnedSign4.Initialize(car.spotLight.position, Game.LightRepair);
+                    var spawnedLightSign = Object.Instantiate(lightSign) as TraininggarageMiniGameButton;
+                    spawnedLightSign.Initialize(car.spotLight.position, Game.LightRepair);
                     break;
             }
         }
