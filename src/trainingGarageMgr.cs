@@ -247,7 +247,7 @@ public static class TrainingGarageRegistry{
 	public static List<int> fixedVehicles {
 		get {
 
-			bool load = false;
+			bool alreadyLoaded = false;
 
 			// Parses the list once from PlayerPrefs. Entries that are not numbers, including the
 			// empty entry from an empty string, are skipped.
@@ -263,7 +263,7 @@ public static class TrainingGarageRegistry{
 				}
 
 			} else {
-				load = true;
+				alreadyLoaded = true;
 			}
 
 			// Apply the 14 elements limit
@@ -274,7 +274,7 @@ public static class TrainingGarageRegistry{
 
 			// Saves only on calls after the first load, so changes callers made to the returned
 			// list get written back with ';' between ids.
-			if (load) {
+			if (alreadyLoaded) {
 				// Save
 				string saveString = string.Empty;
 				foreach(var carId in _fixedVehicles)
