@@ -210,11 +210,11 @@ public static class TrainingGarageRegistry{
 				// 3 is LV_3_FIXES = 8 and the upper bound is LV_4_FIXES = 17. With 12 fixes the
 				// progress is (12-8)/(17-8), about 0.44. Level 1 has no LV_1_FIXES field, so the
 				// lookup throws and progress is 0.
-				var nextLvlField = typeof(TrainingGarageRegistry).GetField("LV_"+(level)+"_FIXES", BindingFlags.NonPublic | BindingFlags.Static);
+				var thisLvlField = typeof(TrainingGarageRegistry).GetField("LV_"+(level)+"_FIXES", BindingFlags.NonPublic | BindingFlags.Static);
 				var upLvlField = typeof(TrainingGarageRegistry).GetField("LV_"+(level+1)+"_FIXES", BindingFlags.NonPublic | BindingFlags.Static);
-				var nextLvl = (int)nextLvlField.GetRawConstantValue();
+				var thisLvl = (int)thisLvlField.GetRawConstantValue();
 				var upLvl = (int)upLvlField.GetRawConstantValue();
-				return Utils.RangeMapperClamp(totFixes, nextLvl, upLvl, 0, 1);
+				return Utils.RangeMapperClamp(totFixes, thisLvl, upLvl, 0, 1);
 			} catch {
 				return 0f;
 			}
