@@ -21,7 +21,7 @@ public class TrainingGarageStencil: MonoBehaviour
 			radius = newRadius;
 			_q4Offsets = new int[0][];
 		
-			ElbRadius(newRadius);
+			SetRadius(newRadius);
 		}
 		
 		public int[][] q4Offsets
@@ -36,7 +36,7 @@ public class TrainingGarageStencil: MonoBehaviour
 		/// Rebuilds the quarter-disc offsets. Example: radius 2 keeps (0,0), (0,1), (1,0), (1,1)
 		/// since sqrt(2) &lt; 2. Radius 0 or less yields an empty array, so nothing gets painted.
 		/// </summary>
-		public void ElbRadius(int newRadius)
+		public void SetRadius(int newRadius)
 		{
 			radius = newRadius;
 			var pixels = new System.Collections.Generic.List<int[]>();
