@@ -270,9 +270,7 @@ public class TrainingGarageStencil: MonoBehaviour
 			
 			// A fully opaque stencil gives 0/0, which is NaN rather than an exception, so it is
 			// not caught.
-			var f = (float)paint / (float)mask;
-			
-			return f;
+			return (float)paint / (float)mask;
 		}
 		catch
 		{
