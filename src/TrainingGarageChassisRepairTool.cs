@@ -107,7 +107,7 @@ public class TrainingGarageChassisRepairTool : MonoBehaviour {
 					
 					cacheV21 = cacheV20  - (Vector2)hit.collider.transform.position;
 					// The cast assumes every collider on this layer is a CircleCollider2D.
-					float radius = ((CircleCollider2D)(object) hit.collider).radius;
+					float radius = ((CircleCollider2D)hit.collider).radius;
 					float an = Mathf.Atan2(cacheV21.y,cacheV21.x);
 					
 					cacheV21 = (Vector2)hit.collider.transform.position;
