@@ -247,13 +247,13 @@ public class Tyre : MonoBehaviour
                 // generate punctured points
                 float[] _punInd = Utils.NRanomNumbersInRange(0, airs.Length, Random.Range(1, Mathf.Min(4, airs.Length + 1)));
                 for (int i = 0; i < _punInd.Length; ++ i) {
-                        int num = Mathf.FloorToInt(_punInd[i]);
+                        int leak = Mathf.FloorToInt(_punInd[i]);
                         // Duplicate picks step forward, wrapping around, so every chosen leak is
                         // distinct.
-                        while (_pun.Contains(num)) {
-                                num = (num + 1) % airs.Length;
+                        while (_pun.Contains(leak)) {
+                                leak = (leak + 1) % airs.Length;
                         }
-                        _pun.Add(num);
+                        _pun.Add(leak);
                 }
 
                 // More leaks mean a flatter start: with 3 leaks, pressure is below 0.8 / 5 = 0.16.
