@@ -181,7 +181,7 @@ public class TrainingGarageRepaintUIManager : TrainingGarageGameManager {
         // and colour, is hidden and put on the Default layer, and play starts on the front
         // stencil.
         if(TrainingGarageRegistry.rFixes < 4) {
-            lastStencil[0] = Sprite.Create(targetShapes[0], new Rect(0, 0, b.width, b.height), Vector2.one * 0.5f, 300);
+            lastStencil[0] = Sprite.Create(targetShapes[0], new Rect(0, 0, b.width, b.height), Vector2.one * 0.5f, TrainingGarageStencil.PIXELS_TO_UNITS);
             stencils[0].SetStencil(lastStencil[0]);
             stencils[0].Hide();
             // Moving it off the Paintable and InputControls layers keeps touches and brush strokes
@@ -233,8 +233,8 @@ public class TrainingGarageRepaintUIManager : TrainingGarageGameManager {
         b.Apply();
         f.Apply();
 
-        showCaseBack.sprite = Sprite.Create(b, new Rect(0, 0, b.width, b.height), new Vector2(0.5f, 0.5f), 300);
-        showCaseFront.sprite = Sprite.Create(f, new Rect(0, 0, f.width, f.height), new Vector2(0.5f, 0.5f), 300);
+        showCaseBack.sprite = Sprite.Create(b, new Rect(0, 0, b.width, b.height), new Vector2(0.5f, 0.5f), TrainingGarageStencil.PIXELS_TO_UNITS);
+        showCaseFront.sprite = Sprite.Create(f, new Rect(0, 0, f.width, f.height), new Vector2(0.5f, 0.5f), TrainingGarageStencil.PIXELS_TO_UNITS);
         
         // Both showcases start hidden so Entrance can pop them in with a scale tween.
         showCaseBack.enabled = showCaseFront.enabled = false;
@@ -417,7 +417,7 @@ public class TrainingGarageRepaintUIManager : TrainingGarageGameManager {
                 // right shape, so only a colour has to be picked.
                 if(TrainingGarageRegistry.rFixes < 1) {
                     stencils[1].transform.position = stencilOutlineFront.transform.position;
-                    stencils[1].SetStencil(lastStencil[1] = Sprite.Create(targetShapes[1], new Rect(0, 0, targetShapes[1].width, targetShapes[1].height), Vector2.one * 0.5f, 300));
+                    stencils[1].SetStencil(lastStencil[1] = Sprite.Create(targetShapes[1], new Rect(0, 0, targetShapes[1].width, targetShapes[1].height), Vector2.one * 0.5f, TrainingGarageStencil.PIXELS_TO_UNITS));
                     stencils[1].Show();
                     stencils[1].gameObject.layer = LayerMask.NameToLayer("Paintable");
                     stencils[1].collider.enabled = true;
@@ -743,8 +743,8 @@ public class TrainingGarageRepaintUIManager : TrainingGarageGameManager {
                     
                     // The saved car stencils are rebuilt from the target shapes in the target
                     // colours, not from the player's strokes.
-                    TrainingGarageCar.backStencil = Sprite.Create(AutoCompleteStencilPaint(0), new Rect(0, 0, stencils[0].paintTexture.width, stencils[0].paintTexture.height), new Vector2(0.5f, 0.5f), 300);
-                    TrainingGarageCar.frontStencil = Sprite.Create(AutoCompleteStencilPaint(1), new Rect(0, 0, stencils[1].paintTexture.width, stencils[1].paintTexture.height), new Vector2(0.5f, 0.5f), 300);
+                    TrainingGarageCar.backStencil = Sprite.Create(AutoCompleteStencilPaint(0), new Rect(0, 0, stencils[0].paintTexture.width, stencils[0].paintTexture.height), new Vector2(0.5f, 0.5f), TrainingGarageStencil.PIXELS_TO_UNITS);
+                    TrainingGarageCar.frontStencil = Sprite.Create(AutoCompleteStencilPaint(1), new Rect(0, 0, stencils[1].paintTexture.width, stencils[1].paintTexture.height), new Vector2(0.5f, 0.5f), TrainingGarageStencil.PIXELS_TO_UNITS);
                     
                     if(intermediateVFX != null)
                         Instantiate(intermediateVFX, stencilOutlineFront.transform.position, Quaternion.identity);
