@@ -152,7 +152,7 @@ public class AirGun : MonoBehaviour
                 tyres.ForEach (delegate (Tyre tr) {
                         // Only tyres still below the target pressure glow: 0.95 after four or more
                         // fixes, otherwise 0.8, the same limit Tyre uses.
-                        tr.SendMessage("SetGlow", tr.pressure < (TrainingGarageRegistry.tFixes >= 4 ? 0.95f : 0.8f),
+                        tr.SendMessage("SetGlow", tr.pressure < (TrainingGarageRegistry.tFixes >= TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_C ? 0.95f : 0.8f),
                                 SendMessageOptions.DontRequireReceiver
                         );
                 });

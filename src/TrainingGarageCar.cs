@@ -96,7 +96,7 @@ public class TrainingGarageCar: MonoBehaviour
 			frontStencilRenderer.sprite = frontStencil;
 		}
 		// The back stencil appears only after at least four rFixes.
-		if(backStencil != null && TrainingGarageRegistry.rFixes >= 4 && backStencilRenderer != null)
+		if(backStencil != null && TrainingGarageRegistry.rFixes >= TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_C && backStencilRenderer != null)
 		{
 			backStencilRenderer.sprite = backStencil;
 		}

@@ -85,7 +85,7 @@ public class TrainingGarageChassisRepairManager : TrainingGarageGameManager {
 			CreateDirt(2);
 				
 			
-			if(TrainingGarageRegistry.cFixes >= 1) {
+			if(TrainingGarageRegistry.cFixes >= TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_B) {
 				CreateScratch(2);
 			}
 			else {

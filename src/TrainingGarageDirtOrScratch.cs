@@ -101,7 +101,7 @@ public class TrainingGarageDirtOrScratch : MonoBehaviour {
 		if(fill <= 0f) return;
 		// Frame-rate independent: at full strength one second of scrubbing clears the dirt, two
 		// seconds once cFixes reaches 4.
-		fill -= Time.deltaTime * SPRINKLE_STRENGTH * (TrainingGarageRegistry.cFixes >= 4 ? 0.5f : 1f);
+		fill -= Time.deltaTime * SPRINKLE_STRENGTH * (TrainingGarageRegistry.cFixes >= TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_C ? 0.5f : 1f);
 		if(fill <= 0f)
 			OnProblemSolved(this);
 	}
@@ -177,7 +177,7 @@ public class TrainingGarageDirtOrScratch : MonoBehaviour {
 			}
 			// Each hit removes 0.15 fill, so about 7 hits solve a scratch, or about 14 once cFixes
 			// reaches 4.
-			fill -= HAMMER_STRENGTH * (TrainingGarageRegistry.cFixes >= 4 ? 0.5f : 1f);
+			fill -= HAMMER_STRENGTH * (TrainingGarageRegistry.cFixes >= TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_C ? 0.5f : 1f);
 			if(fill <= 0f)
 				OnProblemSolved(this);
 		}

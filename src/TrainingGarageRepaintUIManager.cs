@@ -180,7 +180,7 @@ public class TrainingGarageRepaintUIManager : TrainingGarageGameManager {
         // When rFixes is below 4 the back stencil is done for the player: it gets the target shape
         // and colour, is hidden and put on the Default layer, and play starts on the front
         // stencil.
-        if(TrainingGarageRegistry.rFixes < 4) {
+        if(TrainingGarageRegistry.rFixes < TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_C) {
             lastStencil[0] = Sprite.Create(targetShapes[0], new Rect(0, 0, b.width, b.height), Vector2.one * 0.5f, TrainingGarageStencil.PIXELS_TO_UNITS);
             stencils[0].SetStencil(lastStencil[0]);
             stencils[0].Hide();
@@ -200,7 +200,7 @@ public class TrainingGarageRepaintUIManager : TrainingGarageGameManager {
                 colorb.a = (fulfillOpacity - alpha) * 0.8f;
                 b.SetPixel(x, y, colorb);
 
-                if(TrainingGarageRegistry.rFixes < 4) {
+                if(TrainingGarageRegistry.rFixes < TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_C) {
                     stencils[0].paintTexture.SetPixel(x, y, colorb);
                     foreach(var r in  stencils[0].GetComponentsInChildren<Renderer>()) {
                         r.enabled = false;
@@ -210,7 +210,7 @@ public class TrainingGarageRepaintUIManager : TrainingGarageGameManager {
             }
         }
 
-        if(TrainingGarageRegistry.rFixes < 4) {
+        if(TrainingGarageRegistry.rFixes < TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_C) {
             percent.text = "0 %";
             stencils[0].paintTexture.Apply();
             // Puts the pre-filled back stencil far out of view until Entrance re-parents it onto
@@ -315,7 +315,7 @@ public class TrainingGarageRepaintUIManager : TrainingGarageGameManager {
                 stencilsOutlinesLocator.localPosition = Vector3.zero;
             }
 
-            if(TrainingGarageRegistry.rFixes < 4) {
+            if(TrainingGarageRegistry.rFixes < TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_C) {
                 stencils[0].transform.position = car.backStencilRenderer.transform.position;
                 stencils[0].transform.parent = car.backStencilRenderer.transform;
             }
@@ -352,7 +352,7 @@ public class TrainingGarageRepaintUIManager : TrainingGarageGameManager {
 
             yield return new WaitForSeconds(1.0f);
             
-            showCaseBack.enabled = TrainingGarageRegistry.rFixes >= 4;
+            showCaseBack.enabled = TrainingGarageRegistry.rFixes >= TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_C;
             showCaseBack.transform.localScale = showCaseFront.transform.localScale = Vector3.one * 1.5f;
             iTween.ScaleTo(showCaseBack.gameObject,
                            iTween.Hash("time", 0.15f,
@@ -405,7 +405,7 @@ public class TrainingGarageRepaintUIManager : TrainingGarageGameManager {
                 palette.gameObject.layer = LayerMask.NameToLayer("Default");
             }
 
-            if(TrainingGarageRegistry.rFixes < 4) {
+            if(TrainingGarageRegistry.rFixes < TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_C) {
                 // With the back stencil pre-filled it already counts as complete and in the right
                 // colour, which CheckOK needs later.
                 stencilCompletion[0] = 1.0f;
@@ -415,7 +415,7 @@ public class TrainingGarageRepaintUIManager : TrainingGarageGameManager {
 
                 // On the very first run the front stencil is also placed on its outline with the
                 // right shape, so only a colour has to be picked.
-                if(TrainingGarageRegistry.rFixes < 1) {
+                if(TrainingGarageRegistry.rFixes < TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_B) {
                     stencils[1].transform.position = stencilOutlineFront.transform.position;
                     stencils[1].SetStencil(lastStencil[1] = Sprite.Create(targetShapes[1], new Rect(0, 0, targetShapes[1].width, targetShapes[1].height), Vector2.one * 0.5f, TrainingGarageStencil.PIXELS_TO_UNITS));
                     stencils[1].Show();
@@ -756,7 +756,7 @@ public class TrainingGarageRepaintUIManager : TrainingGarageGameManager {
 
         if(percent != null) {
             var comp = 0;
-            if(TrainingGarageRegistry.rFixes < 4) {
+            if(TrainingGarageRegistry.rFixes < TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_C) {
                 // With the back pre-filled the label shows only front progress. Otherwise each
                 // stencil is worth half: for example, a finished back plus 0.4 front coverage
                 // gives 50 + 20 = 70 %. Any stencil painted in the wrong colour adds 0.

@@ -45,9 +45,9 @@ public class Tyre : MonoBehaviour
         /// </summary>
         void Start ()
         {
-                if (TrainingGarageRegistry.tFixes >= 4)
+                if (TrainingGarageRegistry.tFixes >= TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_C)
                         blowSpeed = 0.5f;
-                else if (TrainingGarageRegistry.tFixes >= 1)
+                else if (TrainingGarageRegistry.tFixes >= TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_B)
                         blowSpeed = 0.25f;
         }
 
@@ -65,7 +65,7 @@ public class Tyre : MonoBehaviour
                         if (pressure < 1.25f) {
                                 lastPressure = pressure;
                                 pressure += Time.deltaTime * blowSpeed;
-                                float _lim = TrainingGarageRegistry.tFixes >= 4 ? 0.95f : 0.8f;
+                                float _lim = TrainingGarageRegistry.tFixes >= TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_C ? 0.95f : 0.8f;
                                 // Crossing checks compare last and current pressure, so each
                                 // effect fires once per crossing rather than every frame.
                                 if (lastPressure < _lim && pressure >= _lim) {
@@ -157,7 +157,7 @@ public class Tyre : MonoBehaviour
         {
                 if (alreadyFixed)
                         return;
-                float _lim = TrainingGarageRegistry.tFixes >= 4 ? 0.95f : 0.8f;
+                float _lim = TrainingGarageRegistry.tFixes >= TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_C ? 0.95f : 0.8f;
                 if (deflated != null && pressure < _lim)
                         ((SpriteRenderer)tyreSprite.renderer).sprite = deflated;
                 foreach (KeyValuePair<ParticleSystem, bool> kvp in punctures) {

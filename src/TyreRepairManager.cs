@@ -47,12 +47,12 @@ public class TyreRepairManager : TrainingGarageGameManager
 		System.Array.Sort(tyres, (Tyre t1, Tyre t2) => Random.Range(-1, 2));
 		// After four tyre fixes the easy helper is removed, matching the stricter pressure window
 		// below.
-		if (greenEasy != null && TrainingGarageRegistry.tFixes >= 4) Destroy(greenEasy);
+		if (greenEasy != null && TrainingGarageRegistry.tFixes >= TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_C) Destroy(greenEasy);
 
 		for(int i = 0; i < tyres.Length; i++) {
 			// On the first tyre fix only, the first shuffled tyre is pre-fixed, leaving one tyre
 			// to repair to reach the two needed.
-			if(i > 0 || TrainingGarageRegistry.tFixes >= 1) {
+			if(i > 0 || TrainingGarageRegistry.tFixes >= TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_B) {
 				tyres[i].SetupPunctures();
 				tyres[i].OnTyrePressureOK += new System.Action<Tyre, float>(TyreFixedCallback);
 			} else {
@@ -170,7 +170,7 @@ public class TyreRepairManager : TrainingGarageGameManager
 	/// </summary>
 	void TyreFixedCallback(Tyre tyre, float pressure)
 	{
-		if (pressure >= (TrainingGarageRegistry.tFixes >= 4 ? 0.95f : 0.8f) && pressure <= 1.1f) {
+		if (pressure >= (TrainingGarageRegistry.tFixes >= TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_C ? 0.95f : 0.8f) && pressure <= 1.1f) {
 			tyre.collider2D.enabled = false;
 			if (tyreVFX != null) {
 				Instantiate(tyreVFX, tyre.transform.position, Quaternion.identity);
