@@ -180,8 +180,8 @@ public class TrainingGarageRepaintUIManager : TrainingGarageGameManager {
         // When rFixes is below 4 the back stencil is done for the player: it gets the target shape
         // and colour, is hidden and put on the Default layer, and play starts on the front
         // stencil.
-        if(TrainingGarageRegistry.rFixes < 4) {
-            lastStencil[0] = Sprite.Create(targetShapes[0], new Rect(0, 0, b.width, b.height), Vector2.one * 0.5f, 300);
+        if(TrainingGarageRegistry.rFixes < TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_C) {
+            lastStencil[0] = Sprite.Create(targetShapes[0], new Rect(0, 0, b.width, b.height), Vector2.one * 0.5f, TrainingGarageStencil.PIXELS_TO_UNITS);
             stencils[0].SetStencil(lastStencil[0]);
             stencils[0].Hide();
             // Moving it off the Paintable and InputControls layers keeps touches and brush strokes
@@ -200,7 +200,7 @@ public class TrainingGarageRepaintUIManager : TrainingGarageGameManager {
                 colorb.a = (fulfillOpacity - alpha) * 0.8f;
                 b.SetPixel(x, y, colorb);
 
-                if(TrainingGarageRegistry.rFixes < 4) {
+                if(TrainingGarageRegistry.rFixes < TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_C) {
                     stencils[0].paintTexture.SetPixel(x, y, colorb);
                     foreach(var r in  stencils[0].GetComponentsInChildren<Renderer>()) {
                         r.enabled = false;
@@ -210,7 +210,7 @@ public class TrainingGarageRepaintUIManager : TrainingGarageGameManager {
             }
         }
 
-        if(TrainingGarageRegistry.rFixes < 4) {
+        if(TrainingGarageRegistry.rFixes < TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_C) {
             percent.text = "0 %";
             stencils[0].paintTexture.Apply();
             // Puts the pre-filled back stencil far out of view until Entrance re-parents it onto
@@ -233,8 +233,8 @@ public class TrainingGarageRepaintUIManager : TrainingGarageGameManager {
         b.Apply();
         f.Apply();
 
-        showCaseBack.sprite = Sprite.Create(b, new Rect(0, 0, b.width, b.height), new Vector2(0.5f, 0.5f), 300);
-        showCaseFront.sprite = Sprite.Create(f, new Rect(0, 0, f.width, f.height), new Vector2(0.5f, 0.5f), 300);
+        showCaseBack.sprite = Sprite.Create(b, new Rect(0, 0, b.width, b.height), new Vector2(0.5f, 0.5f), TrainingGarageStencil.PIXELS_TO_UNITS);
+        showCaseFront.sprite = Sprite.Create(f, new Rect(0, 0, f.width, f.height), new Vector2(0.5f, 0.5f), TrainingGarageStencil.PIXELS_TO_UNITS);
         
         // Both showcases start hidden so Entrance can pop them in with a scale tween.
         showCaseBack.enabled = showCaseFront.enabled = false;
@@ -315,7 +315,7 @@ public class TrainingGarageRepaintUIManager : TrainingGarageGameManager {
                 stencilsOutlinesLocator.localPosition = Vector3.zero;
             }
 
-            if(TrainingGarageRegistry.rFixes < 4) {
+            if(TrainingGarageRegistry.rFixes < TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_C) {
                 stencils[0].transform.position = car.backStencilRenderer.transform.position;
                 stencils[0].transform.parent = car.backStencilRenderer.transform;
             }
@@ -352,7 +352,7 @@ public class TrainingGarageRepaintUIManager : TrainingGarageGameManager {
 
             yield return new WaitForSeconds(1.0f);
             
-            showCaseBack.enabled = TrainingGarageRegistry.rFixes >= 4;
+            showCaseBack.enabled = TrainingGarageRegistry.rFixes >= TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_C;
             showCaseBack.transform.localScale = showCaseFront.transform.localScale = Vector3.one * 1.5f;
             iTween.ScaleTo(showCaseBack.gameObject,
                            iTween.Hash("time", 0.15f,
@@ -405,7 +405,7 @@ public class TrainingGarageRepaintUIManager : TrainingGarageGameManager {
                 palette.gameObject.layer = LayerMask.NameToLayer("Default");
             }
 
-            if(TrainingGarageRegistry.rFixes < 4) {
+            if(TrainingGarageRegistry.rFixes < TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_C) {
                 // With the back stencil pre-filled it already counts as complete and in the right
                 // colour, which CheckOK needs later.
                 stencilCompletion[0] = 1.0f;
@@ -415,9 +415,9 @@ public class TrainingGarageRepaintUIManager : TrainingGarageGameManager {
 
                 // On the very first run the front stencil is also placed on its outline with the
                 // right shape, so only a colour has to be picked.
-                if(TrainingGarageRegistry.rFixes < 1) {
+                if(TrainingGarageRegistry.rFixes < TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_B) {
                     stencils[1].transform.position = stencilOutlineFront.transform.position;
-                    stencils[1].SetStencil(lastStencil[1] = Sprite.Create(targetShapes[1], new Rect(0, 0, targetShapes[1].width, targetShapes[1].height), Vector2.one * 0.5f, 300));
+                    stencils[1].SetStencil(lastStencil[1] = Sprite.Create(targetShapes[1], new Rect(0, 0, targetShapes[1].width, targetShapes[1].height), Vector2.one * 0.5f, TrainingGarageStencil.PIXELS_TO_UNITS));
                     stencils[1].Show();
                     stencils[1].gameObject.layer = LayerMask.NameToLayer("Paintable");
                     stencils[1].collider.enabled = true;
@@ -743,8 +743,8 @@ public class TrainingGarageRepaintUIManager : TrainingGarageGameManager {
                     
                     // The saved car stencils are rebuilt from the target shapes in the target
                     // colours, not from the player's strokes.
-                    TrainingGarageCar.backStencil = Sprite.Create(AutoCompleteStencilPaint(0), new Rect(0, 0, stencils[0].paintTexture.width, stencils[0].paintTexture.height), new Vector2(0.5f, 0.5f), 300);
-                    TrainingGarageCar.frontStencil = Sprite.Create(AutoCompleteStencilPaint(1), new Rect(0, 0, stencils[1].paintTexture.width, stencils[1].paintTexture.height), new Vector2(0.5f, 0.5f), 300);
+                    TrainingGarageCar.backStencil = Sprite.Create(AutoCompleteStencilPaint(0), new Rect(0, 0, stencils[0].paintTexture.width, stencils[0].paintTexture.height), new Vector2(0.5f, 0.5f), TrainingGarageStencil.PIXELS_TO_UNITS);
+                    TrainingGarageCar.frontStencil = Sprite.Create(AutoCompleteStencilPaint(1), new Rect(0, 0, stencils[1].paintTexture.width, stencils[1].paintTexture.height), new Vector2(0.5f, 0.5f), TrainingGarageStencil.PIXELS_TO_UNITS);
                     
                     if(intermediateVFX != null)
                         Instantiate(intermediateVFX, stencilOutlineFront.transform.position, Quaternion.identity);
@@ -756,7 +756,7 @@ public class TrainingGarageRepaintUIManager : TrainingGarageGameManager {
 
         if(percent != null) {
             var comp = 0;
-            if(TrainingGarageRegistry.rFixes < 4) {
+            if(TrainingGarageRegistry.rFixes < TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_C) {
                 // With the back pre-filled the label shows only front progress. Otherwise each
                 // stencil is worth half: for example, a finished back plus 0.4 front coverage
                 // gives 50 + 20 = 70 %. Any stencil painted in the wrong colour adds 0.

@@ -45,9 +45,9 @@ public class Tyre : MonoBehaviour
         /// </summary>
         void Start ()
         {
-                if (TrainingGarageRegistry.tFixes >= 4)
+                if (TrainingGarageRegistry.tFixes >= TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_C)
                         blowSpeed = 0.5f;
-                else if (TrainingGarageRegistry.tFixes >= 1)
+                else if (TrainingGarageRegistry.tFixes >= TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_B)
                         blowSpeed = 0.25f;
         }
 
@@ -65,7 +65,7 @@ public class Tyre : MonoBehaviour
                         if (pressure < 1.25f) {
                                 lastPressure = pressure;
                                 pressure += Time.deltaTime * blowSpeed;
-                                float _lim = TrainingGarageRegistry.tFixes >= 4 ? 0.95f : 0.8f;
+                                float _lim = TrainingGarageRegistry.tFixes >= TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_C ? 0.95f : 0.8f;
                                 // Crossing checks compare last and current pressure, so each
                                 // effect fires once per crossing rather than every frame.
                                 if (lastPressure < _lim && pressure >= _lim) {
@@ -157,7 +157,7 @@ public class Tyre : MonoBehaviour
         {
                 if (alreadyFixed)
                         return;
-                float _lim = TrainingGarageRegistry.tFixes >= 4 ? 0.95f : 0.8f;
+                float _lim = TrainingGarageRegistry.tFixes >= TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_C ? 0.95f : 0.8f;
                 if (deflated != null && pressure < _lim)
                         ((SpriteRenderer)tyreSprite.renderer).sprite = deflated;
                 foreach (KeyValuePair<ParticleSystem, bool> kvp in punctures) {
@@ -247,13 +247,13 @@ public class Tyre : MonoBehaviour
                 // generate punctured points
                 float[] _punInd = Utils.NRanomNumbersInRange(0, airs.Length, Random.Range(1, Mathf.Min(4, airs.Length + 1)));
                 for (int i = 0; i < _punInd.Length; ++ i) {
-                        int num = Mathf.FloorToInt(_punInd[i]);
+                        int leak = Mathf.FloorToInt(_punInd[i]);
                         // Duplicate picks step forward, wrapping around, so every chosen leak is
                         // distinct.
-                        while (_pun.Contains(num)) {
-                                num = (num + 1) % airs.Length;
+                        while (_pun.Contains(leak)) {
+                                leak = (leak + 1) % airs.Length;
                         }
-                        _pun.Add(num);
+                        _pun.Add(leak);
                 }
 
                 // More leaks mean a flatter start: with 3 leaks, pressure is below 0.8 / 5 = 0.16.

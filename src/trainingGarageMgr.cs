@@ -210,11 +210,11 @@ public static class TrainingGarageRegistry{
 				// 3 is LV_3_FIXES = 8 and the upper bound is LV_4_FIXES = 17. With 12 fixes the
 				// progress is (12-8)/(17-8), about 0.44. Level 1 has no LV_1_FIXES field, so the
 				// lookup throws and progress is 0.
-				var nextLvlField = typeof(TrainingGarageRegistry).GetField("LV_"+(level)+"_FIXES", BindingFlags.NonPublic | BindingFlags.Static);
+				var thisLvlField = typeof(TrainingGarageRegistry).GetField("LV_"+(level)+"_FIXES", BindingFlags.NonPublic | BindingFlags.Static);
 				var upLvlField = typeof(TrainingGarageRegistry).GetField("LV_"+(level+1)+"_FIXES", BindingFlags.NonPublic | BindingFlags.Static);
-				var nextLvl = (int)nextLvlField.GetRawConstantValue();
+				var thisLvl = (int)thisLvlField.GetRawConstantValue();
 				var upLvl = (int)upLvlField.GetRawConstantValue();
-				return Utils.RangeMapperClamp(totFixes, nextLvl, upLvl, 0, 1);
+				return Utils.RangeMapperClamp(totFixes, thisLvl, upLvl, 0, 1);
 			} catch {
 				return 0f;
 			}
@@ -247,7 +247,7 @@ public static class TrainingGarageRegistry{
 	public static List<int> fixedVehicles {
 		get {
 
-			bool load = false;
+			bool alreadyLoaded = false;
 
 			// Parses the list once from PlayerPrefs. Entries that are not numbers, including the
 			// empty entry from an empty string, are skipped.
@@ -263,7 +263,7 @@ public static class TrainingGarageRegistry{
 				}
 
 			} else {
-				load = true;
+				alreadyLoaded = true;
 			}
 
 			// Apply the 14 elements limit
@@ -274,7 +274,7 @@ public static class TrainingGarageRegistry{
 
 			// Saves only on calls after the first load, so changes callers made to the returned
 			// list get written back with ';' between ids.
-			if (load) {
+			if (alreadyLoaded) {
 				// Save
 				string saveString = string.Empty;
 				foreach(var carId in _fixedVehicles)
