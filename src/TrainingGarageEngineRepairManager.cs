@@ -83,9 +83,9 @@ public class TrainingGarageEngineRepairManager : MonoBehaviour {
 		int cutoff;
 		// Blocks below cutoff are handed to the player; the rest start already in their slots.
 		// First play gives 2, then 3, then 6 from the fourth fix on.
-		if (TrainingGarageRegistry.eFixes < 1)
+		if (TrainingGarageRegistry.eFixes < TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_B)
 			cutoff = 2;
-		else if(TrainingGarageRegistry.eFixes < 4)
+		else if(TrainingGarageRegistry.eFixes < TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_C)
 			cutoff = 3;
 		else
 			cutoff = 6;

@@ -107,9 +107,9 @@ public class TrainingGarageEngineRepairManagerAccelerometer : MonoBehaviour {
 		Transform spawn;
 		
 		int cutoff = 6;
-		if (TrainingGarageRegistry.eFixes < 1)
+		if (TrainingGarageRegistry.eFixes < TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_B)
 			cutoff = 2;
-		else if(TrainingGarageRegistry.eFixes < 4)
+		else if(TrainingGarageRegistry.eFixes < TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_C)
 			cutoff = 3;
 		
 		

@@ -26,10 +26,10 @@ public class TrainingGarageEngineRepairShapeAccelerometer : MonoBehaviour {
 		tutorialHint = GetComponent<TrainingGarageEngineRepairShapeTutorial>();
 		// The snap radius shrinks as engine fixes pile up: 0.3 becomes 0.075 after one fix and
 		// 0.045 after four, so later parts must land closer to the slot.
-		if(TrainingGarageRegistry.eFixes >= 4) {
+		if(TrainingGarageRegistry.eFixes >= TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_C) {
 			this.radius *= 0.15f;
 		}
-		else if(TrainingGarageRegistry.eFixes >= 1) {
+		else if(TrainingGarageRegistry.eFixes >= TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_B) {
 			this.radius *= 0.25f;
 		}
 		rb = rigidbody2D;

@@ -210,12 +210,12 @@ public class TrainingGarageLightRepairManager : MonoBehaviour
                             // tiles up to index 2 are pre-solved, up to index 1 for lFixes 1 to 3,
                             // and afterwards every path tile is turned 90 degrees off the
                             // solution.
-                            if (TrainingGarageRegistry.lFixes < 1)
+                            if (TrainingGarageRegistry.lFixes < TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_B)
                             {
                                 if (indexcheck <= 2)
                                     checkerboardWires[calculatedArrayPosition].transform.eulerAngles = possibleSolution;
                             }
-                            else if (TrainingGarageRegistry.lFixes < 4)
+                            else if (TrainingGarageRegistry.lFixes < TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_C)
                             {
                                 if (indexcheck <= 1)
                                     checkerboardWires[calculatedArrayPosition].transform.eulerAngles = possibleSolution;

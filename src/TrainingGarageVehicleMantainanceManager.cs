@@ -70,7 +70,7 @@ public class TrainingGarageVehicleMantainanceManager : MonoBehaviour {
 			keyAni = key.GetComponentInChildren<Animator>();
 		}
 		//the game actually starts here, so manage the difficulty
-		if(TrainingGarageRegistry.mFixes < 1){ //so the user has not fixed this damage before
+		if(TrainingGarageRegistry.mFixes < TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_B){ //so the user has not fixed this damage before
 			//facilitated gameplay
 			if(TrainingGarageRegistry.mFixes == 0){
 				tutorialBottles.SetActive(true);
@@ -97,7 +97,7 @@ public class TrainingGarageVehicleMantainanceManager : MonoBehaviour {
 				Destroy(rust.gameObject);
 				rusts++;				
 			}
-		}else if(TrainingGarageRegistry.mFixes < 4){ //user have read the tutorial at day 0, just to practice
+		}else if(TrainingGarageRegistry.mFixes < TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_C){ //user have read the tutorial at day 0, just to practice
 			// Random.Range(-1, 1) with ints returns -1 or 0, so "> 0" is never true and this
 			// branch runs only when mFixes is 1.
 			if(TrainingGarageRegistry.mFixes == 1 || Random.Range(-1, 1) > 0){ //have some time, then reset the challange (rnd)
@@ -219,7 +219,7 @@ public class TrainingGarageVehicleMantainanceManager : MonoBehaviour {
 		}else{
 			// Players with fewer than 4 fixes get 2 seconds to time the second piston, others 1
 			// second.
-			float delay = TrainingGarageRegistry.mFixes < 4 ? 2 : 1;
+			float delay = TrainingGarageRegistry.mFixes < TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_C ? 2 : 1;
 			iTween.ShakeRotation(piston.gameObject, Vector3.forward * 5, delay);
 			Invoke("DelayRightPistons", delay);
 		}
@@ -237,7 +237,7 @@ public class TrainingGarageVehicleMantainanceManager : MonoBehaviour {
 			if(CheckStatus(true)) //check silently been able of game is over
 				ShakeKey();
 		}else{
-			float delay = TrainingGarageRegistry.mFixes < 4 ? 2 : 1;
+			float delay = TrainingGarageRegistry.mFixes < TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_C ? 2 : 1;
 			iTween.ShakeRotation(piston.gameObject, Vector3.forward * 5, delay);
 			Invoke("DelayLeftPistons", delay);
 		}
