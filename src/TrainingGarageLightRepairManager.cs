@@ -119,7 +119,7 @@ public class TrainingGarageLightRepairManager : MonoBehaviour
                         continue;
                     // Range(-1, 10) yields -1 only one time in eleven, so an X tile is rare and
                     // capped by the xCables count.
-                    checkerboardWires[calculatedArrayPosition] = InstantiateWire(xCables < 3 && (UnityEngine.Random.Range(-1, 10) < 0) ? Wire.X : UnityEngine.Random.Range(0, 2) == 0 ? Wire.L : Wire.I, i, j);
+                    checkerboardWires[calculatedArrayPosition] = InstantiateWire(xCables < MAX_X_CABLES && (UnityEngine.Random.Range(-1, 10) < 0) ? Wire.X : UnityEngine.Random.Range(0, 2) == 0 ? Wire.L : Wire.I, i, j);
                     continue;
                 }
                 switch (path[indexcheck].type)
@@ -199,7 +199,7 @@ public class TrainingGarageLightRepairManager : MonoBehaviour
                         {
                             // Each path node needs a predecessor and a successor, so indexcheck
                             // must lie between the source and target ends of the path.
-                            checkerboardWires[calculatedArrayPosition] = InstantiateWire(xCables < 3 && (UnityEngine.Random.Range(-1, 10) < 0) ? Wire.X : GetWireNeeded(path, indexcheck), i, j);
+                            checkerboardWires[calculatedArrayPosition] = InstantiateWire(xCables < MAX_X_CABLES && (UnityEngine.Random.Range(-1, 10) < 0) ? Wire.X : GetWireNeeded(path, indexcheck), i, j);
                             Vector2[] linksNeeded =
                             {
                             new Vector2(path [indexcheck - 1].row - path [indexcheck].row, path [indexcheck - 1].column - path [indexcheck].column),
