@@ -101,10 +101,10 @@ public class TrainingGarageLightRepairManager : MonoBehaviour
         // The board is a 6x6 grid stored row-major, so cell (i, j) lives at index i * 6 + j; a
         // null cell gets no tile.
         checkerboardWires = new WireTile[36];
-        for (int i = 0; i < 6; i++)
-            for (int j = 0; j < 6; j++)
+        for (int i = 0; i < TrainingGarageRegistry.GRID_SIZE; i++)
+            for (int j = 0; j < TrainingGarageRegistry.GRID_SIZE; j++)
             {
-                calculatedArrayPosition = i * 6 + j;
+                calculatedArrayPosition = i * TrainingGarageRegistry.GRID_SIZE + j;
                 if (checkerboardCells[calculatedArrayPosition] == null)
                 {
                     checkerboardWires[calculatedArrayPosition] = null;
@@ -297,7 +297,7 @@ public class TrainingGarageLightRepairManager : MonoBehaviour
     {
         if (wiresContainer == null)
             wiresContainer = new GameObject("Wires Container").transform;
-        int arrayPosition = i * 6 + j;
+        int arrayPosition = i * TrainingGarageRegistry.GRID_SIZE + j;
         WireTile t;
         switch (type)
         {
