@@ -44,7 +44,7 @@ public class SpotLightSimulator : MonoBehaviour
         }
         t = transform;
         meshFilter = GetComponent<MeshFilter>();
-        ((MeshRenderer)base.renderer).material = new Material(Shader.Find("Unlit/Masked Colored"));
+        base.renderer.material = new Material(Shader.Find("Unlit/Masked Colored"));
         transform.localPosition = Vector3.forward * (Mathf.Abs(Camera.main.transform.localScale.z) + 20);
 	}
 	

@@ -400,7 +400,7 @@ public class TrainingGarageLightRepairManager : MonoBehaviour
         {
             // Links are read as (row delta, column delta), matching how Initialize builds
             // linksNeeded.
-            WireTile candidate = GetWireTile((int)source.row + (int)linkDirection.x, (int)source.column + (int)linkDirection.y);
+            WireTile candidate = GetWireTile(source.row + (int)linkDirection.x, source.column + (int)linkDirection.y);
             if (candidate == null)
                 continue;
             if (System.Array.IndexOf(candidate.links, (-1) * linkDirection) > -1 && (!candidate.isON))
