@@ -84,10 +84,10 @@ public class TrainingGarageEngineRepairManagerAccelerometer : MonoBehaviour {
 		
 		for(int i=0; i < leftShapeCells.Length-1; i++) {
 			
-			TrainingGarageEngineRepairSlot tmp2 = Instantiate(slotPrefabs[i], leftShapeCells[i < sp ? i : i+1].position, Quaternion.Euler(0f, 0f, slotPrefabs[i].GetAngle(i < sp ? i : i+1))) as TrainingGarageEngineRepairSlot;
-			tmp2.OnSlotFilled += HandleLeftShapes;
+			TrainingGarageEngineRepairSlot slot = Instantiate(slotPrefabs[i], leftShapeCells[i < sp ? i : i+1].position, Quaternion.Euler(0f, 0f, slotPrefabs[i].GetAngle(i < sp ? i : i+1))) as TrainingGarageEngineRepairSlot;
+			slot.OnSlotFilled += HandleLeftShapes;
 			// Tilted pieces can fall back out of a slot, so emptying lowers the count again.
-			tmp2.OnSlotEmptied += ResetLeftShape;
+			slot.OnSlotEmptied += ResetLeftShape;
 		}
 		
 		
@@ -97,9 +97,9 @@ public class TrainingGarageEngineRepairManagerAccelerometer : MonoBehaviour {
 		
 		for(int i=0; i < leftShapeCells.Length-1; i++) {
 			
-			TrainingGarageEngineRepairSlot tmp2 = Instantiate(slotPrefabs[3 + i], rightShapeCells[i < sp ? i : i+1].position, Quaternion.Euler(0f, 0f, slotPrefabs[3 + i].GetAngle(i < sp ? i : i+1))) as TrainingGarageEngineRepairSlot;
-			tmp2.OnSlotFilled += HandleRightShapes;
-			tmp2.OnSlotEmptied += ResetRightShape;
+			TrainingGarageEngineRepairSlot slot = Instantiate(slotPrefabs[3 + i], rightShapeCells[i < sp ? i : i+1].position, Quaternion.Euler(0f, 0f, slotPrefabs[3 + i].GetAngle(i < sp ? i : i+1))) as TrainingGarageEngineRepairSlot;
+			slot.OnSlotFilled += HandleRightShapes;
+			slot.OnSlotEmptied += ResetRightShape;
 		}
 		
 		Array.Sort(blockPrefabs, (Transform a, Transform b) => {return UnityEngine.Random.Range(-1, 2);});
