@@ -62,16 +62,16 @@ public class TrainingGarageEngineRepairManagerAccelerometer : MonoBehaviour {
 	void Initialize() {
 		// Viewport corners give the screen's world-space left and right edges, so the side walls
 		// sit at the screen edges and the top and bottom walls span its width.
-		float camYLeft = Camera.main.ViewportToWorldPoint(Vector2.zero).x;
-		float camYRight = Camera.main.ViewportToWorldPoint(Vector2.one).x;
+		float camXLeft = Camera.main.ViewportToWorldPoint(Vector2.zero).x;
+		float camXRight = Camera.main.ViewportToWorldPoint(Vector2.one).x;
 		
 		Vector3 tmp = wallW.transform.position;
-		tmp.x = Mathf.Min(camYLeft, camYRight);
+		tmp.x = Mathf.Min(camXLeft, camXRight);
 		wallW.transform.position = tmp;
 		tmp = wallE.transform.position;
-		tmp.x = Mathf.Max(camYLeft, camYRight);
+		tmp.x = Mathf.Max(camXLeft, camXRight);
 		wallE.transform.position = tmp;
-		wallS.size = wallN.size = new Vector2(Mathf.Max(camYLeft, camYRight) - Mathf.Min(camYLeft, camYRight), 1f);
+		wallS.size = wallN.size = new Vector2(Mathf.Max(camXLeft, camXRight) - Mathf.Min(camXLeft, camXRight), 1f);
 		
 		// Slot depth differs from the drag version, which uses 0.
 		TrainingGarageEngineRepairSlot.depth = 10;
