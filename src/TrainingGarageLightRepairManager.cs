@@ -177,11 +177,11 @@ public class TrainingGarageLightRepairManager : MonoBehaviour
                                 r.enabled = false;
                             // The lamp is an X tile with renderers hidden; its only link comes
                             // from lightVector, chosen by which side the path arrives from.
-                            int tmpWire = GetValidTargetWire(path);
-                            checkerboardWires[calculatedArrayPosition].o0 = checkerboardWires[calculatedArrayPosition].o90 = checkerboardWires[calculatedArrayPosition].o180 = checkerboardWires[calculatedArrayPosition].o270 = new Vector2[] { lightVector[tmpWire] };
+                            int cableIndex = GetValidTargetWire(path);
+                            checkerboardWires[calculatedArrayPosition].o0 = checkerboardWires[calculatedArrayPosition].o90 = checkerboardWires[calculatedArrayPosition].o180 = checkerboardWires[calculatedArrayPosition].o270 = new Vector2[] { lightVector[cableIndex] };
                             checkerboardWires[calculatedArrayPosition].name = "Lamp";
                             for (int x = 0; x < lightCables.Length; x++)
-                                if (x != tmpWire)
+                                if (x != cableIndex)
                                     Destroy(lightCables[x]);
                             List<Transform> t = new List<Transform>(checkerboardWires[calculatedArrayPosition].GetComponentsInChildren<Transform>());
                             // Every child of the lamp tile is destroyed immediately so that
@@ -191,7 +191,7 @@ public class TrainingGarageLightRepairManager : MonoBehaviour
                                 if (c.gameObject.GetInstanceID() != checkerboardWires[calculatedArrayPosition].gameObject.GetInstanceID())
                                     DestroyImmediate(c.gameObject);
                             });
-                            lightCables[tmpWire].transform.parent = checkerboardWires[calculatedArrayPosition].transform;
+                            lightCables[cableIndex].transform.parent = checkerboardWires[calculatedArrayPosition].transform;
                             checkerboardWires[calculatedArrayPosition].FindLightenedWires();
                             break;
                         }
