@@ -62,16 +62,16 @@ public class TrainingGarageEngineRepairManagerAccelerometer : MonoBehaviour {
 	void Initialize() {
 		// Viewport corners give the screen's world-space left and right edges, so the side walls
 		// sit at the screen edges and the top and bottom walls span its width.
-		float camYLeft = Camera.main.ViewportToWorldPoint(Vector2.zero).x;
-		float camYRight = Camera.main.ViewportToWorldPoint(Vector2.one).x;
+		float camXLeft = Camera.main.ViewportToWorldPoint(Vector2.zero).x;
+		float camXRight = Camera.main.ViewportToWorldPoint(Vector2.one).x;
 		
 		Vector3 tmp = wallW.transform.position;
-		tmp.x = Mathf.Min(camYLeft, camYRight);
+		tmp.x = Mathf.Min(camXLeft, camXRight);
 		wallW.transform.position = tmp;
 		tmp = wallE.transform.position;
-		tmp.x = Mathf.Max(camYLeft, camYRight);
+		tmp.x = Mathf.Max(camXLeft, camXRight);
 		wallE.transform.position = tmp;
-		wallS.size = wallN.size = new Vector2(Mathf.Max(camYLeft, camYRight) - Mathf.Min(camYLeft, camYRight), 1f);
+		wallS.size = wallN.size = new Vector2(Mathf.Max(camXLeft, camXRight) - Mathf.Min(camXLeft, camXRight), 1f);
 		
 		// Slot depth differs from the drag version, which uses 0.
 		TrainingGarageEngineRepairSlot.depth = 10;
@@ -84,10 +84,10 @@ public class TrainingGarageEngineRepairManagerAccelerometer : MonoBehaviour {
 		
 		for(int i=0; i < leftShapeCells.Length-1; i++) {
 			
-			TrainingGarageEngineRepairSlot tmp2 = Instantiate(slotPrefabs[i], leftShapeCells[i < sp ? i : i+1].position, Quaternion.Euler(0f, 0f, slotPrefabs[i].GetAngle(i < sp ? i : i+1))) as TrainingGarageEngineRepairSlot;
-			tmp2.OnSlotFilled += HandleLeftShapes;
+			TrainingGarageEngineRepairSlot slot = Instantiate(slotPrefabs[i], leftShapeCells[i < sp ? i : i+1].position, Quaternion.Euler(0f, 0f, slotPrefabs[i].GetAngle(i < sp ? i : i+1))) as TrainingGarageEngineRepairSlot;
+			slot.OnSlotFilled += HandleLeftShapes;
 			// Tilted pieces can fall back out of a slot, so emptying lowers the count again.
-			tmp2.OnSlotEmptied += ResetLeftShape;
+			slot.OnSlotEmptied += ResetLeftShape;
 		}
 		
 		
@@ -97,9 +97,9 @@ public class TrainingGarageEngineRepairManagerAccelerometer : MonoBehaviour {
 		
 		for(int i=0; i < leftShapeCells.Length-1; i++) {
 			
-			TrainingGarageEngineRepairSlot tmp2 = Instantiate(slotPrefabs[3 + i], rightShapeCells[i < sp ? i : i+1].position, Quaternion.Euler(0f, 0f, slotPrefabs[3 + i].GetAngle(i < sp ? i : i+1))) as TrainingGarageEngineRepairSlot;
-			tmp2.OnSlotFilled += HandleRightShapes;
-			tmp2.OnSlotEmptied += ResetRightShape;
+			TrainingGarageEngineRepairSlot slot = Instantiate(slotPrefabs[3 + i], rightShapeCells[i < sp ? i : i+1].position, Quaternion.Euler(0f, 0f, slotPrefabs[3 + i].GetAngle(i < sp ? i : i+1))) as TrainingGarageEngineRepairSlot;
+			slot.OnSlotFilled += HandleRightShapes;
+			slot.OnSlotEmptied += ResetRightShape;
 		}
 		
 		Array.Sort(blockPrefabs, (Transform a, Transform b) => {return UnityEngine.Random.Range(-1, 2);});
@@ -107,9 +107,9 @@ public class TrainingGarageEngineRepairManagerAccelerometer : MonoBehaviour {
 		Transform spawn;
 		
 		int cutoff = 6;
-		if (TrainingGarageRegistry.eFixes < 1)
+		if (TrainingGarageRegistry.eFixes < TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_B)
 			cutoff = 2;
-		else if(TrainingGarageRegistry.eFixes < 4)
+		else if(TrainingGarageRegistry.eFixes < TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_C)
 			cutoff = 3;
 		
 		

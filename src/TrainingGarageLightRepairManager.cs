@@ -101,10 +101,10 @@ public class TrainingGarageLightRepairManager : MonoBehaviour
         // The board is a 6x6 grid stored row-major, so cell (i, j) lives at index i * 6 + j; a
         // null cell gets no tile.
         checkerboardWires = new WireTile[36];
-        for (int i = 0; i < 6; i++)
-            for (int j = 0; j < 6; j++)
+        for (int i = 0; i < TrainingGarageRegistry.GRID_SIZE; i++)
+            for (int j = 0; j < TrainingGarageRegistry.GRID_SIZE; j++)
             {
-                calculatedArrayPosition = i * 6 + j;
+                calculatedArrayPosition = i * TrainingGarageRegistry.GRID_SIZE + j;
                 if (checkerboardCells[calculatedArrayPosition] == null)
                 {
                     checkerboardWires[calculatedArrayPosition] = null;
@@ -119,7 +119,7 @@ public class TrainingGarageLightRepairManager : MonoBehaviour
                         continue;
                     // Range(-1, 10) yields -1 only one time in eleven, so an X tile is rare and
                     // capped by the xCables count.
-                    checkerboardWires[calculatedArrayPosition] = InstantiateWire(xCables < 3 && (UnityEngine.Random.Range(-1, 10) < 0) ? Wire.X : UnityEngine.Random.Range(0, 2) == 0 ? Wire.L : Wire.I, i, j);
+                    checkerboardWires[calculatedArrayPosition] = InstantiateWire(xCables < MAX_X_CABLES && (UnityEngine.Random.Range(-1, 10) < 0) ? Wire.X : UnityEngine.Random.Range(0, 2) == 0 ? Wire.L : Wire.I, i, j);
                     continue;
                 }
                 switch (path[indexcheck].type)
@@ -177,11 +177,11 @@ public class TrainingGarageLightRepairManager : MonoBehaviour
                                 r.enabled = false;
                             // The lamp is an X tile with renderers hidden; its only link comes
                             // from lightVector, chosen by which side the path arrives from.
-                            int tmpWire = GetValidTargetWire(path);
-                            checkerboardWires[calculatedArrayPosition].o0 = checkerboardWires[calculatedArrayPosition].o90 = checkerboardWires[calculatedArrayPosition].o180 = checkerboardWires[calculatedArrayPosition].o270 = new Vector2[] { lightVector[tmpWire] };
+                            int cableIndex = GetValidTargetWire(path);
+                            checkerboardWires[calculatedArrayPosition].o0 = checkerboardWires[calculatedArrayPosition].o90 = checkerboardWires[calculatedArrayPosition].o180 = checkerboardWires[calculatedArrayPosition].o270 = new Vector2[] { lightVector[cableIndex] };
                             checkerboardWires[calculatedArrayPosition].name = "Lamp";
                             for (int x = 0; x < lightCables.Length; x++)
-                                if (x != tmpWire)
+                                if (x != cableIndex)
                                     Destroy(lightCables[x]);
                             List<Transform> t = new List<Transform>(checkerboardWires[calculatedArrayPosition].GetComponentsInChildren<Transform>());
                             // Every child of the lamp tile is destroyed immediately so that
@@ -191,7 +191,7 @@ public class TrainingGarageLightRepairManager : MonoBehaviour
                                 if (c.gameObject.GetInstanceID() != checkerboardWires[calculatedArrayPosition].gameObject.GetInstanceID())
                                     DestroyImmediate(c.gameObject);
                             });
-                            lightCables[tmpWire].transform.parent = checkerboardWires[calculatedArrayPosition].transform;
+                            lightCables[cableIndex].transform.parent = checkerboardWires[calculatedArrayPosition].transform;
                             checkerboardWires[calculatedArrayPosition].FindLightenedWires();
                             break;
                         }
@@ -199,7 +199,7 @@ public class TrainingGarageLightRepairManager : MonoBehaviour
                         {
                             // Each path node needs a predecessor and a successor, so indexcheck
                             // must lie between the source and target ends of the path.
-                            checkerboardWires[calculatedArrayPosition] = InstantiateWire(xCables < 3 && (UnityEngine.Random.Range(-1, 10) < 0) ? Wire.X : GetWireNeeded(path, indexcheck), i, j);
+                            checkerboardWires[calculatedArrayPosition] = InstantiateWire(xCables < MAX_X_CABLES && (UnityEngine.Random.Range(-1, 10) < 0) ? Wire.X : GetWireNeeded(path, indexcheck), i, j);
                             Vector2[] linksNeeded =
                             {
                             new Vector2(path [indexcheck - 1].row - path [indexcheck].row, path [indexcheck - 1].column - path [indexcheck].column),
@@ -210,12 +210,12 @@ public class TrainingGarageLightRepairManager : MonoBehaviour
                             // tiles up to index 2 are pre-solved, up to index 1 for lFixes 1 to 3,
                             // and afterwards every path tile is turned 90 degrees off the
                             // solution.
-                            if (TrainingGarageRegistry.lFixes < 1)
+                            if (TrainingGarageRegistry.lFixes < TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_B)
                             {
                                 if (indexcheck <= 2)
                                     checkerboardWires[calculatedArrayPosition].transform.eulerAngles = possibleSolution;
                             }
-                            else if (TrainingGarageRegistry.lFixes < 4)
+                            else if (TrainingGarageRegistry.lFixes < TrainingGarageRegistry.MINI_GAMES_DIFFICULTY_C)
                             {
                                 if (indexcheck <= 1)
                                     checkerboardWires[calculatedArrayPosition].transform.eulerAngles = possibleSolution;
@@ -297,7 +297,7 @@ public class TrainingGarageLightRepairManager : MonoBehaviour
     {
         if (wiresContainer == null)
             wiresContainer = new GameObject("Wires Container").transform;
-        int arrayPosition = i * 6 + j;
+        int arrayPosition = i * TrainingGarageRegistry.GRID_SIZE + j;
         WireTile t;
         switch (type)
         {
@@ -400,7 +400,7 @@ public class TrainingGarageLightRepairManager : MonoBehaviour
         {
             // Links are read as (row delta, column delta), matching how Initialize builds
             // linksNeeded.
-            WireTile candidate = GetWireTile((int)source.row + (int)linkDirection.x, (int)source.column + (int)linkDirection.y);
+            WireTile candidate = GetWireTile(source.row + (int)linkDirection.x, source.column + (int)linkDirection.y);
             if (candidate == null)
                 continue;
             if (System.Array.IndexOf(candidate.links, (-1) * linkDirection) > -1 && (!candidate.isON))
