@@ -45,7 +45,7 @@ public class TouchEventsRaiser : MonoBehaviour {
 			else{
 				// A linecast from a point to itself finds the 2D collider containing the tap.
 				this.tap = TouchEventsRaiser.referenceCamera.ScreenToWorldPoint(Input.touches[0].position);
-				if((bool)(this.hit = Physics2D.Linecast(tap, tap, this.touchElements)))
+				if(this.hit = Physics2D.Linecast(tap, tap, this.touchElements))
 					this.hit.collider.SendMessage("MouseDown", this.hit, SendMessageOptions.DontRequireReceiver);
 			}
 		}
@@ -64,7 +64,7 @@ public class TouchEventsRaiser : MonoBehaviour {
 
 			else{
 				this.tap = TouchEventsRaiser.referenceCamera.ScreenToWorldPoint(Input.touches[0].position);
-				if((bool)(this.hit = Physics2D.Linecast(tap, tap, this.touchElements)))
+				if(this.hit = Physics2D.Linecast(tap, tap, this.touchElements))
 					this.hit.collider.SendMessage("MouseUp", this.hit, SendMessageOptions.DontRequireReceiver);
 			}
 		}
@@ -80,7 +80,7 @@ public class TouchEventsRaiser : MonoBehaviour {
 
 			else{
 				this.tap = TouchEventsRaiser.referenceCamera.ScreenToWorldPoint(Input.touches[0].position);
-				if((bool)(this.hit = Physics2D.Linecast(tap, tap, this.touchElements)))
+				if(this.hit = Physics2D.Linecast(tap, tap, this.touchElements))
 					this.hit.collider.SendMessage("MouseMove", this.hit, SendMessageOptions.DontRequireReceiver);
 			}
 		}
